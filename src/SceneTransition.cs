@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using ForsisUtils.Monetization;
+using ValdatixUtils.Monetization;
 public class SceneTransition : MonoBehaviour {
 	/// <summary>
 	/// Set only through Initialize, so the scene must call it before anything uses instance.
