@@ -61,7 +61,7 @@ public class JumpStageEnterTrigger : MonoBehaviour
                 SinglentonMonoBehaviour<CoroutineManager>.instance.RunAction(() => {
                     // Rechecked after the delay: the stage must not already be current and the
                     // weapon must be idle.
-                    if (LevelController.instance.currentStage.stageController != targetStage && SPlayer.instance.controller.weaponController.state == SWeaponController.WeaponState.idle) {
+                    if (LevelController.instance.currentStage.stageController != targetStage && SPlayer.instance.controller.weaponController.state == SWeaponControllerState.none) {
                         PlayTransition(SPlayer.instance.controller);
                     }
                 }, 0.75f);

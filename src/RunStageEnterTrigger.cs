@@ -54,7 +54,7 @@ public class RunStageEnterTrigger : MonoBehaviour {
                 if (targetStage.stageState == StageState.active) {
                     SinglentonMonoBehaviour<CoroutineManager>.instance.RunAction(() => {
                         // No transition while the weapon is in use or any limb is grabbing.
-                        if (SPlayer.instance.controller.weaponController.state == SWeaponController.WeaponState.idle && !SPlayer.instance.controller.physicsController.isGrabbing) {
+                        if (SPlayer.instance.controller.weaponController.state == SWeaponControllerState.none && !SPlayer.instance.controller.physicsController.isGrabbing) {
                             PlayTransition(SPlayer.instance.controller);
                         }
                     }, 0.2f);

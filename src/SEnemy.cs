@@ -166,7 +166,7 @@ public class SEnemy : MonoBehaviour
         currentParamsState = startSettings.jointParamsState;
 
         enemyWeaponController.Initialize(this);
-        enemyWeaponController.EquipWeapon(null);
+        enemyWeaponController.EquipWeapon((WeaponSpawnPrefab)null);
     }
 
     public void SetLimbsEnemyLayer()

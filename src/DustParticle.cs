@@ -1,0 +1,4 @@
+// Dust puff at a body impact.
+public class DustParticle : PooledParticle
+{
+}

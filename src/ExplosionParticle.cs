@@ -1,0 +1,4 @@
+// Explosion flash of a detonated barrel.
+public class ExplosionParticle : PooledParticle
+{
+}

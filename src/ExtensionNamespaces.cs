@@ -1,0 +1,15 @@
+// SController_Physics imports the namespaces AIOSpace and BraneNorExtensionsSpace but uses nothing
+// from them; a namespace exists in C# only with a type in it, so each gets an empty marker.
+namespace AIOSpace
+{
+    internal static class AIOSpaceMarker
+    {
+    }
+}
+
+namespace BraneNorExtensionsSpace
+{
+    internal static class BraneNorExtensionsSpaceMarker
+    {
+    }
+}

@@ -1,0 +1,215 @@
+// Base of the level scene's game controller (campaign MGameController, parkour PGameController): starts
+// the scene up, runs the game state, pays the reward and saves progress, restarts, and leaves the scene.
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public abstract class GameController : MonoBehaviour
+{
+    public static GameController instance;
+
+    public CanvasController canvasController;
+    public LevelController levelController;
+    public MapConfigurationData mapData;
+
+    public int levelID;
+    public bool mapIsConfigured;
+
+    // The HUD shows lifes + 1 / maxLifes + 1; an in-game restart during gameplay uses one.
+    public int maxLifes = 2;
+    public int lifes;
+
+    public GameState gameState;
+    public GameResult gameResult;
+    public bool isAbleToRestart;
+
+    // Runs before the subclass's own start-up: instances and canvases must exist for it.
+    protected virtual void Awake()
+    {
+        instance = this;
+        LevelController.instance = levelController;
+        LevelInfo info = GameData.instance.GetCurrentLevelInfo();
+        if (info != null)
+        {
+            levelID = info.levelID;
+        }
+        lifes = maxLifes;
+        gameState = GameState.beforeGameplay;
+        gameResult = GameResult.none;
+        canvasController.Initialize();
+    }
+
+    // Every Awake has run, so enemies and flags are counted before the player is spawned.
+    protected virtual void Start()
+    {
+        if (SceneTransition.instance != null)
+        {
+            SceneTransition.instance.Activate(false, () => { });
+        }
+        StartGame();
+        levelController.Initialize(mapData);
+    }
+
+    protected virtual void Update()
+    {
+        if (SPlayer.instance != null)
+        {
+            InGameCanvas.instance.DoUpdate();
+        }
+    }
+
+    public virtual void StartGame()
+    {
+        gameState = GameState.beforeGameplay;
+    }
+
+    public virtual void EndGame()
+    {
+        isAbleToRestart = false;
+        PlayerPrefs.Save();
+    }
+
+    // Called by the first input of every stage, so only the first call changes anything.
+    public virtual void StartGameplay()
+    {
+        if (gameState == GameState.beforeGameplay)
+        {
+            gameState = GameState.gameplay;
+        }
+    }
+
+    // Accepts the first result only; a win pays the level's reward and saves the level as completed.
+    public virtual bool EndGameplay(GameResult result)
+    {
+        if (gameState == GameState.ended)
+        {
+            return false;
+        }
+        gameState = GameState.ended;
+        gameResult = result;
+        if (result == GameResult.win)
+        {
+            PayWinReward();
+        }
+        EndGame();
+        return true;
+    }
+
+    void PayWinReward()
+    {
+        string key = MenuLevelsCanvas.LEVEL_SAVE_STR + levelID;
+        bool completedBefore = PlayerPrefs.GetInt(key, 0) >= (int)LevelState.completed1Stars;
+        LevelInfo info = GameData.instance.GetCurrentLevelInfo();
+
+        // The first reward is for the first completion, the last one for replays.
+        int reward = 0;
+        if (info.rewards != null && info.rewards.Length > 0)
+        {
+            reward = completedBefore ? info.rewards[info.rewards.Length - 1] : info.rewards[0];
+        }
+        GameData.instance.SetLastReward(reward);
+        Economy.instance.money += reward;
+        GameControllerCanvas.instance.UpdateMoneyText();
+
+        if (!completedBefore)
+        {
+            info.levelState = LevelState.unlocked_completed;
+            PlayerPrefs.SetInt(key, (int)LevelState.unlocked_completed);
+        }
+    }
+
+    // Back to the start stage: the restart event, every stage loadable again, map events reset.
+    public virtual void InGameRestart()
+    {
+        if (!isAbleToRestart || gameState == GameState.ended)
+        {
+            return;
+        }
+
+        if (gameState == GameState.gameplay && lifes > 0)
+        {
+            lifes--;
+        }
+
+        LevelStage current = levelController.currentStage;
+        SinglentonMonoBehaviour<EventManager>.instance.TriggerEvent(new OnInGameRestartEvent()
+        {
+            initialStageController = levelController.initializationStage.stageController,
+            lastStageController = current.stageController
+        });
+
+        // The current stage is reset by LevelController; the others are only made loadable again.
+        for (int i = 0; i < levelController.stages.Count; i++)
+        {
+            if (levelController.stages[i].stageController != current.stageController)
+            {
+                levelController.stages[i].stageController.stageState = StageState.none;
+            }
+        }
+        levelController.ReturnToStartStage();
+
+        MonoBehaviour[] behaviours = FindObjectsOfType<MonoBehaviour>();
+        for (int i = 0; i < behaviours.Length; i++)
+        {
+            ILevelRestartable restartable = behaviours[i] as ILevelRestartable;
+            if (restartable != null)
+            {
+                restartable.OnLevelRestart();
+            }
+        }
+
+        GameControllerCanvas.instance.UpdateStats();
+    }
+
+    public virtual void ActivateGameFlag(GameFlag flag)
+    {
+        // Counting is done by the subclasses.
+    }
+
+    public virtual void RestartLevel()
+    {
+        string sceneName = SceneManager.GetActiveScene().name;
+        LeaveScene(() => SceneManager.LoadScene(sceneName));
+    }
+
+    // The next level is opened for play even if it was still locked.
+    public void NextLevel()
+    {
+        LevelInfo next = GameData.instance.GetLevelInfo(levelID + 1);
+        string key = MenuLevelsCanvas.LEVEL_SAVE_STR + next.levelID;
+        if (PlayerPrefs.GetInt(key, 0) == (int)LevelState.locked)
+        {
+            next.levelState = LevelState.unlocked;
+            PlayerPrefs.SetInt(key, (int)LevelState.unlocked);
+            PlayerPrefs.Save();
+        }
+        LeaveScene(() => SceneManager.LoadScene(next.sceneName));
+    }
+
+    // The menu is build index 0.
+    public virtual void GotoMenu()
+    {
+        LeaveScene(() => SceneManager.LoadScene(0));
+    }
+
+    // Normal time again (pause and slow motion run on the time scale), then the load behind the
+    // scene transition when there is one.
+    void LeaveScene(System.Action load)
+    {
+        SinglentonMonoBehaviour<SlowmotionManager>.instance.ResetTimeScale();
+        if (SceneTransition.instance != null)
+        {
+            SceneTransition.instance.Activate(true, load);
+        }
+        else
+        {
+            load();
+        }
+    }
+
+    public abstract GameType GetGameType();
+
+    public virtual System.Type GetGameControllerType()
+    {
+        return typeof(GameController);
+    }
+}

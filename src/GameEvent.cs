@@ -1,0 +1,5 @@
+// Base of every event sent through EventManager; GetEventType returns the concrete event class.
+public interface GameEvent
+{
+    System.Type GetEventType();
+}

@@ -1,0 +1,5 @@
+// Scene objects that put themselves back when the player restarts from the start stage.
+public interface ILevelRestartable
+{
+    void OnLevelRestart();
+}

@@ -1,0 +1,7 @@
+// Per-level map setup handed to LevelController.Initialize: the stage controllers and the player configuration.
+[System.Serializable]
+public class MapConfigurationData
+{
+    public StageController[] stageControllers;
+    public PlayerCustomConfiguration playerConfiguration;
+}

@@ -1,0 +1,10 @@
+// One stunt of the shop; GameData keeps the list and the shop changes it in place.
+[System.Serializable]
+public class StuntInfo
+{
+    public string technicalStuntName;
+    public string userStuntName;
+    public string description;
+    public int price;
+    public StuntPurchaseState purchaseState;
+}

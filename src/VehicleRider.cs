@@ -1,0 +1,8 @@
+// Marks the stickman that can ride a vehicle: which pose it rides in and which limbs hold on to the vehicle.
+using UnityEngine;
+
+public class VehicleRider : MonoBehaviour
+{
+    public string ridePoseName = "vehicle_ride";
+    public string[] attachLimbNames = new string[] { "spine1", "larm2", "rarm2" };
+}
