@@ -1,0 +1,242 @@
+// The Unity player's part: registers the scenes, runs the loop at a fixed step and turns typed commands into input.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+public static class GameHost
+{
+    public const float Dt = 1f / 60f;
+
+    static readonly List<string> log = new List<string>();
+
+    public const string Help = "commands: click|down|up|enter|exit PATH, key|hold|release KEYCODE, swipe left|right, wait SECONDS, show, load SCENE, quit";
+
+    public static void Start()
+    {
+        log.Clear();
+        Application.logMessageReceived += (message, stack, type) => log.Add(type == LogType.Log ? message : type + ": " + message + Where(stack));
+        Content.Load();
+        SceneManager.Register("Menu", 0, MenuScene.Build);
+        int index = 1;
+        foreach (Content.LevelData level in Content.AllLevels())
+        {
+            int id = level.levelID;
+            SceneManager.Register(level.sceneName, index++, () => LevelScene.Build(GameData.instance.GetLevelInfo(id)));
+        }
+        SceneManager.LoadScene(0);
+        // A few seconds of start-up before the first input, as on a device: the menu's buttons debounce
+        // against unscaled time from 0 (levels menu 1 s, mini mode 3 s).
+        Step(3.05f);
+    }
+
+    static string Where(string stack)
+    {
+        if (string.IsNullOrEmpty(stack)) return "";
+        string first = stack.Trim().Split('\n')[0].Trim();
+        return " (" + first + ")";
+    }
+
+    public static void Step(float seconds)
+    {
+        int frames = Math.Max(1, (int)Math.Round(seconds / Dt));
+        for (int i = 0; i < frames; i++)
+        {
+            Engine.Step(Dt);
+        }
+    }
+
+    public static string Run(string command)
+    {
+        log.Clear();
+        string result;
+        try
+        {
+            result = Execute(command.Trim());
+        }
+        catch (Exception e)
+        {
+            result = "error: " + e.Message;
+        }
+        StringBuilder sb = new StringBuilder();
+        foreach (string l in log)
+        {
+            sb.AppendLine("log: " + l);
+        }
+        if (!string.IsNullOrEmpty(result)) sb.AppendLine(result);
+        return sb.ToString().TrimEnd();
+    }
+
+    static string Execute(string command)
+    {
+        if (command.Length == 0) return "";
+        string[] parts = command.Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+        string verb = parts[0].ToLowerInvariant();
+        string arg = parts.Length > 1 ? parts[1].Trim() : "";
+        string result = "";
+        switch (verb)
+        {
+            case "show":
+                return Show();
+            case "help":
+                return Help;
+            case "wait":
+                Step(float.Parse(arg, CultureInfo.InvariantCulture));
+                return "waited " + arg + " s";
+            case "click":
+            case "down":
+            case "up":
+            case "enter":
+            case "exit":
+                result = Pointer(verb, arg);
+                break;
+            case "key":
+                Input.SetKeyDown(Key(arg));
+                Engine.Step(Dt);
+                Input.SetKeyUp(Key(arg));
+                result = "pressed " + arg;
+                break;
+            case "hold":
+                Input.SetKeyDown(Key(arg));
+                result = "holding " + arg;
+                break;
+            case "release":
+                Input.SetKeyUp(Key(arg));
+                result = "released " + arg;
+                break;
+            case "swipe":
+                if (arg != "left" && arg != "right") return "error: swipe left|right";
+                Input.mousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+                Input.SetMouseButtonDown(0);
+                Engine.Step(Dt);
+                Input.mousePosition += new Vector3(arg == "left" ? -300f : 300f, 0f, 0f);
+                Input.SetMouseButtonUp(0);
+                result = "swiped " + arg;
+                break;
+            case "load":
+                int index;
+                if (int.TryParse(arg, out index)) SceneManager.LoadScene(index);
+                else SceneManager.LoadScene(arg);
+                result = "loaded " + SceneManager.GetActiveScene().name;
+                break;
+            default:
+                return "error: unknown command '" + verb + "'. " + Help;
+        }
+        Engine.Step(Dt);
+        return result;
+    }
+
+    static KeyCode Key(string name)
+    {
+        return (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
+    }
+
+    static string Pointer(string verb, string path)
+    {
+        GameObject go = Find(path);
+        if (go == null) return "error: no object at '" + path + "'";
+        if (!go.activeInHierarchy) return "error: '" + path + "' is not active";
+        if (verb == "click" || verb == "down")
+        {
+            string blocker = Blocker();
+            if (blocker != null) return "refused: " + blocker;
+        }
+        PointerEventData data = new PointerEventData(EventSystem.current) { position = Input.mousePosition, pointerPress = go, pointerEnter = go };
+        switch (verb)
+        {
+            case "click":
+                ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler);
+                ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerUpHandler);
+                ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerClickHandler);
+                break;
+            case "down":
+                ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler);
+                break;
+            case "up":
+                ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerUpHandler);
+                break;
+            case "enter":
+                ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerEnterHandler);
+                break;
+            case "exit":
+                ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerExitHandler);
+                break;
+        }
+        return verb + " " + path;
+    }
+
+    // The scene transition's cover takes the clicks while its raycast target is on.
+    static string Blocker()
+    {
+        SceneTransition st = SceneTransition.instance;
+        if (st != null && st.raycastTarget != null && st.raycastTarget.raycastTarget && st.raycastTarget.gameObject.activeInHierarchy)
+        {
+            return "a scene transition is running";
+        }
+        return null;
+    }
+
+    // "Root/Child/Grandchild": active objects first, an inactive one only if no active one matches.
+    public static GameObject Find(string path)
+    {
+        string[] names = path.Split('/');
+        GameObject inactive = null;
+        foreach (GameObject root in Engine.AllObjects())
+        {
+            if (root.transform.parent != null || root.name != names[0]) continue;
+            GameObject found = Walk(root.transform, names, 1, ref inactive);
+            if (found != null) return found;
+        }
+        return inactive;
+    }
+
+    static GameObject Walk(Transform t, string[] names, int i, ref GameObject inactive)
+    {
+        if (i == names.Length)
+        {
+            if (t.gameObject.activeInHierarchy) return t.gameObject;
+            if (inactive == null) inactive = t.gameObject;
+            return null;
+        }
+        for (int c = 0; c < t.childCount; c++)
+        {
+            Transform ch = t.GetChild(c);
+            if (ch.name != names[i]) continue;
+            GameObject found = Walk(ch, names, i + 1, ref inactive);
+            if (found != null) return found;
+        }
+        return null;
+    }
+
+    // The "screen": every active button and text under a canvas, by hierarchy path.
+    public static string Show()
+    {
+        StringBuilder sb = new StringBuilder();
+        sb.Append("scene: ").Append(SceneManager.GetActiveScene().name);
+        foreach (GameObject root in Engine.AllObjects())
+        {
+            if (root.transform.parent == null && root.activeSelf && root.GetComponent<Canvas>() != null && root.hideFlags == HideFlags.None)
+            {
+                ShowTree(root.transform, root.name, sb);
+            }
+        }
+        return sb.ToString();
+    }
+
+    static void ShowTree(Transform t, string path, StringBuilder sb)
+    {
+        Button b = t.GetComponent<Button>();
+        if (b != null && b.enabled) sb.Append('\n').Append(path).Append(b.interactable ? " [button]" : " [button, off]");
+        Text text = t.GetComponent<Text>();
+        if (text != null && text.enabled && text.text.Length > 0) sb.Append('\n').Append(path).Append(": ").Append(text.text);
+        for (int i = 0; i < t.childCount; i++)
+        {
+            Transform ch = t.GetChild(i);
+            if (ch.gameObject.activeSelf) ShowTree(ch, path + "/" + ch.name, sb);
+        }
+    }
+}

@@ -1,0 +1,416 @@
+// Level scene (issue 4): builds a level scene from data/scenes/<sceneName>.json with the game's own classes.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+public static class LevelScene
+{
+    public class StageData
+    {
+        public string kind;
+        public float x, y;
+        public float length = 8;
+        public string composition = "bikes";
+        public string vehicle = "bike";
+    }
+
+    public class ThingData
+    {
+        public string kind;
+        public float x, y;
+        public string gun;
+    }
+
+    public class SceneData
+    {
+        public List<StageData> stages = new List<StageData>();
+        public List<ThingData> flags = new List<ThingData>();
+        public List<ThingData> enemies = new List<ThingData>();
+        public List<ThingData> hazards = new List<ThingData>();
+        public Dictionary<string, string> player = new Dictionary<string, string>();
+    }
+
+    public static SceneData Read(string sceneName)
+    {
+        string path = Path.Combine(AppContext.BaseDirectory, "data", "scenes", sceneName + ".json");
+        var options = new JsonSerializerOptions { IncludeFields = true, PropertyNameCaseInsensitive = true };
+        return File.Exists(path) ? JsonSerializer.Deserialize<SceneData>(File.ReadAllText(path), options) : new SceneData();
+    }
+
+    public static void Build(LevelInfo info)
+    {
+        SceneData data = Read(info.sceneName);
+        MenuScene.EnsureKept();
+        new GameObject("AdManager").AddComponent<ValdatixUtils.Monetization.AdManager>();
+        Transform prefabs = PlayerPrefab.Obj("Prefabs", null).transform;
+        prefabs.gameObject.SetActive(false);
+
+        GameObject cam = PlayerPrefab.Obj("Main Camera", null);
+        cam.transform.position = new Vector3(0, 0, -10);
+        CameraFollow follow = cam.AddComponent<CameraFollow>();
+        follow.cam = cam.AddComponent<Camera>();
+
+        // Stages.
+        GameObject stagesRoot = PlayerPrefab.Obj("Stages", null);
+        var stages = new List<StageController>();
+        foreach (StageData s in data.stages)
+        {
+            stages.Add(Stage(s, stagesRoot.transform, prefabs, stages.Count));
+        }
+        for (int i = 0; i < stages.Count; i++)
+        {
+            LadderStageController ladder = stages[i] as LadderStageController;
+            if (ladder != null && i + 1 < stages.Count)
+            {
+                ladder.nextStageController = stages[i + 1];
+            }
+            if (i > 0)
+            {
+                EnterTrigger(stages[i], stagesRoot.transform);
+            }
+        }
+
+        // Player, enemies, flags, hazards.
+        GameObject levelObj = PlayerPrefab.Obj("LevelController", null);
+        LevelController level = levelObj.AddComponent<LevelController>();
+        level.stickmanPlayerPrefab = PlayerPrefab.Build(prefabs, "Player", prefabs);
+        level.initializationStage = new LevelStage { stageController = stages[0] };
+
+        var config = new PlayerCustomConfiguration { properties = new List<PlayerCustomProperty>() };
+        foreach (var kv in data.player)
+        {
+            config.properties.Add(new PlayerCustomProperty { propertyName = kv.Key, propertyValue = kv.Value });
+        }
+        var map = new MapConfigurationData { stageControllers = stages.ToArray(), playerConfiguration = config };
+
+        var enemies = new List<SEnemy>();
+        foreach (ThingData e in data.enemies)
+        {
+            Transform t = PlayerPrefab.Build(null, "Enemy" + enemies.Count, prefabs);
+            t.position = new Vector3(e.x, e.y, 0);
+            SEnemy enemy = t.GetComponent<SEnemy>();
+            if (!string.IsNullOrEmpty(e.gun))
+            {
+                WeaponSpawnPrefab gun = t.GetComponent<SWeaponController>().prefabs.Find(w => w.weaponName == e.gun);
+                enemy.enemyWeaponController.weaponSpawnPrefabs = new[] { gun };
+                enemy.enemyWeaponController.currentSpawnPrefab = gun;
+            }
+            enemies.Add(enemy);
+        }
+        var flags = new List<GameFlag>();
+        foreach (ThingData f in data.flags)
+        {
+            GameObject go = PlayerPrefab.Obj("Flag" + flags.Count, null);
+            go.transform.position = new Vector3(f.x, f.y, 0);
+            go.AddComponent<BoxCollider>().isTrigger = true;
+            GameFlag flag = go.AddComponent<GameFlag>();
+            flag.activateMask = LayerMask.GetMask("stickman");
+            flag.activatedColor = Color.green;
+            Wiring.Fill(flag);
+            flags.Add(flag);
+        }
+        foreach (ThingData h in data.hazards)
+        {
+            Hazard(h);
+        }
+
+        // Canvases and the game controller.
+        CanvasController canvas = Canvases();
+        GameObject gcObj = PlayerPrefab.Obj("GameController", null);
+        GameController gc;
+        if (Content.Level(info.sceneName).gameType == "parkour")
+        {
+            gc = gcObj.AddComponent<PGameController>();
+        }
+        else
+        {
+            MGameController m = gcObj.AddComponent<MGameController>();
+            m.mapIsConfigured = true;
+            m.gameFlags = flags;
+            m.totalFlags = flags.Count;
+            m.enemies = enemies;
+            m.totalEnemies = enemies.Count;
+            gc = m;
+        }
+        gc.canvasController = canvas;
+        gc.levelController = level;
+        gc.mapData = map;
+        gcObj.AddComponent<TutorialHelper>().canvasController = canvas;
+    }
+
+    static StageController Stage(StageData s, Transform parent, Transform prefabs, int index)
+    {
+        GameObject go = PlayerPrefab.Obj(index + "_" + s.kind, parent);
+        go.transform.position = new Vector3(s.x, s.y, 0);
+        StageController stage;
+        switch (s.kind)
+        {
+            case "run":
+                RunStageController run = go.AddComponent<RunStageController>();
+                run.inputType = StageInputType.run;
+                run.flagPrefab = StageFlagPrefab(prefabs);
+                run.minJumpAngle = 0;
+                run.maxJumpAngle = 80;
+                run.jumpAngle = 30;
+                run.jumpAngleChangeSensitivity = 90;
+                Wiring.Fill(run);
+                run.playerInitializationPoint.localPosition = Vector3.zero;
+                run.startFlag.localPosition = new Vector3(s.length * 0.7f, 0, 0);
+                run.endFlag.localPosition = new Vector3(s.length, 0, 0);
+                run.flagAnchor.localPosition = new Vector3(s.length, 0, 0);
+                stage = run;
+                break;
+            case "jump":
+                JumpStageController jump = go.AddComponent<JumpStageController>();
+                jump.inputType = StageInputType.jump;
+                jump.flagPrefab = StageFlagPrefab(prefabs);
+                jump.jumpForceModifier = 1;
+                Wiring.Fill(jump);
+                stage = jump;
+                break;
+            case "ladder":
+                LadderStageController ladder = go.AddComponent<LadderStageController>();
+                ladder.inputType = StageInputType.ladder;
+                ladder.ladderLength = (int)s.length;
+                ladder.minJumpAngle = 0;
+                ladder.maxJumpAngle = 90;
+                ladder.jumpAngle = 45;
+                ladder.jumpForce = 15;
+                ladder.grabColliderRadius = 0.2f;
+                GameObject unit = PlayerPrefab.Obj("LadderGrabUnit", prefabs);
+                unit.AddComponent<Rigidbody>().isKinematic = true;
+                unit.AddComponent<LadderGrabUnit>();
+                ladder.ladderGrabUnit = unit.transform;
+                HangClimbLadder climb = PlayerPrefab.Obj("stageClimbTransition", go.transform).AddComponent<HangClimbLadder>();
+                climb.targetStage = ladder;
+                Wiring.Fill(climb);
+                ladder.stageClimbTransition = climb;
+                ladder.nextStageController = ladder;
+                Wiring.Fill(ladder);
+                ladder.nextStageController = null;
+                stage = ladder;
+                break;
+            default:
+                VehicleStageController vehicle = go.AddComponent<VehicleStageController>();
+                vehicle.inputType = StageInputType.vehicle;
+                vehicle.compositionName = s.composition;
+                vehicle.vehicleName = s.vehicle;
+                vehicle.minDismountAngle = 0;
+                VehicleManager vm = PlayerPrefab.Obj("VehicleManager", go.transform).AddComponent<VehicleManager>();
+                GameObject bike = PlayerPrefab.Obj(s.vehicle, prefabs);
+                PVehicle pv = bike.AddComponent<PVehicle>();
+                pv.mainBodyRB = bike.AddComponent<Rigidbody>();
+                bike.AddComponent<BoxCollider>();
+                Wiring.Fill(pv);
+                vm.compositions = new List<VehicleComposition> { new VehicleComposition { compositionName = s.composition, vehicles = new List<PVehicle> { pv } } };
+                vehicle.vehicleManager = vm;
+                Wiring.Fill(vehicle);
+                vehicle.vehicleEndLine.localPosition = new Vector3(s.length, 0, 0);
+                stage = vehicle;
+                break;
+        }
+        stage.stageName = go.name;
+        stage.stageReplayMode = StageReplayMode.multiple;
+        return stage;
+    }
+
+    static Transform StageFlagPrefab(Transform prefabs)
+    {
+        GameObject go = PlayerPrefab.Obj("StageFlag", prefabs);
+        Wiring.Fill(go.AddComponent<StageFlag>());
+        return go.transform;
+    }
+
+    // The trigger a falling or running player enters to start a later run or jump stage.
+    static void EnterTrigger(StageController stage, Transform parent)
+    {
+        GameObject go = PlayerPrefab.Obj("EnterTrigger_" + stage.name, parent);
+        go.transform.position = stage.transform.position;
+        go.AddComponent<BoxCollider>().isTrigger = true;
+        ColliderTrigger trigger = go.AddComponent<ColliderTrigger>();
+        trigger.layerMask = LayerMask.GetMask("stickman");
+        if (stage is RunStageController)
+        {
+            RunStageEnterTrigger t = go.AddComponent<RunStageEnterTrigger>();
+            t.targetStage = (RunStageController)stage;
+            t.trigger = trigger;
+            t.animationAnchorPoint = stage.transform;
+        }
+        else if (stage is JumpStageController)
+        {
+            JumpStageEnterTrigger t = go.AddComponent<JumpStageEnterTrigger>();
+            t.targetStage = (JumpStageController)stage;
+            t.trigger = trigger;
+            t.animationAnchorPoint = stage.transform;
+        }
+    }
+
+    static void Hazard(ThingData h)
+    {
+        GameObject go = PlayerPrefab.Obj(h.kind, null);
+        go.transform.position = new Vector3(h.x, h.y, 0);
+        go.AddComponent<BoxCollider>();
+        go.AddComponent<Rigidbody>().isKinematic = true;
+        Component c;
+        switch (h.kind)
+        {
+            case "cannon": c = go.AddComponent<Cannon>(); break;
+            case "saw": c = go.AddComponent<CircularSaw>(); break;
+            case "barrel": c = go.AddComponent<ExplosiveBarrel>(); break;
+            case "glass": c = go.AddComponent<Glass>(); break;
+            case "platform": c = go.AddComponent<MovingPlatform>(); break;
+            case "rotation": c = go.AddComponent<BasicRotation>(); break;
+            default: c = go.AddComponent<LaserSight>(); break;
+        }
+        Wiring.Fill(c);
+    }
+
+    // The thirteen canvases under "Canvas", with their buttons joined to the handlers the scene calls.
+    static CanvasController Canvases()
+    {
+        GameObject root = new GameObject("Canvas", typeof(RectTransform));
+        root.AddComponent<Canvas>();
+        CanvasController cc = root.AddComponent<CanvasController>();
+        // The canvases are singletons, which the auto-wiring leaves alone.
+        foreach (var f in typeof(CanvasController).GetFields())
+        {
+            if (typeof(Component).IsAssignableFrom(f.FieldType))
+            {
+                Component c = UI(f.Name, root.transform).AddComponent(f.FieldType);
+                Wiring.Fill(c);
+                f.SetValue(cc, c);
+            }
+        }
+
+        // Shop cells, paired by index with the in-game stunt buttons.
+        StuntShopManager shop = cc.stuntShopCanvas;
+        for (int i = 0; i < 4; i++)
+        {
+            ShopStuntInventoryCell cell = UI("cell" + i, shop.transform).AddComponent<ShopStuntInventoryCell>();
+            Wiring.Fill(cell);
+            shop.stuntCells.Add(cell);
+        }
+
+        foreach (StuntInfo stunt in Content.Stunts())
+        {
+            ShopStuntButton button = UI("stunt_" + stunt.technicalStuntName, shop.transform).AddComponent<ShopStuntButton>();
+            button.stuntName = stunt.technicalStuntName;
+            Wiring.Fill(button);
+            shop.stuntButtons.Add(button);
+        }
+
+        // Outfit: the content's item types, one group, list and tab each.
+        OutfitCanvasManager outfit = cc.outfitCanvasManager;
+        outfit.items = Content.OutfitTypes();
+        int types = outfit.items.Count;
+        outfit.itemTypeGroups = new GameObject[types];
+        outfit.scrollRects = new ScrollRect[types];
+        outfit.itemTypeSwitches = new RectTransform[types];
+        outfit.contentHolders = new RectTransform[types];
+        outfit.selectionFrames = new RectTransform[types];
+        for (int i = 0; i < types; i++)
+        {
+            outfit.itemTypeGroups[i] = UI("group" + i, outfit.transform);
+            outfit.scrollRects[i] = outfit.itemTypeGroups[i].AddComponent<ScrollRect>();
+            outfit.contentHolders[i] = (RectTransform)UI("content", outfit.itemTypeGroups[i].transform).transform;
+            outfit.selectionFrames[i] = (RectTransform)UI("selection", outfit.itemTypeGroups[i].transform).transform;
+            int type = i;
+            outfit.itemTypeSwitches[i] = (RectTransform)Wiring.Button("tab" + i, outfit.transform, () => outfit.SwitchToItemType(type)).transform;
+        }
+
+        // Before-game screen.
+        BeforeGameCanvas b = cc.beforeGameCanvas;
+        b.buttons = new List<SpecialEquipmentInGameButton>();
+        Join(b.chooseSpecialClickButton, b.ChooseSpecialClick);
+        foreach (string e in new[] { "none", "jetpack", "parachute", "hook" })
+        {
+            GameObject chooser = e == "none" ? b.chooseNoneButton : e == "jetpack" ? b.chooseJetpackButton : e == "parachute" ? b.chooseParachuteButton : b.chooseHookButton;
+            string name = e;
+            Join(chooser, () => b.ChooseClick(name));
+            b.buttons.Add(new SpecialEquipmentInGameButton
+            {
+                equipmentName = e,
+                buttonRoot = chooser,
+                selectedButtonGroup = UI("selected", chooser.transform),
+                lockGroup = UI("lock", chooser.transform),
+                usesCount = UI("usesCount", chooser.transform).AddComponent<Text>()
+            });
+        }
+        Join(b.weaponMenuButton, () => cc.ActivateWeaponMenu(true));
+        Join(b.outfitMenuButton, () => cc.ActivateOutfitMenu(true));
+        Join(b.stuntMenuButton, () => cc.ActivateStuntsMenu(true));
+        Join(b.specialEquipmentButton, () => cc.ActivateSpecialEquipmentMenu(true));
+        Join(b.autoGrabButton, b.AutoGrabButtonClick);
+        Join(b.inGameAutoGrabButton, b.InGameAutoGrabButtonClick);
+
+        // In-game controls.
+        InGameCanvas ig = cc.inGameCanvas;
+        Join(ig.activateHookButton, () => ig.ActivateHook(true));
+        Join(ig.activateShootModeButton, () => ig.EnterShootMode(true));
+        Join(ig.activateParachuteButton, () => ig.ActivateParachute(true));
+        Join(ig.activateJetpackButton, () => ig.ActivateJetpack(true));
+        Join(ig.grabButton, ig.Ungrab);
+        Join(UI("restartButton", ig.transform), ig.Restart);
+        ig.jointParamsStateSlider.minValue = 0;
+        ig.jointParamsStateSlider.maxValue = 6;
+        ig.jointParamsStateSlider.wholeNumbers = true;
+        ig.jointParamsStateSlider.value = 6;
+        ig.jointParamsStateSlider.onValueChanged.AddListener(ig.JointParamsStateSlider);
+        int cells = Math.Max(cc.stuntShopCanvas.stuntCells.Count, 4);
+        ig.inGameStuntButtons = new InGameStuntButton[cells];
+        ig.stuntIcons = new StuntIcon[0];
+        for (int i = 0; i < cells; i++)
+        {
+            ig.inGameStuntButtons[i] = UI("stuntButton" + i, ig.transform).AddComponent<InGameStuntButton>();
+            Wiring.Fill(ig.inGameStuntButtons[i]);
+        }
+
+        // HUD, end screens and pause.
+        GameControllerCanvas g = cc.gameControllerCanvas;
+        Join(UI("pauseButton", g.transform), () => g.ActivatePauseMenu(true));
+        Join(g.pauseGroup, g.PauseBackgroundClick);
+        Join(g.continueButton.gameObject, g.ContinueButtonClick);
+        Join(g.menuButton.gameObject, g.MenuButtonClick);
+        Join(UI("restartButton", g.transform), g.RestartButtonClick);
+        Join(g.winGroupNextButton.gameObject, g.WinMenuNext);
+        Join(g.winGroupRestartButton, g.WinMenuRestart);
+        Join(g.winGroupMenuButton, g.WinMenuMenu);
+        Join(g.winGroupRewardedButton, g.WinMenuRewarded);
+        Join(g.loseGroupRestartButton, g.LoseMenuRestart);
+        Join(g.loseGroupMenuButton, g.LoseMenuMenu);
+        g.winGroup.SetActive(false);
+        g.loseGroup.SetActive(false);
+        g.pauseGroup.SetActive(false);
+
+        // Stage controls.
+        Join(UI("forcedJumpButton", cc.runStageCanvas.transform), cc.runStageCanvas.ForcedJump);
+        Join(UI("dropButton", cc.ladderStageCanvas.transform), cc.ladderStageCanvas.ForcedDrop);
+        Join(UI("hangButton", cc.ladderStageCanvas.transform), cc.ladderStageCanvas.Hang);
+        Join(UI("stopShootingButton", cc.shootModeCanvas.transform), cc.shootModeCanvas.StopShooting);
+
+        // Stage canvases, shoot mode and the menus start hidden; the game shows them.
+        foreach (Component c in new Component[] { cc.runStageCanvas, cc.jumpStageCanvas, cc.ladderStageCanvas, cc.vehicleStageCanvas,
+            cc.shootModeCanvas, cc.stuntShopCanvas, cc.outfitCanvasManager, cc.weaponMenu, cc.specialEquipmentMenu, cc.dialogWindow })
+        {
+            c.gameObject.SetActive(false);
+        }
+        return cc;
+    }
+
+    static GameObject UI(string name, Transform parent)
+    {
+        GameObject go = new GameObject(name, typeof(RectTransform));
+        go.transform.SetParent(parent, false);
+        return go;
+    }
+
+    static void Join(GameObject go, UnityAction action)
+    {
+        Button b = go.GetComponent<Button>() ?? go.AddComponent<Button>();
+        b.onClick.AddListener(action);
+    }
+}

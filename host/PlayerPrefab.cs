@@ -1,0 +1,249 @@
+// Level scene (issue 4): the stickman prefab built in code; the player and the enemies share this rig.
+using System.Collections.Generic;
+using UnityEngine;
+
+public static class PlayerPrefab
+{
+    public static readonly string[] WeaponNames = { "pistol", "rifle", "shotgun", "sniper", "bazooka" };
+
+    // A stickman under `parent`: SPlayer and SEnemy parts both (each side's set-up removes the other's),
+    // a ragdoll of 14 limbs and an animated skeleton of 14 limbs in SUtils order.
+    public static Transform Build(Transform parent, string name, Transform prefabs)
+    {
+        GameObject root = Obj(name, parent);
+        SController c = root.AddComponent<SController>();
+        SPlayer player = root.AddComponent<SPlayer>();
+        player.controller = c;
+        player.dbs = Damage();
+        c.stuntName = "none";
+        c.hitColor = Color.red;
+        c.controllerSettings = new SPControllerSettings();
+        c.startInitSettings = new PInitSettings { orientation = SOrientation.right, kinematic = true, jointParamsState = JointsParamsState.default_joint };
+
+        GameObject animObj = Obj("Animation", root.transform);
+        SAController a = animObj.AddComponent<SAController>();
+        a.anim = animObj.AddComponent<Animator>();
+        a.animationObjectTransform = animObj.transform;
+        a.animationCallbacks = animObj.AddComponent<SAnimationCallbacks>();
+        a.animationCallbacks.controller = c;
+        a.animationStates = new List<SAState>
+        {
+            new SAState { stateName = "vehicle_ride", orientation = SOrientation.right, limbs = new List<SALimbState>() }
+        };
+        // The clips' events, at the ends of their clips.
+        a.anim.AddEvent("jump_from_position_blend", 0.4f, "JumpFinalAnimationEvent");
+        a.anim.AddEvent("hang_to_run", 0.5f, "OnHangToRunAnimationCallback");
+
+        GameObject physObj = Obj("Physics", root.transform);
+        SPController p = physObj.AddComponent<SPController>();
+        p.grabSettings = new GrabSettings { grabMask = LayerMask.GetMask("grabable"), grabRadius = 0.3f, autoGrabUpdateRate = 0.1f, grabBreakForce = 20000, grabBreakTorque = 20000 };
+        p.groundedLayerMask = LayerMask.GetMask("ground");
+        p.stabilizationTorque = 10;
+
+        int n = SUtils.limbsNames.Length;
+        p.physicsLimbs = new SPhysicsLimb[n];
+        a.animationLimbs = new SAnimationLimb[n];
+        var conv = new SPtoAConvert[n];
+        int stickman = LayerMask.NameToLayer("stickman");
+        for (int i = 0; i < n; i++)
+        {
+            string limb = SUtils.limbsNames[i];
+            Vector3 pos = new Vector3(0, 2.5f - i * 0.15f, 0);
+
+            GameObject pl = Obj(limb, physObj.transform);
+            pl.layer = stickman;
+            pl.transform.localPosition = pos;
+            SPhysicsLimb l = pl.AddComponent<SPhysicsLimb>();
+            l.limbName = limb;
+            l.type = i == 0 ? SPLimbType.root : SPLimbType.child;
+            l.t = pl.transform;
+            l.rb = pl.AddComponent<Rigidbody>();
+            l.rb.isKinematic = true;
+            l.hj = pl.AddComponent<HingeJoint>();
+            l.col = pl.AddComponent<BoxCollider>();
+            pl.AddComponent<DontGoThroughThings>();
+            pl.AddComponent<ImpactSounder>();
+            l.skeletonSpriteRenderer = Obj("skeleton", pl.transform).AddComponent<SpriteRenderer>();
+            l.targetSkeletonColor = Color.white;
+            l.physicsController = p;
+            p.physicsLimbs[i] = l;
+
+            GameObject al = Obj(limb, animObj.transform);
+            al.transform.localPosition = pos;
+            SAnimationLimb s = al.AddComponent<SAnimationLimb>();
+            s.limbName = limb;
+            s.t = al.transform;
+            s.properties = new SPLProperties();
+            s.limbSpriteRenderer = Obj("sprite", al.transform).AddComponent<SpriteRenderer>();
+            s.physicsLimb = l;
+            l.animationLimb = s;
+            a.animationLimbs[i] = s;
+            conv[i] = new SPtoAConvert { limbName = limb };
+        }
+        p.torqueControllLimbs = new[] { p.physicsLimbs[0] };
+        p.stabilizationLimbs = new[] { p.physicsLimbs[0].rb };
+        p.grabLimbs = new[] { Grab(p, "rarm2"), Grab(p, "larm2") };
+        p.paramsPresets = new List<JointParamsPreset>();
+        foreach (string preset in System.Enum.GetNames(typeof(JointsParamsState)))
+        {
+            var jp = new List<JointParams>();
+            for (int i = 0; i < n; i++)
+            {
+                jp.Add(new JointParams { spring = 100, damp = 5 });
+            }
+            p.paramsPresets.Add(new JointParamsPreset { presetName = preset, jointParams = jp });
+        }
+
+        SAIKController ik = animObj.AddComponent<SAIKController>();
+        ik.animationController = a;
+        ik.armsIKRoot = Obj("armsIK", animObj.transform).transform;
+        ik.ikUnits = new List<SAIKUnit>();
+        string[] ikLimbs = { "rarm2", "larm2", "rleg3", "lleg3" };
+        for (int i = 0; i < SUtils.limbsIK.Length; i++)
+        {
+            GameObject u = Obj(SUtils.limbsIK[i], ik.armsIKRoot);
+            ik.ikUnits.Add(new SAIKUnit
+            {
+                ikUnitName = SUtils.limbsIK[i],
+                connectedLimbName = ikLimbs[i],
+                ikLimb2D = u.AddComponent<Anima2D.IkLimb2D>(),
+                connectedAnimationLimb = a.animationLimbs[SUtils.GetLimb(ikLimbs[i])]
+            });
+        }
+        a.ikController = ik;
+
+        c.animationController = a;
+        c.physicsController = p;
+        c.ikController = ik;
+        c.activeAnimation = root.AddComponent<SActiveAnimation>();
+        c.activeAnimation.anim = a;
+        c.activeAnimation.phys = p;
+        c.activeAnimation.pToAConvertions = conv;
+        c.lerpController = root.AddComponent<SALerp>();
+        c.lerpController.target = c;
+        c.lerpController.defaultLerpSettings = new SLerpSettings { lerpTime = 0.3f, lerpCurve = AnimationCurve.Linear(0, 0, 1, 1) };
+        c.equipmentHolder = root.AddComponent<EquipmentPlayerHolder>();
+
+        SWeaponController w = root.AddComponent<SWeaponController>();
+        w.controller = c;
+        w.prefabs = new List<WeaponSpawnPrefab>();
+        foreach (string weapon in WeaponNames)
+        {
+            w.prefabs.Add(new WeaponSpawnPrefab { weaponName = weapon, weaponPrefab = Weapon(weapon, prefabs) });
+        }
+        c.weaponController = w;
+
+        SpecialEquipmentHolder se = root.AddComponent<SpecialEquipmentHolder>();
+        se.controller = c;
+        se.animationController = a;
+        se.physicsController = p;
+        se.hookController = root.AddComponent<HookController>();
+        se.hookController.player = player;
+        se.hookController.p = p;
+        se.hookController.a = a;
+        se.hookController.line = root.AddComponent<LineRenderer>();
+        se.jetpackPrefab = Equipment<JetpackController>("jetpack", prefabs);
+        se.parachutePrefab = Obj("parachute", prefabs).transform;
+        c.specialEquipmentHolder = se;
+
+        SStageHandler sh = root.AddComponent<SStageHandler>();
+        sh.player = player;
+        sh.controller = c;
+        sh.physicsController = p;
+        sh.animationController = a;
+        player.stageHandler = sh;
+        root.AddComponent<VehicleRider>();
+
+        SEnemy e = root.AddComponent<SEnemy>();
+        e.controller = c;
+        e.p = p;
+        e.a = a;
+        e.player = player;
+        e.equipmentHolder = c.equipmentHolder;
+        e.dbs = Damage();
+        e.startSettings = new PInitSettings { orientation = SOrientation.left, jointParamsState = JointsParamsState.default_joint };
+        e.currentPreset = new OutfitItemsPreset { items = new List<Transform>() };
+        e.outfitPresets = new List<OutfitItemsPreset>();
+        e.itemsCache = new List<OutfitItemCache>();
+        e.grabMask = LayerMask.GetMask("grabable");
+        e.dontGoThroughThingsMask = LayerMask.GetMask("ground");
+        e.healthbar = Obj("healthbar", root.transform).AddComponent<WorldHealthbar>();
+        e.healthbar.followTarget = p.physicsLimbs[0].t;
+        EnemyWeaponController ew = root.AddComponent<EnemyWeaponController>();
+        ew.enemy = e;
+        ew.controller = c;
+        ew.p = p;
+        ew.a = a;
+        ew.weaponSpawnPrefabs = new WeaponSpawnPrefab[0];
+        ew.weaponTargetShotMask = LayerMask.GetMask("stickman", "ground");
+        ew.weaponMask = LayerMask.GetMask("ground");
+        ew.animationArmsIKRoot = ik.armsIKRoot;
+        ew.physicsArmsIKRoot = Obj("physicsArmsIK", physObj.transform).transform;
+        ew.stabilizationLimbs = p.stabilizationLimbs;
+        ew.attackRadius = 15;
+        e.enemyWeaponController = ew;
+
+        a.currentModelEquipedItems = new List<OutfitItem>();
+        a.allGraphics = new List<SpriteRenderer>();
+        p.currentModelEquipedItems = new List<OutfitItem>();
+        Wiring.Fill(c);
+        Wiring.Fill(se.hookController);
+        se.hookController.hookGrabListener = null;
+        Wiring.Fill(e.healthbar);
+        e.healthbar.t = e.healthbar.transform;
+        Wiring.Fill(e);
+        Wiring.Fill(ew);
+        Wiring.Fill(w);
+        c.lerpController.stickmanAnimationSkeletonPrefab = Skeleton(a, prefabs);
+        return root.transform;
+    }
+
+    // The helper skeleton SALerp blends through: a copy of the animated skeleton alone.
+    static Transform Skeleton(SAController a, Transform prefabs)
+    {
+        Transform t = Object.Instantiate(a.transform, prefabs);
+        t.name = "AnimationSkeleton";
+        return t;
+    }
+
+    static DamageBehaviourSettings Damage()
+    {
+        return new DamageBehaviourSettings { minCollisionDamageThreshold = 10, maxCollisionDamage = 60, skeletonMinDamage = 20, skeletonMaxDamage = 60 };
+    }
+
+    static GrabLimb Grab(SPController p, string limb)
+    {
+        SPhysicsLimb l = p.physicsLimbs[SUtils.GetLimb(limb)];
+        return new GrabLimb { limb = l.rb, grabPoint = l.t, limbName = limb };
+    }
+
+    static Transform Weapon(string weapon, Transform prefabs)
+    {
+        GameObject go = Obj(weapon, prefabs);
+        SWeapon s = weapon == "shotgun" ? go.AddComponent<ShotgunWeapon>()
+            : weapon == "sniper" ? go.AddComponent<SniperRifleWeapon>()
+            : weapon == "bazooka" ? go.AddComponent<BazookaWeapon>()
+            : (SWeapon)go.AddComponent<RifleWeapon>();
+        s.defaultPlacement = new WeaponPlacement { ikAnchors = new WeaponLimbIKAnchor[0], weaponLocalRotationOffset = Quaternion.identity };
+        s.kickbackPlacement = new WeaponPlacement { ikAnchors = new WeaponLimbIKAnchor[0], weaponLocalRotationOffset = Quaternion.identity };
+        Wiring.Fill(s);
+        return go.transform;
+    }
+
+    static Transform Equipment<T>(string name, Transform prefabs) where T : Component
+    {
+        GameObject go = Obj(name, prefabs);
+        Wiring.Fill(go.AddComponent<T>());
+        return go.transform;
+    }
+
+    public static GameObject Obj(string name, Transform parent)
+    {
+        GameObject go = new GameObject(name);
+        if (parent != null)
+        {
+            go.transform.SetParent(parent, false);
+        }
+        return go;
+    }
+}
