@@ -7,18 +7,23 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using ValdatixUtils.Monetization;
 
 public static class GameHost
 {
     public const float Dt = 1f / 60f;
 
     static readonly List<string> log = new List<string>();
+    static readonly List<string> sounds = new List<string>();
+    static readonly Dictionary<AudioSource, AudioClip> playing = new Dictionary<AudioSource, AudioClip>();
+    static EffectsManager effects;
 
-    public const string Help = "commands: click|down|up|enter|exit PATH, key|hold|release KEYCODE, swipe left|right, wait SECONDS, show, load SCENE, quit";
+    public const string Help = "commands: click|down|up|enter|exit PATH, key|hold|release KEYCODE, set SLIDERPATH VALUE, swipe left|right, wait SECONDS, show, load SCENE, quit";
 
     public static void Start()
     {
         log.Clear();
+        playing.Clear();
         Application.logMessageReceived += (message, stack, type) => log.Add(type == LogType.Log ? message : type + ": " + message + Where(stack));
         Content.Load();
         SceneManager.Register("Menu", 0, MenuScene.Build);
@@ -46,13 +51,37 @@ public static class GameHost
         int frames = Math.Max(1, (int)Math.Round(seconds / Dt));
         for (int i = 0; i < frames; i++)
         {
-            Engine.Step(Dt);
+            Frame();
+        }
+    }
+
+    // One frame, noting each sound the effects manager starts (a source newly playing, or playing another
+    // clip), before it (a command's handler) and in it.
+    static void Frame()
+    {
+        Listen();
+        Engine.Step(Dt);
+        Listen();
+    }
+
+    static void Listen()
+    {
+        if (effects == null) effects = UnityEngine.Object.FindObjectOfType<EffectsManager>();
+        if (effects == null) return;
+        foreach (AudioSource s in effects.GetComponentsInChildren<AudioSource>())
+        {
+            AudioClip last;
+            bool known = playing.TryGetValue(s, out last) && last == s.clip;
+            if (s.isPlaying && !known) sounds.Add(s.clip.name);
+            playing[s] = s.isPlaying ? s.clip : null;
         }
     }
 
     public static string Run(string command)
     {
         log.Clear();
+        sounds.Clear();
+        int ads = AdManager.interstitialRequests;
         string result;
         try
         {
@@ -67,6 +96,11 @@ public static class GameHost
         {
             sb.AppendLine("log: " + l);
         }
+        foreach (string l in sounds)
+        {
+            sb.AppendLine("sound: " + l);
+        }
+        if (AdManager.interstitialRequests > ads) sb.AppendLine("ad: interstitial requested");
         if (!string.IsNullOrEmpty(result)) sb.AppendLine(result);
         return sb.ToString().TrimEnd();
     }
@@ -96,7 +130,7 @@ public static class GameHost
                 break;
             case "key":
                 Input.SetKeyDown(Key(arg));
-                Engine.Step(Dt);
+                Frame();
                 Input.SetKeyUp(Key(arg));
                 result = "pressed " + arg;
                 break;
@@ -108,11 +142,19 @@ public static class GameHost
                 Input.SetKeyUp(Key(arg));
                 result = "released " + arg;
                 break;
+            case "set":
+                // A slider dragged to a value: "set PATH VALUE".
+                int cut = arg.LastIndexOf(' ');
+                Slider slider = cut > 0 && Find(arg.Substring(0, cut)) != null ? Find(arg.Substring(0, cut)).GetComponent<Slider>() : null;
+                if (slider == null) return "error: no slider at '" + (cut > 0 ? arg.Substring(0, cut) : arg) + "'";
+                slider.value = float.Parse(arg.Substring(cut + 1), CultureInfo.InvariantCulture);
+                result = "set " + arg;
+                break;
             case "swipe":
                 if (arg != "left" && arg != "right") return "error: swipe left|right";
                 Input.mousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
                 Input.SetMouseButtonDown(0);
-                Engine.Step(Dt);
+                Frame();
                 Input.mousePosition += new Vector3(arg == "left" ? -300f : 300f, 0f, 0f);
                 Input.SetMouseButtonUp(0);
                 result = "swiped " + arg;
@@ -126,7 +168,7 @@ public static class GameHost
             default:
                 return "error: unknown command '" + verb + "'. " + Help;
         }
-        Engine.Step(Dt);
+        Frame();
         return result;
     }
 
@@ -134,6 +176,8 @@ public static class GameHost
     {
         return (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
     }
+
+    static GameObject pressed;
 
     static string Pointer(string verb, string path)
     {
@@ -155,9 +199,13 @@ public static class GameHost
                 break;
             case "down":
                 ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler);
+                pressed = go;
                 break;
             case "up":
+                // As in Unity, a release over the object that was pressed is also a click.
                 ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerUpHandler);
+                if (pressed == go) ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerClickHandler);
+                pressed = null;
                 break;
             case "enter":
                 ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerEnterHandler);
@@ -230,13 +278,42 @@ public static class GameHost
     static void ShowTree(Transform t, string path, StringBuilder sb)
     {
         Button b = t.GetComponent<Button>();
-        if (b != null && b.enabled) sb.Append('\n').Append(path).Append(b.interactable ? " [button]" : " [button, off]");
+        Image image = t.GetComponent<Image>();
+        string look = (image != null && image.enabled ? Tint(image.color) : "") + Scale(t);
+        if (b != null && b.enabled) sb.Append('\n').Append(path).Append(b.interactable ? " [button" : " [button, off").Append(look).Append(']');
+        else if (t.GetComponent<UIButton>() != null) sb.Append('\n').Append(path).Append(" [hold button]");
+        else if (image != null && look.Length > 0) sb.Append('\n').Append(path).Append(" [image").Append(look).Append(']');
         Text text = t.GetComponent<Text>();
-        if (text != null && text.enabled && text.text.Length > 0) sb.Append('\n').Append(path).Append(": ").Append(text.text);
+        if (text != null && text.enabled && text.text.Length > 0) sb.Append('\n').Append(path).Append(": ").Append(text.text).Append(b == null && Scale(t).Length > 0 ? " [" + Scale(t).Substring(2) + "]" : "");
         for (int i = 0; i < t.childCount; i++)
         {
             Transform ch = t.GetChild(i);
             if (ch.gameObject.activeSelf) ShowTree(ch, path + "/" + ch.name, sb);
         }
+    }
+
+    // The colour of a tinted image (white, the default, says nothing), by name where it has one.
+    static string Tint(Color c)
+    {
+        string[] names = { "black", "red", "green", "yellow", "gray" };
+        Color[] colors = { Color.black, Color.red, Color.green, Color.yellow, Color.gray };
+        if (Near(c, Color.white)) return "";
+        for (int i = 0; i < names.Length; i++)
+        {
+            if (Near(c, colors[i])) return ", " + names[i];
+        }
+        return string.Format(CultureInfo.InvariantCulture, ", rgb {0:0.##} {1:0.##} {2:0.##}", c.r, c.g, c.b);
+    }
+
+    static bool Near(Color a, Color b)
+    {
+        return Mathf.Abs(a.r - b.r) + Mathf.Abs(a.g - b.g) + Mathf.Abs(a.b - b.b) < 0.02f;
+    }
+
+    // A bounce or appear animation shows as a scale away from 1.
+    static string Scale(Transform t)
+    {
+        float s = t.localScale.x;
+        return Mathf.Abs(s - 1f) > 0.005f ? string.Format(CultureInfo.InvariantCulture, ", scale {0:0.00}", s) : "";
     }
 }

@@ -31,7 +31,15 @@ public static class LevelScene
         public List<ThingData> flags = new List<ThingData>();
         public List<ThingData> enemies = new List<ThingData>();
         public List<ThingData> hazards = new List<ThingData>();
+        public List<EventData> events = new List<EventData>();
         public Dictionary<string, string> player = new Dictionary<string, string>();
+    }
+
+    // A map event: a trigger box that plays a sound on enter, stay or exit, after a delay, once or repeatedly.
+    public class EventData
+    {
+        public float x, y, w = 1, h = 1, delay, useDelay;
+        public string on = "enter", repeat = "once", sound = "ui_smash";
     }
 
     public static SceneData Read(string sceneName)
@@ -68,7 +76,8 @@ public static class LevelScene
             {
                 ladder.nextStageController = stages[i + 1];
             }
-            if (i > 0)
+            // A stage after a ladder is reached from the ladder's top, not through a gate.
+            if (i > 0 && !(stages[i - 1] is LadderStageController))
             {
                 EnterTrigger(stages[i], stagesRoot.transform);
             }
@@ -78,6 +87,7 @@ public static class LevelScene
         GameObject levelObj = PlayerPrefab.Obj("LevelController", null);
         LevelController level = levelObj.AddComponent<LevelController>();
         level.stickmanPlayerPrefab = PlayerPrefab.Build(prefabs, "Player", prefabs);
+        level.stickmanPlayerPrefab.GetComponent<SController>().animationController.gameObject.AddComponent<RunRootMotion>();
         level.initializationStage = new LevelStage { stageController = stages[0] };
 
         var config = new PlayerCustomConfiguration { properties = new List<PlayerCustomProperty>() };
@@ -115,7 +125,12 @@ public static class LevelScene
         }
         foreach (ThingData h in data.hazards)
         {
-            Hazard(h);
+            Hazards.Build(h);
+        }
+
+        foreach (EventData e in data.events)
+        {
+            MapEventAt(e);
         }
 
         // Canvases and the game controller.
@@ -192,6 +207,7 @@ public static class LevelScene
                 ladder.nextStageController = ladder;
                 Wiring.Fill(ladder);
                 ladder.nextStageController = null;
+                ladder.ConfigureLadder(ladder.ladderLength); // the editor's ladder set-up
                 stage = ladder;
                 break;
             default:
@@ -204,6 +220,7 @@ public static class LevelScene
                 GameObject bike = PlayerPrefab.Obj(s.vehicle, prefabs);
                 PVehicle pv = bike.AddComponent<PVehicle>();
                 pv.mainBodyRB = bike.AddComponent<Rigidbody>();
+                pv.mainBodyRB.useGravity = false; // the road holds it up
                 bike.AddComponent<BoxCollider>();
                 Wiring.Fill(pv);
                 vm.compositions = new List<VehicleComposition> { new VehicleComposition { compositionName = s.composition, vehicles = new List<PVehicle> { pv } } };
@@ -230,7 +247,9 @@ public static class LevelScene
     {
         GameObject go = PlayerPrefab.Obj("EnterTrigger_" + stage.name, parent);
         go.transform.position = stage.transform.position;
-        go.AddComponent<BoxCollider>().isTrigger = true;
+        BoxCollider box = go.AddComponent<BoxCollider>();
+        box.isTrigger = true;
+        box.size = new Vector3(2, 12, 1); // a gate the flying player crosses
         ColliderTrigger trigger = go.AddComponent<ColliderTrigger>();
         trigger.layerMask = LayerMask.GetMask("stickman");
         if (stage is RunStageController)
@@ -249,24 +268,24 @@ public static class LevelScene
         }
     }
 
-    static void Hazard(ThingData h)
+    static void MapEventAt(EventData e)
     {
-        GameObject go = PlayerPrefab.Obj(h.kind, null);
-        go.transform.position = new Vector3(h.x, h.y, 0);
-        go.AddComponent<BoxCollider>();
-        go.AddComponent<Rigidbody>().isKinematic = true;
-        Component c;
-        switch (h.kind)
-        {
-            case "cannon": c = go.AddComponent<Cannon>(); break;
-            case "saw": c = go.AddComponent<CircularSaw>(); break;
-            case "barrel": c = go.AddComponent<ExplosiveBarrel>(); break;
-            case "glass": c = go.AddComponent<Glass>(); break;
-            case "platform": c = go.AddComponent<MovingPlatform>(); break;
-            case "rotation": c = go.AddComponent<BasicRotation>(); break;
-            default: c = go.AddComponent<LaserSight>(); break;
-        }
-        Wiring.Fill(c);
+        GameObject go = PlayerPrefab.Obj("MapEvent", null);
+        go.transform.position = new Vector3(e.x, e.y, 0);
+        BoxCollider box = go.AddComponent<BoxCollider>();
+        box.isTrigger = true;
+        box.size = new Vector3(e.w, e.h, 1);
+        MapEvent me = go.AddComponent<MapEvent>();
+        me.triggerMask = LayerMask.GetMask("stickman");
+        me.triggerCollider = box;
+        Wiring.Fill(me);
+        MapEvent.MapEventTrigger t = e.on == "stay" ? me.triggerStayEvent : e.on == "exit" ? me.triggerExitEvent : me.triggerEnterEvent;
+        t.currentEventState = MapEvent.EventState.ready_to_use;
+        t.repeatType = e.repeat == "multiple" ? MapEvent.EventRepeatType.multiple : MapEvent.EventRepeatType.once;
+        t.useDelay = e.useDelay;
+        t.triggerEvent.invokeDelay = e.delay;
+        t.triggerEvent.actionEvent = new UnityEvent();
+        t.triggerEvent.actionEvent.AddListener(() => EffectsManager.instance.PlaySoundOnce(e.sound, new SoundPlaySettings { pitch = 1, volume = 0.2f }));
     }
 
     // The thirteen canvases under "Canvas", with their buttons joined to the handlers the scene calls.
@@ -278,7 +297,7 @@ public static class LevelScene
         // The canvases are singletons, which the auto-wiring leaves alone.
         foreach (var f in typeof(CanvasController).GetFields())
         {
-            if (typeof(Component).IsAssignableFrom(f.FieldType))
+            if (!f.IsStatic && typeof(Component).IsAssignableFrom(f.FieldType))
             {
                 Component c = UI(f.Name, root.transform).AddComponent(f.FieldType);
                 Wiring.Fill(c);
@@ -382,6 +401,23 @@ public static class LevelScene
         Join(g.winGroupRewardedButton, g.WinMenuRewarded);
         Join(g.loseGroupRestartButton, g.LoseMenuRestart);
         Join(g.loseGroupMenuButton, g.LoseMenuMenu);
+        // The end screens' and the pause menu's parts sit inside their groups.
+        foreach (GameObject part in new[] { g.winGroupWindow, g.winGroupMenuNotificatinoHolder, g.winGroupRewardText.gameObject, g.winGroupRestartButton,
+            g.winGroupMenuButton, g.winGroupRewardedButton, g.winGroupNextButton.gameObject })
+        {
+            part.transform.SetParent(g.winGroup.transform, false);
+        }
+        g.winGroupMenuNotificationText.transform.SetParent(g.winGroupMenuNotificatinoHolder.transform, false);
+        foreach (GameObject part in new[] { g.loseGroupWindow, g.loseGroupMenuNotificatinoHolder, g.loseGroupRewardText.gameObject, g.loseGroupRestartButton, g.loseGroupMenuButton })
+        {
+            part.transform.SetParent(g.loseGroup.transform, false);
+        }
+        g.loseGroupMenuNotificationText.transform.SetParent(g.loseGroupMenuNotificatinoHolder.transform, false);
+        foreach (Transform part in new[] { g.continueButton, g.menuButton, g.pauseMenuBaseFrame })
+        {
+            part.SetParent(g.pauseGroup.transform, false);
+        }
+        g.healthbar.healthbarStrip.gameObject.AddComponent<Image>();
         g.winGroup.SetActive(false);
         g.loseGroup.SetActive(false);
         g.pauseGroup.SetActive(false);
@@ -391,6 +427,10 @@ public static class LevelScene
         Join(UI("dropButton", cc.ladderStageCanvas.transform), cc.ladderStageCanvas.ForcedDrop);
         Join(UI("hangButton", cc.ladderStageCanvas.transform), cc.ladderStageCanvas.Hang);
         Join(UI("stopShootingButton", cc.shootModeCanvas.transform), cc.shootModeCanvas.StopShooting);
+        // The vehicle canvas reaches its buttons only through the scene: gas in the gas group, dismount in the dismount group.
+        Wiring.Fill(UI("gasButton", cc.vehicleStageCanvas.gasGroup.transform).AddComponent<VehicleGasButton>());
+        Wiring.Fill(UI("dismountButton", cc.vehicleStageCanvas.dismountGroup.transform).AddComponent<VehicleDismountButton>());
+        cc.vehicleStageCanvas.dismountGroup.SetActive(false);
 
         // Stage canvases, shoot mode and the menus start hidden; the game shows them.
         foreach (Component c in new Component[] { cc.runStageCanvas, cc.jumpStageCanvas, cc.ladderStageCanvas, cc.vehicleStageCanvas,
@@ -398,6 +438,7 @@ public static class LevelScene
         {
             c.gameObject.SetActive(false);
         }
+        Shops.Build(cc);
         return cc;
     }
 
@@ -412,5 +453,18 @@ public static class LevelScene
     {
         Button b = go.GetComponent<Button>() ?? go.AddComponent<Button>();
         b.onClick.AddListener(action);
+    }
+}
+
+// The run clip's root motion: the animated stickman moves along its right at the animator's RunSpeed.
+public class RunRootMotion : MonoBehaviour
+{
+    void Update()
+    {
+        Animator anim = GetComponent<Animator>();
+        if (anim.enabled && anim.stateName == "run")
+        {
+            transform.position += transform.right * (anim.GetFloat("RunSpeed") * Time.deltaTime);
+        }
     }
 }

@@ -50,6 +50,7 @@ public static class MenuScene
 
         DialogWindow dialog = Dialog();
         Rate();
+        Promo.Build();
 
         GameObject root = Wiring.Ui("MainMenu", null);
         root.AddComponent<Canvas>();

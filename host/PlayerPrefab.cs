@@ -4,7 +4,7 @@ using UnityEngine;
 
 public static class PlayerPrefab
 {
-    public static readonly string[] WeaponNames = { "pistol", "rifle", "shotgun", "sniper", "bazooka" };
+    public static readonly string[] WeaponNames = { "rifle", "shotgun", "sniper", "bazooka" };
 
     // A stickman under `parent`: SPlayer and SEnemy parts both (each side's set-up removes the other's),
     // a ragdoll of 14 limbs and an animated skeleton of 14 limbs in SUtils order.
@@ -28,7 +28,7 @@ public static class PlayerPrefab
         a.animationCallbacks.controller = c;
         a.animationStates = new List<SAState>
         {
-            new SAState { stateName = "vehicle_ride", orientation = SOrientation.right, limbs = new List<SALimbState>() }
+            new SAState { stateName = "vehicle_ride", orientation = SOrientation.right, limbs = new List<SALimbState>(System.Array.ConvertAll(SUtils.limbsNames, l => new SALimbState { limbName = l })) }
         };
         // The clips' events, at the ends of their clips.
         a.anim.AddEvent("jump_from_position_blend", 0.4f, "JumpFinalAnimationEvent");
@@ -84,14 +84,14 @@ public static class PlayerPrefab
         p.stabilizationLimbs = new[] { p.physicsLimbs[0].rb };
         p.grabLimbs = new[] { Grab(p, "rarm2"), Grab(p, "larm2") };
         p.paramsPresets = new List<JointParamsPreset>();
-        foreach (string preset in System.Enum.GetNames(typeof(JointsParamsState)))
+        foreach (JointsParamsState preset in System.Enum.GetValues(typeof(JointsParamsState)))
         {
             var jp = new List<JointParams>();
             for (int i = 0; i < n; i++)
             {
-                jp.Add(new JointParams { spring = 100, damp = 5 });
+                jp.Add(new JointParams { spring = 100 + 50 * (int)preset, damp = 5 });
             }
-            p.paramsPresets.Add(new JointParamsPreset { presetName = preset, jointParams = jp });
+            p.paramsPresets.Add(new JointParamsPreset { presetName = preset.ToString(), jointParams = jp });
         }
 
         SAIKController ik = animObj.AddComponent<SAIKController>();
@@ -126,6 +126,9 @@ public static class PlayerPrefab
 
         SWeaponController w = root.AddComponent<SWeaponController>();
         w.controller = c;
+        w.weaponIK = Obj("weaponIK", root.transform).AddComponent<SWeaponIK>();
+        w.weaponIK.controller = c;
+        w.weaponIK.armsIKRoot = ik.armsIKRoot;
         w.prefabs = new List<WeaponSpawnPrefab>();
         foreach (string weapon in WeaponNames)
         {
@@ -161,7 +164,9 @@ public static class PlayerPrefab
         e.player = player;
         e.equipmentHolder = c.equipmentHolder;
         e.dbs = Damage();
-        e.startSettings = new PInitSettings { orientation = SOrientation.left, jointParamsState = JointsParamsState.default_joint };
+        e.orientation = SOrientation.left;
+        // No joint solver here: the enemy's ragdoll holds its pose (kinematic) instead of falling apart.
+        e.startSettings = new PInitSettings { kinematic = true, jointParamsState = JointsParamsState.default_joint };
         e.currentPreset = new OutfitItemsPreset { items = new List<Transform>() };
         e.outfitPresets = new List<OutfitItemsPreset>();
         e.itemsCache = new List<OutfitItemCache>();
@@ -176,11 +181,13 @@ public static class PlayerPrefab
         ew.a = a;
         ew.weaponSpawnPrefabs = new WeaponSpawnPrefab[0];
         ew.weaponTargetShotMask = LayerMask.GetMask("stickman", "ground");
-        ew.weaponMask = LayerMask.GetMask("ground");
+        ew.weaponMask = LayerMask.GetMask("stickman", "ground");
         ew.animationArmsIKRoot = ik.armsIKRoot;
-        ew.physicsArmsIKRoot = Obj("physicsArmsIK", physObj.transform).transform;
         ew.stabilizationLimbs = p.stabilizationLimbs;
         ew.attackRadius = 15;
+        // Aiming starts once the weapon's body exists (made 1 s after equipping); per-frame aim steps.
+        ew.trackTargetStartDelay = 1.1f;
+        ew.aimingSpeed = 300;
         e.enemyWeaponController = ew;
 
         a.currentModelEquipedItems = new List<OutfitItem>();
@@ -192,8 +199,6 @@ public static class PlayerPrefab
         Wiring.Fill(e.healthbar);
         e.healthbar.t = e.healthbar.transform;
         Wiring.Fill(e);
-        Wiring.Fill(ew);
-        Wiring.Fill(w);
         c.lerpController.stickmanAnimationSkeletonPrefab = Skeleton(a, prefabs);
         return root.transform;
     }
@@ -220,14 +225,70 @@ public static class PlayerPrefab
     static Transform Weapon(string weapon, Transform prefabs)
     {
         GameObject go = Obj(weapon, prefabs);
-        SWeapon s = weapon == "shotgun" ? go.AddComponent<ShotgunWeapon>()
-            : weapon == "sniper" ? go.AddComponent<SniperRifleWeapon>()
-            : weapon == "bazooka" ? go.AddComponent<BazookaWeapon>()
-            : (SWeapon)go.AddComponent<RifleWeapon>();
-        s.defaultPlacement = new WeaponPlacement { ikAnchors = new WeaponLimbIKAnchor[0], weaponLocalRotationOffset = Quaternion.identity };
-        s.kickbackPlacement = new WeaponPlacement { ikAnchors = new WeaponLimbIKAnchor[0], weaponLocalRotationOffset = Quaternion.identity };
-        Wiring.Fill(s);
+        int shootable = LayerMask.GetMask("stickman-enemy", "ground", "Default");
+        SWeapon s;
+        if (weapon == "shotgun")
+        {
+            ShotgunWeapon g = go.AddComponent<ShotgunWeapon>();
+            g.shootMask = shootable;
+            g.shotSoundName = "shotgun_shot";
+            g.bulletLines = new LineRenderer[g.bulletsSplitCount];
+            for (int i = 0; i < g.bulletLines.Length; i++)
+            {
+                g.bulletLines[i] = Obj("bulletLine" + i, go.transform).AddComponent<LineRenderer>();
+            }
+            s = g;
+        }
+        else if (weapon == "sniper")
+        {
+            SniperRifleWeapon g = go.AddComponent<SniperRifleWeapon>();
+            g.shootMask = shootable;
+            g.shotSoundName = "sniper_shot";
+            g.penetration = 2;
+            g.penetrationLayers = new List<LayerPenetration>();
+            g.bulletLine = Obj("bulletLine", go.transform).AddComponent<LineRenderer>();
+            s = g;
+        }
+        else if (weapon == "bazooka")
+        {
+            BazookaWeapon g = go.AddComponent<BazookaWeapon>();
+            g.shootMask = shootable;
+            g.explosivePrefab = Equipment<Explosive>("rocket", prefabs).GetComponent<Explosive>();
+            s = g;
+        }
+        else
+        {
+            RifleWeapon g = go.AddComponent<RifleWeapon>();
+            g.shootMask = shootable;
+            g.shotSoundName = "rifle_shot";
+            g.bulletLine = Obj("bulletLine", go.transform).AddComponent<LineRenderer>();
+            s = g;
+        }
+        s.weaponName = weapon;
+        s.weaponT = go.transform;
+        s.shootPoint = Obj("shootPoint", go.transform).transform;
+        s.shootPoint.localPosition = new Vector3(0.6f, 0, 0);
+        s.rArmAnchor = Obj("rArmAnchor", go.transform).transform;
+        s.lArmAnchor = Obj("lArmAnchor", go.transform).transform;
+        s.defaultPlacement = Placement(0.3f);
+        s.kickbackPlacement = Placement(0.2f);
+        s.currentPlacement = Placement(0.3f);
         return go.transform;
+    }
+
+    // Both hands on the gun, at `x` along the aim from the arms' IK root.
+    static WeaponPlacement Placement(float x)
+    {
+        return new WeaponPlacement
+        {
+            ikAnchors = new[]
+            {
+                new WeaponLimbIKAnchor { ikUnitName = "rarmIK", armsIKLocalPosition = new Vector3(x + 0.2f, 0, 0), armsIKLocalRotation = Quaternion.identity },
+                new WeaponLimbIKAnchor { ikUnitName = "larmIK", armsIKLocalPosition = new Vector3(x, 0, 0), armsIKLocalRotation = Quaternion.identity }
+            },
+            weaponLocalPositionOffset = new Vector3(x, 0, 0),
+            weaponLocalRotationOffset = Quaternion.identity
+        };
     }
 
     static Transform Equipment<T>(string name, Transform prefabs) where T : Component

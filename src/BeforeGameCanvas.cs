@@ -244,18 +244,15 @@ public class BeforeGameCanvas:MonoBehaviour
 			SPlayer.instance.controller.controllerSettings.useAutoGrab = autoGrabEnabled;
 		}
 
-		// "none" is stored before autoGrab is saved. The refresh still reads the old autoGrab
-		// value 1, but it already finds "none".
+		PlayerPrefs.SetInt("autoGrab", autoGrabEnabled?1:0);
+		PlayerPrefs.Save();
+
 		if (!autoGrabEnabled)
 		{
 			PlayerPrefs.SetString("current-special-equipment", "none");
 			PlayerPrefs.Save();
 			UpdateSpecialEquipmentIcon();
 		}
-
-
-		PlayerPrefs.SetInt("autoGrab", autoGrabEnabled?1:0);
-		PlayerPrefs.Save();
 	}
 
 	/// <summary>

@@ -50,30 +50,16 @@ public static class BraneNorExtensions
     }
 
     /// <summary>
-    /// The object's own component is appended after the children's results.
+    /// GetComponentsInChildren already includes the object's own component.
     /// </summary>
     public static T[] GetComponentsInChildrenIncludeSelf<T>(this Transform t)
     {
-        List<T> components = new List<T>(t.GetComponentsInChildren<T>());
-
-        if (t.GetComponent<T>() != null)
-        {
-            components.Add(t.GetComponent<T>());
-        }
-
-        return components.ToArray();
+        return t.GetComponentsInChildren<T>();
     }
 
     public static T[] GetComponentsInChildrenIncludeSelf<T>(this GameObject t)
     {
-        List<T> components = new List<T>(t.GetComponentsInChildren<T>());
-
-        if (t.GetComponent<T>() != null)
-        {
-            components.Add(t.GetComponent<T>());
-        }
-
-        return components.ToArray();
+        return t.GetComponentsInChildren<T>();
     }
 
     /// <summary>

@@ -110,6 +110,7 @@ public class Cannon : MonoBehaviour
         && GameController.instance.gameState == GameState.gameplay && SPlayer.instance != null && SPlayer.instance.controller.controllerState == SCState.physics)
         {
             target = SPlayer.instance.controller.physicsController.physicsLimbs[SUtils.GetLimb("spine0")].GetTransform();
+            playerAutoSelected = true;
         }
         if (target != null)
         {

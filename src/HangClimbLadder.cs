@@ -128,7 +128,7 @@ public class HangClimbLadder : MonoBehaviour {
 
         // Only the player's own limb counts, only while the stage is active, and only once until
         // release or restart.
-        if (!isGrabbingLadder && SPlayer.instance != null && limb.limb.transform.GetComponentInParentRecursively<SController>() == SPlayer.instance.controller && targetStage.stageState == StageState.active) {
+        if (!isGrabbingLadder && SPlayer.instance != null && limb.limb.transform.GetComponentInParentRecursively<SController>() == SPlayer.instance.controller && targetStage.stageState == StageState.none) {
             Debug.Log("GRAB 2");
             cachedGrabLimb = limb;
             isGrabbingLadder = true;

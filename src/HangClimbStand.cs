@@ -72,7 +72,7 @@ public class HangClimbStand : MonoBehaviour {
 
         // There is no per-grab guard here, so each qualifying grab schedules its own delayed
         // check.
-        if (SPlayer.instance != null && limb.limb.transform.GetComponentInParentRecursively<SController>() == SPlayer.instance.controller && targetStage.stageState == StageState.active) {
+        if (SPlayer.instance != null && limb.limb.transform.GetComponentInParentRecursively<SController>() == SPlayer.instance.controller && targetStage.stageState == StageState.none) {
 
             delayCoroutine = SinglentonMonoBehaviour<CoroutineManager>.instance.RunAction(() => {
                 // Rechecked at fire time, so releasing during the 1.5 s wait cancels the

@@ -50,7 +50,7 @@ public class JumpStageEnterTrigger : MonoBehaviour
     }
 
     public void OnTriggerPlayerEnter(Collider limb, ColliderTrigger _trigger) {
-        if (!isLerping && limb.transform.GetComponentInParentRecursively<SPhysicsLimb>() != null && targetStage.stageState == StageState.active) {
+        if (!isLerping && limb.transform.GetComponentInParentRecursively<SPhysicsLimb>() != null && targetStage.stageState == StageState.none) {
             
             string limbName = limb.transform.GetComponentInParentRecursively<SPhysicsLimb>().GetName();
 

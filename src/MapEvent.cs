@@ -160,7 +160,7 @@ public class MapEvent : MonoBehaviour, ILevelRestartable
 
     public void InvokeEvent(MapEventTrigger eventTrigger)
     {
-        if (triggerEnterEvent != null)
+        if (eventTrigger.triggerEvent != null)
         {
             eventTrigger.triggerEvent.InvokeAction(this);
         }

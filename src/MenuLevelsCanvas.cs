@@ -130,10 +130,6 @@ public class MenuLevelsCanvas : MonoBehaviour {
         // only plays the bounce for the unchanged group.
         int resourceInd = Mathf.Clamp(currentGroupID + direction, 0, levels.Length - 1);
 
-        if (currentGroupID != resourceInd) {
-            currentGroupID = resourceInd;
-        }
-
         SetGroup(resourceInd);
     }
 

@@ -78,9 +78,7 @@ public class OutfitItemButton : MonoBehaviour
             {
                 adPurhcaseGroup.SetActive(false);
                 moneyPurchaseGroup.SetActive(true);
-                // UpdateGraphics follows this with SetPrice, which replaces the text with the item
-                // price.
-                itemPriceText.text = SinglentonMonoBehaviour<GameData>.instance.GetFormatedMoneyText();
+                itemPriceText.text = SinglentonMonoBehaviour<GameData>.instance.GetFormatedMoneyText(value);
             }else if (purchaseType == ItemPurchaseType.rewarded)
             {
                 adPurhcaseGroup.SetActive(true);

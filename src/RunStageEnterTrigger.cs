@@ -51,7 +51,7 @@ public class RunStageEnterTrigger : MonoBehaviour {
                 
                 // Stage state is checked on entry. Weapon and grab state are checked 0.2 s later,
                 // when the delay fires.
-                if (targetStage.stageState == StageState.active) {
+                if (targetStage.stageState == StageState.none) {
                     SinglentonMonoBehaviour<CoroutineManager>.instance.RunAction(() => {
                         // No transition while the weapon is in use or any limb is grabbing.
                         if (SPlayer.instance.controller.weaponController.state == SWeaponControllerState.none && !SPlayer.instance.controller.physicsController.isGrabbing) {

@@ -61,6 +61,7 @@ public class SController : MonoBehaviour {
         // A missing key gives 6.
         startInitSettings.jointParamsState = (JointsParamsState)PlayerPrefs.GetInt("jointParamsValue", 6);
         currentInitSettings.jointParamsState = startInitSettings.jointParamsState;
+        settings.jointParamsState = currentInitSettings.jointParamsState;
         animationController.Initialize();
         if(settings.applyAnimationControllerPose) {
             activeAnimation.InitializeWithPose(settings);

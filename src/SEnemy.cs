@@ -24,8 +24,8 @@ public class SEnemy : MonoBehaviour
     [SerializeField]
     float _health;
     /// <summary>
-    /// OnHealthChange runs before _health is assigned, so inside it "health" still returns the old
-    /// value. Die fires only on the first drop to zero or below while alive.
+    /// OnHealthChange gets the old and the new value before _health is assigned. Die fires only on
+    /// the first drop to zero or below while alive.
     /// </summary>
     public float health
     {
@@ -191,13 +191,13 @@ public class SEnemy : MonoBehaviour
     {
         if (changeParamsStateAccordingToHealth)
         {
-            if (health < maxHealth * 0.5f && health > maxHealth * 0.25f)
+            if (end < maxHealth * 0.5f && end > maxHealth * 0.25f)
             {
                 currentParamsState = JointsParamsState.default_joint;
                 controller.physicsController.SetJointParams(currentParamsState);
             }
             else
-            if (health < maxHealth * 0.25f)
+            if (end < maxHealth * 0.25f)
             {
                 currentParamsState = JointsParamsState.weak_2_joint;
                 controller.physicsController.SetJointParams(currentParamsState);
@@ -206,7 +206,7 @@ public class SEnemy : MonoBehaviour
 
         if (condition == SCondition.alive)
         {
-            healthbar.SetValue(_health / maxHealth);
+            healthbar.SetValue(end / maxHealth);
         }
     }
 

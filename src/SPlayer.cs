@@ -13,8 +13,8 @@ public class SPlayer : MonoBehaviour
     [SerializeField]
     float _health;
     /// <summary>
-    /// OnHealthChange runs before _health is assigned, so the HUD shows the value from before this
-    /// change. Die fires only on the first drop to zero or below while alive.
+    /// OnHealthChange gets the old and the new value before _health is assigned. Die fires only on
+    /// the first drop to zero or below while alive.
     /// </summary>
     public float health
     {
@@ -90,10 +90,6 @@ public class SPlayer : MonoBehaviour
                 // sets both maxHealth and health to 150.
                 maxHealth = int.Parse(customHealthStat.propertyValue);
                 health = maxHealth;
-
-                // This is needed because the setter reports the ratio before the change. For
-                // example, an old 100 over a new max of 150 would show 0.67.
-                GameControllerCanvas.instance.SetHealthPercent(1f);
             } 
         }
     }
@@ -165,7 +161,7 @@ public class SPlayer : MonoBehaviour
     {
         if(condition == SCondition.alive)
         {
-            GameControllerCanvas.instance.SetHealthPercent(Mathf.Clamp01(_health / maxHealth));
+            GameControllerCanvas.instance.SetHealthPercent(Mathf.Clamp01(end / maxHealth));
         }
     }
 

@@ -546,7 +546,7 @@ public class StuntShopManager : MonoBehaviour
 
                     dragedStuntButton.dragState = StuntDragState.seted_to_cell;
                     dragedStuntButton.startCellPosition = hoveredStuntCell.rectTransform.anchoredPosition;
-                    stuntButton_InHoveredCell.motionCoroutine = null;
+                    dragedStuntButton.motionCoroutine = null;
                     dragedStuntButton.ReturnToCellPosition();
 
                     hoveredStuntCell.SetCellStunt(dragedStuntButton.stuntName);

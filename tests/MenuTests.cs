@@ -1,9 +1,21 @@
-// Main menu jobs (JOBS.md M), through the host's menu scene.
+// Main menu and level select jobs (JOBS.md M, X), typed as a user would through the host's menu scene.
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 public class MenuTests : GameTest
 {
+    const string L = "MainMenu/LevelsMenu/Root/";
+
+    static void OpenLevels(string tab = null)
+    {
+        Run("click MainMenu/CampaignButton");
+        Wait(1f);
+        if (tab == null) return;
+        Run("click " + L + "Tabs/" + tab);
+        Wait(0.5f);
+    }
+
     [Fact]
     public void M1_BootBuildsMenuAndWritesDefaults()
     {
@@ -29,5 +41,241 @@ public class MenuTests : GameTest
         Run("load Menu");
         Assert.Same(transition, SceneTransition.instance);
         Assert.Single(Object.FindObjectsOfType<SceneTransition>());
+    }
+
+    [Fact]
+    public void M2_LevelsMenuShowsSavedStatesAndClosesOnlyAfterItsDebounce()
+    {
+        PlayerPrefs.SetInt("level-progress2", (int)LevelState.unlocked_completed);
+        Assert.Contains("sound: swoosh", Run("click MainMenu/CampaignButton"));
+        Wait(0.7f);
+        string s = Run("show");
+        Assert.Contains(L + "Money: 500$", s);
+        Assert.Contains(L + "Groups/Campaign/Level0 [button]", s);
+        Assert.DoesNotContain("Level0/Lock", s);
+        Assert.Contains(L + "Groups/Campaign/Level1 [button, gray]", s);
+        Assert.Contains(L + "Groups/Campaign/Level1/Lock/Price: 300$", s);
+        Assert.Contains(L + "Groups/Campaign/Level1/Difficulty/Star1 [image, yellow]", s);
+        Assert.Contains(L + "Groups/Campaign/Level1/Difficulty/Star2 [image, gray]", s);
+        Assert.Contains(L + "Groups/Campaign/Level1/Tags/weapon-required: weapon-required", s);
+        Assert.DoesNotContain("Tick", s);
+        Assert.Contains(L + "Groups/Campaign/Level2/Completed: Completed", s);
+        Assert.DoesNotContain("Level2/Lock", s);
+
+        // Back within 1 s of opening is dropped; later it closes and saves every level.
+        Run("click " + L + "BackButton");
+        Wait(0.7f);
+        Assert.Contains(L + "BackButton", Run("show"));
+        Run("click " + L + "BackButton");
+        Wait(0.7f);
+        Assert.DoesNotContain("LevelsMenu", Run("show"));
+        Assert.Equal((int)LevelState.locked, PlayerPrefs.GetInt("level-progress4", -1));
+    }
+
+    [Fact]
+    public void M3_TabAndSwipeSwitchGroupsAndADroppedSwipeKeepsTheGroupID()
+    {
+        OpenLevels("Parkour");
+        string s = Run("show");
+        Assert.Contains(L + "Groups/Parkour/Level3", s);
+        Assert.DoesNotContain("Groups/Campaign", s);
+        Assert.Contains(L + "Tabs/Campaign [button, gray]", s);
+
+        // The second swipe comes within the 0.4 s debounce: dropped, and the ID stays with the shown group.
+        Run("swipe right");
+        Run("swipe left");
+        Wait(0.5f);
+        s = Run("show");
+        Assert.Contains(L + "Groups/Campaign/Level0", s);
+        Assert.DoesNotContain("Groups/Parkour", s);
+        Assert.Equal(0, MenuLevelsCanvas.instance.currentGroupID);
+
+        Run("swipe left");
+        Wait(0.5f);
+        Assert.Contains(L + "Groups/Parkour/Level3", Run("show"));
+        Assert.Equal(1, MenuLevelsCanvas.instance.currentGroupID);
+    }
+
+    [Fact]
+    public void M4_PlayingAnUnlockedLevelRunsTheTransitionThenLoadsItsScene()
+    {
+        OpenLevels();
+        string r = Run("click " + L + "Groups/Campaign/Level0");
+        Assert.Contains("ad: interstitial requested", r);
+        Assert.Contains("SceneTransition(Clone)/Cover [image, black]", Run("show"));
+        Assert.Equal("Menu", SceneManager.GetActiveScene().name);
+        Wait(0.7f);
+        Assert.Equal("Level0", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void M5_BuyingALockedLevel_NoKeepsAll_YesPaysUnlocksAndSaves()
+    {
+        OpenLevels("Parkour");
+        Run("click " + L + "Groups/Parkour/Level3");
+        Wait(0.4f);
+        string s = Run("show");
+        Assert.Contains("Dialog/Window/Text: Buy?", s);
+        Assert.Contains("Dialog/Window/Double/Button1/Text: No", s);
+        Run("click Dialog/Window/Double/Button1");
+        Wait(0.4f);
+        Assert.DoesNotContain("Dialog/", Run("show"));
+        Assert.Equal(500, Economy.instance.money);
+
+        Run("click " + L + "Groups/Parkour/Level3");
+        Wait(0.4f);
+        Assert.Contains("sound: purchase", Run("click Dialog/Window/Double/Button0"));
+        Assert.Equal(100, Economy.instance.money);
+        Assert.Equal((int)LevelState.unlocked, PlayerPrefs.GetInt("level-progress3"));
+        s = Run("show");
+        Assert.Contains(L + "Money: 100$", s);
+        Assert.DoesNotContain("Level3/Lock", s);
+    }
+
+    [Fact]
+    public void M5_TooDearOrUnmetTagsRefuseWithErrorAndBounce_MetTagsOffer()
+    {
+        OpenLevels("Parkour");
+        Assert.Contains("sound: error", Run("click " + L + "Groups/Parkour/Level4"));
+        string s = Run("show");
+        Assert.Contains("Level4/Lock/Price: 2 000$ [scale", s);
+        Assert.DoesNotContain("Buy?", s);
+
+        Run("swipe right");
+        Wait(0.5f);
+        Assert.Contains("sound: error", Run("click " + L + "Groups/Campaign/Level1"));
+        s = Run("show");
+        Assert.Contains("Level1/Tags/weapon-required: weapon-required [scale", s);
+        Assert.DoesNotContain("Buy?", s);
+        Assert.Equal(500, Economy.instance.money);
+
+        PlayerPrefs.SetInt("weapon-purchase-state" + GameData.instance.weaponNames[0], 1);
+        Wait(0.5f);
+        Run("click " + L + "Groups/Campaign/Level1");
+        Assert.Contains("Dialog/Window/Text: Buy?", Run("show"));
+    }
+
+    [Fact]
+    public void M6_SocialButtonsOpenTheirAddressHalfASecondLater()
+    {
+        string[] buttons = { "Youtube", "Facebook", "Vk", "MoreGames" };
+        string[] urls =
+        {
+            "https://video.example/channel/studio-channel?sub_confirmation=1", "https://social.example/studio-page/",
+            "https://network.example/studiogames", "http://store.example/apps/dev?id=0000000000000000000"
+        };
+        for (int i = 0; i < buttons.Length; i++)
+        {
+            string r = Run("click MainMenu/" + buttons[i] + "Button");
+            Assert.Contains("sound: click", r);
+            Assert.DoesNotContain("Opening URL", r);
+            Assert.Contains("log: Opening URL: " + urls[i], Run("wait 0.5"));
+        }
+    }
+
+    [Fact]
+    public void M7_MiniModeNoticeFadesOutAfter2sWithA3sCooldown()
+    {
+        Assert.Contains("sound: click", Run("click MainMenu/MiniModeButton"));
+        Assert.Contains("MainMenu/MiniModeComingSoon: Mini mode: coming soon!", Run("show"));
+        Wait(1f);
+        Assert.DoesNotContain("sound", Run("click MainMenu/MiniModeButton"));
+        Wait(1.6f);
+        Assert.DoesNotContain("MiniModeComingSoon", Run("show"));
+        Wait(0.5f);
+        Assert.Contains("sound: click", Run("click MainMenu/MiniModeButton"));
+    }
+
+    [Fact]
+    public void M8_F10DeletesEverySavedValue()
+    {
+        Assert.True(PlayerPrefs.HasKey("money"));
+        Assert.Contains("log: PlayerPrefs Cleared!", Run("key F10"));
+        Assert.False(PlayerPrefs.HasKey("money"));
+        Assert.False(PlayerPrefs.HasKey("level-progress0"));
+    }
+
+    [Fact]
+    public void X1_TransitionBlocksInputRunsCallbackOnRealTimeAndDropsCallsMeanwhile()
+    {
+        SceneTransition st = SceneTransition.instance;
+        int calls = 0;
+        Time.timeScale = 0f;
+        st.Activate(true, () => calls++);
+        st.Activate(true, () => calls += 10);
+        Assert.StartsWith("refused", Run("click MainMenu/MiniModeButton"));
+        Wait(0.4f);
+        Assert.Contains("sound: click", Run("click MainMenu/MiniModeButton"));
+        Assert.Equal(0, calls);
+        Wait(0.25f);
+        Assert.Equal(1, calls);
+        Assert.Contains("SceneTransition(Clone)/Cover [image, black]", Run("show"));
+
+        st.Activate(false, () => calls++);
+        Assert.StartsWith("refused", Run("click MainMenu/CampaignButton"));
+        Wait(0.65f);
+        Assert.Equal(2, calls);
+        Assert.DoesNotContain("Cover", Run("show"));
+    }
+
+    [Fact]
+    public void X2_DialogButtonsRunTheirOwnActionAndClose()
+    {
+        DialogWindow d = DialogWindow.instance;
+        int ok = 0, yes = 0, no = 0;
+        d.ShowDefaultNotification("Don't have enough money!", "OK", () => ok++);
+        Wait(0.4f);
+        string s = Run("show");
+        Assert.Contains("Dialog/Window/Text: Don't have enough money!", s);
+        Assert.Contains("Dialog/Window/Single/Button0/Text: OK", s);
+        Assert.DoesNotContain("Double", s);
+        Run("click Dialog/Window/Single/Button0");
+        Wait(0.4f);
+        Assert.Equal(1, ok);
+        Assert.DoesNotContain("Dialog/", Run("show"));
+
+        d.ShowWindow("Sure?",
+            new DialogButtonSettings { buttonText = "Yes", buttonColor = d.defaultYesColor, action = () => yes++ },
+            new DialogButtonSettings { buttonText = "No", buttonColor = d.defaultNoColor, action = () => no++ });
+        Wait(0.4f);
+        s = Run("show");
+        Assert.Contains("Dialog/Window/Double/Button0 [button, green]", s);
+        Assert.Contains("Dialog/Window/Double/Button1 [button, red]", s);
+        Assert.DoesNotContain("Single", s);
+        Run("click Dialog/Window/Double/Button0");
+        Assert.Equal(1, yes);
+        Assert.Equal(0, no);
+
+        // The reused single button runs only its new action.
+        Wait(0.4f);
+        d.ShowWindow("Again", new DialogButtonSettings { buttonText = "Fine", action = () => yes += 10 });
+        Run("click Dialog/Window/Single/Button0");
+        Assert.Equal(1, ok);
+        Assert.Equal(11, yes);
+    }
+
+    [Fact]
+    public void X3_RateDialogLightsStarsShowsThanksAndOnlyFiveStarsOpenTheStore()
+    {
+        Find<RateDialog>("RateDialog").Activate(true);
+        Wait(0.4f);
+        Assert.DoesNotContain("Opening URL", Run("click RateDialog/Root/Stars/Star2"));
+        Assert.DoesNotContain("Opening URL", Run("click RateDialog/Root/Stars/Star4"));
+        Wait(0.2f);
+        string s = Run("show");
+        Assert.Contains("Stars/Star2 [button, yellow", s);
+        Assert.Contains("Stars/Star3 [button, gray", s);
+        Wait(0.7f);
+        s = Run("show");
+        Assert.Contains("RateDialog/Root/Thanks/Text: Thanks!", s);
+        Assert.DoesNotContain("Stars", s);
+        Run("click RateDialog/Root/Thanks/OkButton");
+        Wait(0.4f);
+        Assert.DoesNotContain("RateDialog", Run("show"));
+
+        Run("load Menu");
+        Find<RateDialog>("RateDialog").Activate(true);
+        Wait(0.4f);
+        Assert.Contains("log: Opening URL: market://details?id=com.example.app", Run("click RateDialog/Root/Stars/Star4"));
     }
 }

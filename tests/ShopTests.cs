@@ -1,0 +1,242 @@
+// Shop jobs S1-S5 (issue 7) through the host's level scene, and the shop slips mended in place.
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class ShopTests : GameTest
+{
+    const string Yes = "click Canvas/dialogWindow/doubleButtonGroup/Button1";
+    const string Ok = "click Canvas/dialogWindow/singleButtonGroup/Button0";
+    const string DialogText = "Canvas/dialogWindow/dialogText: ";
+
+    // What a command prints, then the screen after it.
+    static string Screen(string command)
+    {
+        return Run(command) + "\n" + Run("show");
+    }
+
+    static void StartGame()
+    {
+        Wait(1.2f);
+        Run("down Canvas/runStageCanvas/runStartButton");
+        Wait(0.3f);
+        Run("up Canvas/runStageCanvas/runStartButton");
+        Wait(1.5f);
+        Run("click Canvas/runStageCanvas/forcedJumpButton");
+        Wait(0.5f);
+    }
+
+    [Fact]
+    public void S1_StuntShopBuysEquipsSwapsUnequipsAndFeedsTheInGameButtons()
+    {
+        const string S = "Canvas/stuntShopCanvas/";
+        Run("load Level3");
+        Wait(0.5f);
+        Run("click Canvas/beforeGameCanvas/stuntMenuButton");
+        Wait(0.5f);
+
+        // Twist (150) dropped on the cell holding Flip: asked, bought, Flip goes back to the shop.
+        Run("down " + S + "stunt_stunt_twist_0");
+        Run("enter " + S + "cell1");
+        Assert.Contains(DialogText + "Do you want to purchase stunt_twist_0 stunt for 150$ ?", Screen("up " + S + "stunt_stunt_twist_0"));
+        string shown = Run(Yes);
+        Assert.Contains("sound: purchase", shown);
+        Assert.Equal(350, Economy.instance.money);
+        Assert.Contains(S + "stuntPriceText: 150$", Run("show"));
+        Assert.Equal(1, PlayerPrefs.GetInt("purchase_stunt_twist_0"));
+        Assert.Equal("stunt_twist_0", PlayerPrefs.GetString("cell_1"));
+
+        // Stretch dragged from its cell onto Twist's: the two swap, both moving.
+        Run("exit " + S + "cell1");
+        Run("down " + S + "cell0");
+        Run("exit " + S + "cell0");
+        Run("enter " + S + "cell1");
+        Run("up " + S + "cell0");
+        StuntShopManager shop = StuntShopManager.FindObjectOfType<StuntShopManager>();
+        Assert.NotNull(shop.GetStuntButton("stunt_stretch_0").motionCoroutine);
+        Assert.NotNull(shop.GetStuntButton("stunt_twist_0").motionCoroutine);
+        Assert.Equal("stunt_twist_0", PlayerPrefs.GetString("cell_0"));
+        Assert.Equal("stunt_stretch_0", PlayerPrefs.GetString("cell_1"));
+
+        // Stretch dragged out onto the drag-back: unequipped. Slot 2 unlocked.
+        Run("exit " + S + "cell1");
+        Run("down " + S + "cell1");
+        Run("exit " + S + "cell1");
+        Run("enter " + S + "dragBack");
+        Run("up " + S + "cell1");
+        Assert.Equal("none", PlayerPrefs.GetString("cell_1"));
+        Run("click " + S + "cell2/blockedGroup/unlockButton");
+        Assert.Equal("unlocked", PlayerPrefs.GetString("cell_slot_2"));
+
+        Run("click " + S + "closeButton");
+        Wait(0.5f);
+        Assert.False(Find("Canvas/stuntShopCanvas").activeSelf);
+        Assert.False(Find("Canvas/stuntShopCanvas/cell2/blockedGroup").activeSelf);
+        Assert.Equal("stunt_twist_0", Find<InGameStuntButton>("Canvas/inGameCanvas/stuntButton0").currentStunt);
+        Assert.False(Find("Canvas/inGameCanvas/stuntButton1").activeSelf);
+
+        StartGame();
+        Run("down Canvas/inGameCanvas/stuntButton0");
+        Assert.Equal("stunt_twist_0", SPlayer.instance.controller.animationController.anim.stateName);
+    }
+
+    [Fact]
+    public void S2_OutfitShopPreviewsBuysAndDressesThePlayer()
+    {
+        const string O = "Canvas/outfitCanvasManager/";
+        Run("load Level1");
+        Wait(0.5f);
+        Run("click Canvas/beforeGameCanvas/outfitMenuButton");
+        Wait(0.5f);
+        string shown = Run("click " + O + "group0/content/item1");
+        Assert.Contains("sound: click", shown);
+        shown = Run("show");
+        Assert.Contains(O + "itemNameText: Helmet", shown);
+        Assert.Contains(O + "itemPriceText: 200$", shown);
+        Assert.Contains(O + "collision_protection/propertyValueText: 0.40", shown);
+        Assert.Contains(O + "group0/content/item1/moneyPurchaseGroup/itemPriceText: 200$", shown);
+        OutfitCanvasManager outfit = Find<OutfitCanvasManager>("Canvas/outfitCanvasManager");
+        Assert.Equal("Helmet(Clone)", outfit.currentModelEquipedItems[0].name);
+
+        Assert.Contains(DialogText + "BUY?", Screen("click " + O + "lockedItemBuyButton"));
+        Run(Yes);
+        Assert.Equal(300, Economy.instance.money);
+        Assert.Equal(1, PlayerPrefs.GetInt("type_item_0"));
+        Assert.Equal((int)OutfitItemPurchaseState.equiped, PlayerPrefs.GetInt("outfit_items_1"));
+
+        // The cap wants ads: the stand-in has none. The vest costs more than is left.
+        Run("click " + O + "group0/content/item2");
+        Assert.Contains(DialogText + "Video error! Try later.", Screen("click " + O + "rewardedPurchaseButton"));
+        Run(Ok);
+        Assert.Equal(2, PlayerPrefs.GetInt("item-ads-2"));
+        Run("click " + O + "tab1");
+        Run("click " + O + "group1/content/item101");
+        Assert.Contains(DialogText + "Don't have enough money!", Screen("click " + O + "lockedItemBuyButton"));
+        Run(Ok);
+
+        Run("click " + O + "closeButton");
+        Wait(0.5f);
+        List<OutfitItem> worn = SPlayer.instance.controller.animationController.GetCurrentEquipedItems();
+        Assert.Equal("Helmet(Clone)", Assert.Single(worn).name);
+    }
+
+    [Fact]
+    public void S3_WeaponMenuBuysEquipsAndShowsTheShootButton()
+    {
+        const string W = "Canvas/weaponMenu/";
+        Run("load Level1");
+        Wait(0.5f);
+        Run("click Canvas/beforeGameCanvas/weaponMenuButton");
+        Wait(0.5f);
+        Run("click " + W + "weapon_rifle");
+        Assert.Contains(W + "purchaseButton/moneyPurchaseButton/weaponPriceText: 300$", Run("show"));
+        Assert.Contains(DialogText + "BUY?", Screen("click " + W + "purchaseButton"));
+        Run(Yes);
+        Assert.Equal(200, Economy.instance.money);
+        Assert.Equal("rifle", PlayerPrefs.GetString("current-weapon"));
+        Assert.Equal(2, PlayerPrefs.GetInt("weapon-purchase-staterifle"));
+        Assert.Contains(W + "weapon_rifle/equipedGroup/Text: equipped", Run("show"));
+
+        Run("click " + W + "weapon_shotgun");
+        Assert.Contains(DialogText + "Video ad error!", Screen("click " + W + "purchaseButton"));
+        Run(Ok);
+        Assert.False(PlayerPrefs.HasKey("weapon-left-adsshotgun"));
+
+        Run("click " + W + "closeButton");
+        Wait(0.5f);
+        StartGame();
+        Assert.True(Find("Canvas/inGameCanvas/activateShootModeButton").activeSelf);
+    }
+
+    [Fact]
+    public void S4_SpecialEquipmentMenuAndChooser()
+    {
+        const string E = "Canvas/specialEquipmentMenu/";
+        PlayerPrefs.SetInt("money", 1000);
+        Run("load Level1");
+        Wait(0.5f);
+        Run("click Canvas/beforeGameCanvas/specialEquipmentButton");
+        Wait(0.5f);
+        Run("click " + E + "equipment_jetpack");
+        Assert.Contains(DialogText + "BUY?", Screen("click " + E + "purchaseButton"));
+        Run(Yes);
+        Assert.Equal(750, Economy.instance.money);
+        Assert.Equal("jetpack", PlayerPrefs.GetString("current-special-equipment"));
+
+        // The parachute's "ads" are counted per press, with no ad shown.
+        Run("click " + E + "equipment_parachute");
+        Run("click " + E + "purchaseButton");
+        Assert.Equal(1, PlayerPrefs.GetInt("special-equipment-left-adsparachute"));
+        Run("click " + E + "purchaseButton");
+        Assert.Equal("parachute", PlayerPrefs.GetString("current-special-equipment"));
+        Assert.Equal(1, PlayerPrefs.GetInt("special-equipment-purchasejetpack"));
+        Run("click " + E + "closeButton");
+        Wait(0.5f);
+
+        // The chooser takes owned equipment only.
+        Run("click Canvas/beforeGameCanvas/chooseJetpackButton");
+        Assert.Equal("jetpack", PlayerPrefs.GetString("current-special-equipment"));
+        Run("click Canvas/beforeGameCanvas/chooseHookButton");
+        Assert.Equal("jetpack", PlayerPrefs.GetString("current-special-equipment"));
+        string shown = Run("show");
+        Assert.Contains("Canvas/beforeGameCanvas/chooseJetpackButton/selected/Text: selected", shown);
+        Assert.Contains("Canvas/beforeGameCanvas/chosedButtonUsesAmountText: 1", shown);
+
+        // Auto-grab (its buttons are hidden below level 7 by the tutorial helper): off drops the equipment.
+        BeforeGameCanvas before = Find<BeforeGameCanvas>("Canvas/beforeGameCanvas");
+        before.AutoGrabButtonClick();
+        Assert.Equal(0, PlayerPrefs.GetInt("autoGrab"));
+        Assert.Equal("none", PlayerPrefs.GetString("current-special-equipment"));
+        Assert.False(SPlayer.instance.controller.controllerSettings.useAutoGrab);
+    }
+
+    [Fact]
+    public void S5_EquipmentUsesCountDownInTheLevel()
+    {
+        const string I = "Canvas/inGameCanvas/";
+        PlayerPrefs.SetInt("special-equipment-purchasejetpack", 1);
+        PlayerPrefs.SetString("current-special-equipment", "jetpack");
+        Run("load Level1");
+        Wait(0.5f);
+        StartGame();
+        Assert.Contains(I + "currentJetpackUsesCount: 1", Run("show"));
+        Run("click " + I + "activateJetpackButton");
+        Wait(0.5f);
+        Assert.Contains(I + "currentJetpackUsesCount: 0", Run("show"));
+        Assert.False(Find(I + "activateJetpackButton").activeSelf);
+        Assert.Single(Object.FindObjectsOfType<JetpackController>());
+        Assert.False(SPlayer.instance.controller.specialEquipmentHolder.ActivateJetpack());
+    }
+
+    [Fact]
+    public void MendedSlips()
+    {
+        // OutfitButtonsSorter lays a button out with its own group's grid.
+        OutfitButtonsSorter sorter = new GameObject("sorter").AddComponent<OutfitButtonsSorter>();
+        sorter.groups = new List<OutfitButtonSortingGroup>();
+        var buttons = new List<OutfitItemButton>();
+        for (int i = 0; i < 2; i++)
+        {
+            GameObject root = new GameObject("g" + i, typeof(RectTransform));
+            OutfitItemButton b = new GameObject("b" + i, typeof(RectTransform)).AddComponent<OutfitItemButton>();
+            b.transform.SetParent(root.transform, false);
+            b.sortingGroupRoot = root;
+            buttons.Add(b);
+            sorter.groups.Add(new OutfitButtonSortingGroup { root = root, rawLength = 1, buttonWidth = 10 * (i + 1), buttonHeight = 10 });
+        }
+        sorter.SetSortedPosition(0, buttons[1]);
+        Assert.Equal(10f, ((RectTransform)buttons[1].transform).anchoredPosition.x);
+
+        // A locked money item's button shows the price it is given, not the player's money.
+        OutfitItemButton button = buttons[0];
+        button.adPurhcaseGroup = new GameObject("ads");
+        button.moneyPurchaseGroup = new GameObject("money");
+        button.itemPriceText = new GameObject("price").AddComponent<Text>();
+        button.SetPurchaseType(ItemPurchaseType.money, 1200);
+        Assert.Equal("1 200$", button.itemPriceText.text);
+
+        // The object's own component is counted once.
+        Assert.Single(button.transform.GetComponentsInChildrenIncludeSelf<OutfitItemButton>());
+    }
+}
