@@ -18,7 +18,7 @@ public static class GameHost
     static readonly Dictionary<AudioSource, AudioClip> playing = new Dictionary<AudioSource, AudioClip>();
     static EffectsManager effects;
 
-    public const string Help = "commands: click|down|up|enter|exit PATH, key|hold|release KEYCODE, set SLIDERPATH VALUE, swipe left|right, wait SECONDS, show, load SCENE, quit";
+    public const string Help = "commands: click|down|up|enter|exit PATH, key|hold|release KEYCODE, set SLIDERPATH VALUE, axis \"NAME\" VALUE, swipe left|right, wait SECONDS, show, load SCENE, quit";
 
     public static void Start()
     {
@@ -149,6 +149,13 @@ public static class GameHost
                 if (slider == null) return "error: no slider at '" + (cut > 0 ? arg.Substring(0, cut) : arg) + "'";
                 slider.value = float.Parse(arg.Substring(cut + 1), CultureInfo.InvariantCulture);
                 result = "set " + arg;
+                break;
+            case "axis":
+                // An input axis held at a value: axis "Mouse X" 1.
+                int sp = arg.LastIndexOf(' ');
+                if (sp < 0) return "error: axis NAME VALUE";
+                Input.SetAxis(arg.Substring(0, sp).Trim('"'), float.Parse(arg.Substring(sp + 1), CultureInfo.InvariantCulture));
+                result = "axis " + arg;
                 break;
             case "swipe":
                 if (arg != "left" && arg != "right") return "error: swipe left|right";

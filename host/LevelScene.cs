@@ -23,6 +23,7 @@ public static class LevelScene
         public string kind;
         public float x, y;
         public string gun;
+        public float w = 1, h = 1;
     }
 
     public class SceneData
@@ -31,6 +32,7 @@ public static class LevelScene
         public List<ThingData> flags = new List<ThingData>();
         public List<ThingData> enemies = new List<ThingData>();
         public List<ThingData> hazards = new List<ThingData>();
+        public List<ThingData> walls = new List<ThingData>();
         public List<EventData> events = new List<EventData>();
         public Dictionary<string, string> player = new Dictionary<string, string>();
     }
@@ -126,6 +128,15 @@ public static class LevelScene
         foreach (ThingData h in data.hazards)
         {
             Hazards.Build(h);
+        }
+
+        // Walls and ceilings: "ground" boxes the hook's rope holds to.
+        foreach (ThingData w in data.walls)
+        {
+            GameObject go = PlayerPrefab.Obj("Wall", null);
+            go.layer = LayerMask.NameToLayer("ground");
+            go.transform.position = new Vector3(w.x, w.y, 0);
+            go.AddComponent<BoxCollider>().size = new Vector3(w.w, w.h, 1);
         }
 
         foreach (EventData e in data.events)

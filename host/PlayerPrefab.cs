@@ -146,7 +146,18 @@ public static class PlayerPrefab
         se.hookController.a = a;
         se.hookController.line = root.AddComponent<LineRenderer>();
         se.jetpackPrefab = Equipment<JetpackController>("jetpack", prefabs);
-        se.parachutePrefab = Obj("parachute", prefabs).transform;
+        se.parachutePrefab = Grabbable("parachute", prefabs);
+        // The hook's rope hangs from "ground" things; the handle is what the hands grab, its child 0 where the rope ends.
+        HookController hook = se.hookController;
+        hook.ropeBendMask = LayerMask.GetMask("ground");
+        hook.hjs = new HingeJointSettings { axis = Vector3.forward, autoConfigureConnectedAnchor = true, breakForce = float.PositiveInfinity, breakTorque = float.PositiveInfinity };
+        hook.hookHandlePrefab = Grabbable("hookHandle", prefabs);
+        hook.hookHandlePrefab.gameObject.AddComponent<GrabListener>();
+        Obj("ropeEnd", hook.hookHandlePrefab);
+        hook.baseRopeAnchorPrefab = Obj("baseRopeAnchor", prefabs).transform;
+        hook.ropeAnchorPrefab = Obj("ropeAnchor", prefabs).transform;
+        hook.baseRopeAnchorPrefab.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+        hook.ropeAnchorPrefab.gameObject.AddComponent<Rigidbody>().isKinematic = true;
         c.specialEquipmentHolder = se;
 
         SStageHandler sh = root.AddComponent<SStageHandler>();
@@ -194,8 +205,6 @@ public static class PlayerPrefab
         a.allGraphics = new List<SpriteRenderer>();
         p.currentModelEquipedItems = new List<OutfitItem>();
         Wiring.Fill(c);
-        Wiring.Fill(se.hookController);
-        se.hookController.hookGrabListener = null;
         Wiring.Fill(e.healthbar);
         e.healthbar.t = e.healthbar.transform;
         Wiring.Fill(e);
@@ -209,6 +218,18 @@ public static class PlayerPrefab
         Transform t = Object.Instantiate(a.transform, prefabs);
         t.name = "AnimationSkeleton";
         return t;
+    }
+
+    // A body the hands grab (a trigger, so it does not knock the limbs that hold it).
+    static Transform Grabbable(string name, Transform prefabs)
+    {
+        GameObject go = Obj(name, prefabs);
+        go.layer = LayerMask.NameToLayer("grabable");
+        go.AddComponent<Rigidbody>();
+        SphereCollider c = go.AddComponent<SphereCollider>();
+        c.radius = 0.5f;
+        c.isTrigger = true;
+        return go.transform;
     }
 
     static DamageBehaviourSettings Damage()

@@ -126,7 +126,7 @@ public class HangClimbLadder : MonoBehaviour {
     public void OnGrabTrigger(GrabLimb limb, Rigidbody connectionRb) {
         Debug.Log("GRAB 1");
 
-        // Only the player's own limb counts, only while the stage is active, and only once until
+        // Only the player's own limb counts, only while the stage is not yet loaded, and only once until
         // release or restart.
         if (!isGrabbingLadder && SPlayer.instance != null && limb.limb.transform.GetComponentInParentRecursively<SController>() == SPlayer.instance.controller && targetStage.stageState == StageState.none) {
             Debug.Log("GRAB 2");

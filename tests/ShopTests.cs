@@ -195,7 +195,10 @@ public class ShopTests : GameTest
     public void S5_EquipmentUsesCountDownInTheLevel()
     {
         const string I = "Canvas/inGameCanvas/";
-        PlayerPrefs.SetInt("special-equipment-purchasejetpack", 1);
+        foreach (string e in new[] { "jetpack", "parachute", "hook" })
+        {
+            PlayerPrefs.SetInt("special-equipment-purchase" + e, 1);
+        }
         PlayerPrefs.SetString("current-special-equipment", "jetpack");
         Run("load Level1");
         Wait(0.5f);
@@ -207,6 +210,37 @@ public class ShopTests : GameTest
         Assert.False(Find(I + "activateJetpackButton").activeSelf);
         Assert.Single(Object.FindObjectsOfType<JetpackController>());
         Assert.False(SPlayer.instance.controller.specialEquipmentHolder.ActivateJetpack());
+
+        // The parachute opens into the hands.
+        Run("load Level1");
+        Wait(0.5f);
+        Run("click Canvas/beforeGameCanvas/chooseParachuteButton");
+        StartGame();
+        Run("click " + I + "activateParachuteButton");
+        Wait(0.5f);
+        Assert.Contains(I + "currentParachuteUsesCount: 0", Run("show"));
+        Assert.True(SPlayer.instance.controller.physicsController.isGrabbing);
+
+        // The hook holds to the ceiling over the first jump; its rope shortens and stretches, then is let go.
+        Run("load Level1");
+        Wait(0.5f);
+        Run("click Canvas/beforeGameCanvas/chooseHookButton");
+        StartGame();
+        Run("click " + I + "activateHookButton");
+        Wait(0.2f);
+        Assert.Contains(I + "currentHookUsesCount: 2", Run("show"));
+        HookController hook = SPlayer.instance.controller.specialEquipmentHolder.hookController;
+        System.Func<string, float> hold = button =>
+        {
+            Run("down " + I + button);
+            Wait(0.3f);
+            Run("up " + I + button);
+            return hook.hookConnection.connectedAnchor.magnitude;
+        };
+        float rope = hook.hookConnection.connectedAnchor.magnitude, shorter = hold("hookShortenButton");
+        Assert.True(shorter < rope - 0.1f && hold("hookStretchButton") > shorter + 0.1f);
+        Wait(1.9f);
+        Assert.Contains("log: UngrabHook", Run("click " + I + "grabButton"));
     }
 
     [Fact]

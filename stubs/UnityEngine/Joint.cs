@@ -20,9 +20,22 @@ namespace UnityEngine
     {
         public Rigidbody connectedBody { get; set; }
         public Vector3 anchor { get; set; }
-        public Vector3 connectedAnchor { get; set; }
         public Vector3 axis { get; set; } = Vector3.right;
-        public bool autoConfigureConnectedAnchor { get; set; } = true;
+
+        // Auto-configured, the connected anchor is the anchor's point in the connected body's space;
+        // turning that off keeps the last value.
+        Vector3 connected;
+        bool autoConfigure = true;
+        public Vector3 connectedAnchor
+        {
+            get { return autoConfigure && connectedBody != null ? connectedBody.transform.InverseTransformPoint(transform.TransformPoint(anchor)) : connected; }
+            set { connected = value; }
+        }
+        public bool autoConfigureConnectedAnchor
+        {
+            get { return autoConfigure; }
+            set { connected = connectedAnchor; autoConfigure = value; }
+        }
         public float breakForce { get; set; } = float.PositiveInfinity;
         public float breakTorque { get; set; } = float.PositiveInfinity;
         public bool enableCollision { get; set; }
