@@ -6,12 +6,10 @@ public abstract class AbstractGoTween
 {
     public GoTweenState state { get; protected set; } = GoTweenState.Paused;
     public float duration { get; protected set; }
-    public float delay { get; protected set; }
     public int iterations { get; protected set; } = 1;
     public GoLoopType loopType { get; protected set; }
     public GoUpdateType updateType { get; protected set; } = Go.defaultUpdateType;
     public float totalElapsedTime { get; protected set; }
-    protected float delayLeft;
     protected Action<AbstractGoTween> onUpdateHandler;
     protected Action<AbstractGoTween> onCompleteHandler;
 
@@ -20,19 +18,9 @@ public abstract class AbstractGoTween
         get { return iterations < 0 ? float.PositiveInfinity : duration * iterations; }
     }
 
-    public bool isValid()
-    {
-        return state != GoTweenState.Destroyed;
-    }
-
     public void setOnUpdateHandler(Action<AbstractGoTween> handler)
     {
         onUpdateHandler = handler;
-    }
-
-    public void setOnCompleteHandler(Action<AbstractGoTween> handler)
-    {
-        onCompleteHandler = handler;
     }
 
     public void play()
@@ -61,7 +49,6 @@ public abstract class AbstractGoTween
     public void restart(bool skipDelay = true)
     {
         rewind();
-        delayLeft = skipDelay ? 0 : delay;
         play();
     }
 
@@ -86,7 +73,7 @@ public abstract class AbstractGoTween
         Go.removeTween(this);
     }
 
-    // Sets the pose at a time measured from the end of the delay; ping-pong iterations run backwards.
+    // Sets the pose at a time; ping-pong iterations run backwards.
     public void goTo(float time)
     {
         time = Math.Max(0, Math.Min(time, totalDuration));
@@ -113,16 +100,6 @@ public abstract class AbstractGoTween
     // Advances by deltaTime; returns true when the tween has just completed.
     internal bool update(float deltaTime)
     {
-        if (delayLeft > 0)
-        {
-            delayLeft -= deltaTime;
-            if (delayLeft > 0)
-            {
-                return false;
-            }
-            deltaTime = -delayLeft;
-            delayLeft = 0;
-        }
         goTo(totalElapsedTime + deltaTime);
         if (onUpdateHandler != null)
         {
@@ -158,8 +135,6 @@ public class GoTween : AbstractGoTween
         this.target = target;
         this.duration = duration;
         this.isFrom = isFrom;
-        delay = config.delay;
-        delayLeft = delay;
         iterations = config.iterations;
         loopType = config.loopType;
         easeType = config.easeType;

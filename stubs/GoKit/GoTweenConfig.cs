@@ -7,7 +7,6 @@ using UnityEngine;
 public class GoTweenConfig
 {
     internal readonly List<GoTweenProperty> properties = new List<GoTweenProperty>();
-    public float delay;
     public int iterations = 1;
     public GoLoopType loopType;
     public GoEaseType easeType = Go.defaultEaseType;
@@ -53,12 +52,6 @@ public class GoTweenConfig
     public GoTweenConfig colorProp(string propertyName, Color endValue, bool isRelative = false)
     {
         return add(propertyName, endValue, isRelative);
-    }
-
-    public GoTweenConfig setDelay(float seconds)
-    {
-        delay = seconds;
-        return this;
     }
 
     public GoTweenConfig setIterations(int iterations)

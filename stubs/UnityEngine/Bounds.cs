@@ -25,11 +25,6 @@ namespace UnityEngine
             center = min + extents;
         }
 
-        public void Encapsulate(Vector3 p)
-        {
-            SetMinMax(Vector3.Min(min, p), Vector3.Max(max, p));
-        }
-
         public bool Contains(Vector3 p)
         {
             Vector3 lo = min;
@@ -42,10 +37,5 @@ namespace UnityEngine
             return Vector3.Min(Vector3.Max(p, min), max);
         }
 
-        public bool Intersects(Bounds o)
-        {
-            Vector3 a = min, b = max, c = o.min, d = o.max;
-            return a.x <= d.x && b.x >= c.x && a.y <= d.y && b.y >= c.y && a.z <= d.z && b.z >= c.z;
-        }
     }
 }

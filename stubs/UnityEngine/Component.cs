@@ -112,6 +112,5 @@ namespace UnityEngine
         public bool IsInvoking() { return Engine.invokes.Exists(i => i.target == this); }
         public bool IsInvoking(string methodName) { return Engine.invokes.Exists(i => i.target == this && i.method == methodName); }
 
-        public static void print(object message) { Debug.Log(message); }
     }
 }

@@ -35,14 +35,6 @@ namespace UnityEngine
         public GradientColorKey[] colorKeys = { new GradientColorKey(Color.white, 0f), new GradientColorKey(Color.white, 1f) };
         public GradientAlphaKey[] alphaKeys = { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) };
 
-        public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys)
-        {
-            this.colorKeys = (GradientColorKey[])colorKeys.Clone();
-            this.alphaKeys = (GradientAlphaKey[])alphaKeys.Clone();
-            Array.Sort(this.colorKeys, (p, q) => p.time.CompareTo(q.time));
-            Array.Sort(this.alphaKeys, (p, q) => p.time.CompareTo(q.time));
-        }
-
         // Linear blend between the keys around t; clamped to the first and last key.
         public Color Evaluate(float t)
         {

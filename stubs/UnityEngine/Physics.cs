@@ -22,8 +22,6 @@ namespace UnityEngine
         public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
 
         static readonly HashSet<(int, int)> ignored = new HashSet<(int, int)>();
-        // Layer collision matrix (project settings in Unity): kept across Engine.Reset.
-        static readonly int[] layerIgnores = new int[32];
         static Dictionary<(Collider, Collider), bool> contacts = new Dictionary<(Collider, Collider), bool>();
 
         static Physics()
@@ -56,25 +54,6 @@ namespace UnityEngine
             {
                 ignored.Remove(Key(a, b));
             }
-        }
-
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
-        {
-            if (ignore)
-            {
-                layerIgnores[layer1] |= 1 << layer2;
-                layerIgnores[layer2] |= 1 << layer1;
-            }
-            else
-            {
-                layerIgnores[layer1] &= ~(1 << layer2);
-                layerIgnores[layer2] &= ~(1 << layer1);
-            }
-        }
-
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2)
-        {
-            return (layerIgnores[layer1] & (1 << layer2)) != 0;
         }
 
         internal static List<Collider> Colliders()
@@ -211,7 +190,7 @@ namespace UnityEngine
                 {
                     Collider b = cols[k];
                     Rigidbody rbB = rbs[k];
-                    if ((ra == null && rbB == null) || ra == rbB || !Overlap(bs[i], bs[k]) || GetIgnoreLayerCollision(a.gameObject.layer, b.gameObject.layer) || ignored.Contains(Key(a, b)) || jointPairs.Contains((ra, rbB)))
+                    if ((ra == null && rbB == null) || ra == rbB || !Overlap(bs[i], bs[k]) || ignored.Contains(Key(a, b)) || jointPairs.Contains((ra, rbB)))
                     {
                         continue;
                     }

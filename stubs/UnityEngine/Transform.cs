@@ -134,7 +134,6 @@ namespace UnityEngine
             list.Insert(System.Math.Max(0, System.Math.Min(index, list.Count)), this);
         }
 
-        public int GetSiblingIndex() { return parentT == null ? 0 : parentT.children.IndexOf(this); }
         public void SetAsFirstSibling() { SetSiblingIndex(0); }
         public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
 
