@@ -60,7 +60,9 @@ public static class GameHost
     static void Frame()
     {
         Listen();
-        Engine.Step(Dt);
+        Action input = events;
+        events = null;
+        Engine.Step(Dt, input);
         Listen();
     }
 
@@ -185,6 +187,8 @@ public static class GameHost
     }
 
     static GameObject pressed;
+    // The pointer events of a command, delivered in the next frame's Update phase.
+    static Action events;
 
     static string Pointer(string verb, string path)
     {
@@ -197,6 +201,12 @@ public static class GameHost
             if (blocker != null) return "refused: " + blocker;
         }
         PointerEventData data = new PointerEventData(EventSystem.current) { position = Input.mousePosition, pointerPress = go, pointerEnter = go };
+        events = () => Deliver(verb, go, data);
+        return verb + " " + path;
+    }
+
+    static void Deliver(string verb, GameObject go, PointerEventData data)
+    {
         switch (verb)
         {
             case "click":
@@ -221,7 +231,6 @@ public static class GameHost
                 ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerExitHandler);
                 break;
         }
-        return verb + " " + path;
     }
 
     // The scene transition's cover takes the clicks while its raycast target is on.

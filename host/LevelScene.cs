@@ -231,7 +231,7 @@ public static class LevelScene
                 GameObject bike = PlayerPrefab.Obj(s.vehicle, prefabs);
                 PVehicle pv = bike.AddComponent<PVehicle>();
                 pv.mainBodyRB = bike.AddComponent<Rigidbody>();
-                pv.mainBodyRB.useGravity = false; // the road holds it up
+                pv.mainBodyRB.constraints = RigidbodyConstraints.FreezePositionY | RigidbodyConstraints.FreezePositionZ; // the road holds it at its height
                 bike.AddComponent<BoxCollider>();
                 Wiring.Fill(pv);
                 vm.compositions = new List<VehicleComposition> { new VehicleComposition { compositionName = s.composition, vehicles = new List<PVehicle> { pv } } };

@@ -6,6 +6,12 @@ public static class PlayerPrefab
 {
     public static readonly string[] WeaponNames = { "rifle", "shotgun", "sniper", "bazooka" };
 
+    static readonly Dictionary<string, string> Parents = new Dictionary<string, string>
+    {
+        { "spine1", "spine0" }, { "spine2", "spine1" }, { "head", "spine2" }, { "rarm1", "spine2" }, { "rarm2", "rarm1" }, { "larm1", "spine2" },
+        { "larm2", "larm1" }, { "rleg1", "spine0" }, { "rleg2", "rleg1" }, { "rleg3", "rleg2" }, { "lleg1", "spine0" }, { "lleg2", "lleg1" }, { "lleg3", "lleg2" }
+    };
+
     // A stickman under `parent`: SPlayer and SEnemy parts both (each side's set-up removes the other's),
     // a ragdoll of 14 limbs and an animated skeleton of 14 limbs in SUtils order.
     public static Transform Build(Transform parent, string name, Transform prefabs)
@@ -59,8 +65,14 @@ public static class PlayerPrefab
             l.t = pl.transform;
             l.rb = pl.AddComponent<Rigidbody>();
             l.rb.isKinematic = true;
-            l.hj = pl.AddComponent<HingeJoint>();
             l.col = pl.AddComponent<BoxCollider>();
+            if (i > 0)
+            {
+                // Each child limb hangs on its parent limb's hinge (the root limb owns none).
+                l.hj = pl.AddComponent<HingeJoint>();
+                l.hj.axis = Vector3.forward;
+                l.hj.connectedBody = p.physicsLimbs[SUtils.GetLimb(Parents[limb])].rb;
+            }
             pl.AddComponent<DontGoThroughThings>();
             pl.AddComponent<ImpactSounder>();
             l.skeletonSpriteRenderer = Obj("skeleton", pl.transform).AddComponent<SpriteRenderer>();

@@ -38,7 +38,8 @@ namespace UnityEngine
             }
         }
 
-        public static void Step(float deltaTime)
+        // One frame; `input` is the event system's part, run in the Update phase as Unity's EventSystem does.
+        public static void Step(float deltaTime, Action input = null)
         {
             inFrame = true;
             Time.frameCount++;
@@ -67,6 +68,7 @@ namespace UnityEngine
             Time.time = frameTime;
             Time.deltaTime = dt;
             RunStarts();
+            if (input != null) input();
             Broadcast("Update");
             RunInvokes();
             RunCoroutines(false);

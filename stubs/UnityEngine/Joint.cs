@@ -18,24 +18,38 @@ namespace UnityEngine
 
     public class Joint : Component
     {
-        public Rigidbody connectedBody { get; set; }
-        public Vector3 anchor { get; set; }
+        Rigidbody body;
+        Vector3 anchorPoint;
+        public Rigidbody connectedBody { get { return body; } set { body = value; Join(); } }
+        public Vector3 anchor { get { return anchorPoint; } set { anchorPoint = value; Join(); } }
         public Vector3 axis { get; set; } = Vector3.right;
 
-        // Auto-configured, the connected anchor is the anchor's point in the connected body's space;
-        // turning that off keeps the last value.
+        // Auto-configured, the connected anchor is the anchor's point in the connected body's space (in
+        // the world without one), taken when the joint is joined or its anchor moves; turning it off
+        // keeps the last value.
         Vector3 connected;
         bool autoConfigure = true;
+        bool joined;
         public Vector3 connectedAnchor
         {
-            get { return autoConfigure && connectedBody != null ? connectedBody.transform.InverseTransformPoint(transform.TransformPoint(anchor)) : connected; }
-            set { connected = value; }
+            get { if (!joined) Join(); return connected; }
+            set { connected = value; joined = true; }
         }
         public bool autoConfigureConnectedAnchor
         {
             get { return autoConfigure; }
-            set { connected = connectedAnchor; autoConfigure = value; }
+            set { autoConfigure = value; Join(); }
         }
+
+        void Join()
+        {
+            if (autoConfigure)
+            {
+                connected = body != null ? body.transform.InverseTransformPoint(transform.TransformPoint(anchorPoint)) : transform.TransformPoint(anchorPoint);
+                joined = true;
+            }
+        }
+
         public float breakForce { get; set; } = float.PositiveInfinity;
         public float breakTorque { get; set; } = float.PositiveInfinity;
         public bool enableCollision { get; set; }
@@ -43,7 +57,31 @@ namespace UnityEngine
 
         bool broken;
 
-        // No solving: the force a joint carries is estimated from the outside forces (and collision
+        // One pass: pulls the two anchor points together, shared by inverse mass (kinematic bodies and
+        // the world do not move), and evens out the bodies' velocities along the pull.
+        internal void Solve()
+        {
+            Rigidbody a = GetComponent<Rigidbody>(), b = body;
+            if (broken || a == null || (!ReferenceEquals(b, null) && (b == null || !b.gameObject.activeInHierarchy)))
+            {
+                return;
+            }
+            float wa = a.InverseMass, wb = b != null ? b.InverseMass : 0f;
+            Vector3 d = (b != null ? b.transform.TransformPoint(connectedAnchor) : connectedAnchor) - transform.TransformPoint(anchorPoint);
+            if (wa + wb <= 0f || d.sqrMagnitude < 1e-12f)
+            {
+                return;
+            }
+            Vector3 n = d.normalized;
+            float s = Vector3.Dot((b != null ? b.velocity : Vector3.zero) - a.velocity, n) / (wa + wb);
+            a.Shift(d * (wa / (wa + wb)), n * (s * wa));
+            if (b != null)
+            {
+                b.Shift(d * (-wb / (wa + wb)), n * (-s * wb));
+            }
+        }
+
+        // No solving of forces: the force a joint carries is estimated from the outside forces (and collision
         // impulses) its two bodies received this step; past breakForce/breakTorque it breaks.
         internal void CheckBreak(float step)
         {

@@ -135,7 +135,7 @@ namespace UnityEngine
             return OverlapSphere(position, radius, layerMask, queryTriggerInteraction).Length > 0;
         }
 
-        // One fixed step: move bodies, tick animators, then send trigger and collision messages.
+        // One fixed step: move bodies, hold jointed bodies together, tick animators, then send trigger and collision messages.
         public static void Simulate(float step)
         {
             var bodies = new List<Rigidbody>();
@@ -154,6 +154,13 @@ namespace UnityEngine
             foreach (Rigidbody rb in bodies)
             {
                 rb.Integrate(step);
+            }
+            for (int pass = 0; pass < 4; pass++)
+            {
+                foreach (Joint j in joints)
+                {
+                    j.Solve();
+                }
             }
             foreach (Animator an in animators)
             {

@@ -33,6 +33,9 @@ namespace UnityEngine
         public RigidbodyInterpolation interpolation { get; set; }
         public Vector3 position { get { return transform.position; } set { transform.position = value; } }
 
+        // Velocity changes of the Force and Acceleration mode forces and torques, applied in the next step.
+        Vector3 pendingVelocity, pendingAngular;
+
         // Outside force and torque received during the current step (for joint breaking).
         internal Vector3 appliedForce;
         internal Vector3 appliedTorque;
@@ -71,8 +74,9 @@ namespace UnityEngine
             {
                 return;
             }
-            Vector3 f;
-            velocity += Change(force, mode, Math.Max(mass, 1e-6f), out f);
+            Vector3 f, dv = Change(force, mode, Math.Max(mass, 1e-6f), out f);
+            if (mode == ForceMode.Force || mode == ForceMode.Acceleration) pendingVelocity += dv;
+            else velocity += dv;
             appliedForce += f;
         }
 
@@ -82,8 +86,9 @@ namespace UnityEngine
             {
                 return;
             }
-            Vector3 t;
-            angularVelocity += Change(torque, mode, Inertia(), out t);
+            Vector3 t, dw = Change(torque, mode, Inertia(), out t);
+            if (mode == ForceMode.Force || mode == ForceMode.Acceleration) pendingAngular += dw;
+            else angularVelocity += dw;
             appliedTorque += t;
         }
 
@@ -119,13 +124,26 @@ namespace UnityEngine
             return Math.Max(m * (e.x * e.x + e.y * e.y) / 3f, 1e-4f);
         }
 
+        internal float InverseMass { get { return isKinematic ? 0f : 1f / Math.Max(mass, 1e-6f); } }
+
+        // A joint's correction: a move and a velocity change, on the axes that are not frozen.
+        internal void Shift(Vector3 move, Vector3 dv)
+        {
+            RigidbodyConstraints k = constraints;
+            Vector3 free = new Vector3((k & RigidbodyConstraints.FreezePositionX) != 0 ? 0f : 1f,
+                (k & RigidbodyConstraints.FreezePositionY) != 0 ? 0f : 1f, (k & RigidbodyConstraints.FreezePositionZ) != 0 ? 0f : 1f);
+            transform.position += Vector3.Scale(move, free);
+            velocity += Vector3.Scale(dv, free);
+        }
+
         internal void Integrate(float dt)
         {
+            Vector3 v = velocity + pendingVelocity, w = angularVelocity + pendingAngular;
+            pendingVelocity = pendingAngular = Vector3.zero;
             if (isKinematic)
             {
                 return;
             }
-            Vector3 v = velocity, w = angularVelocity;
             if (useGravity)
             {
                 v += Physics.gravity * dt;
