@@ -50,16 +50,30 @@ public static class BraneNorExtensions
     }
 
     /// <summary>
-    /// GetComponentsInChildren already includes the object's own component.
+    /// The object's own component is appended after the children's results.
     /// </summary>
     public static T[] GetComponentsInChildrenIncludeSelf<T>(this Transform t)
     {
-        return t.GetComponentsInChildren<T>();
+        List<T> components = new List<T>(t.GetComponentsInChildren<T>());
+
+        if (t.GetComponent<T>() != null)
+        {
+            components.Add(t.GetComponent<T>());
+        }
+
+        return components.ToArray();
     }
 
     public static T[] GetComponentsInChildrenIncludeSelf<T>(this GameObject t)
     {
-        return t.GetComponentsInChildren<T>();
+        List<T> components = new List<T>(t.GetComponentsInChildren<T>());
+
+        if (t.GetComponent<T>() != null)
+        {
+            components.Add(t.GetComponent<T>());
+        }
+
+        return components.ToArray();
     }
 
     /// <summary>

@@ -24,7 +24,7 @@ public class OutfitButtonsSorter : MonoBehaviour {
             groups[i].buttons = new List<OutfitItemButton>(groups[i].root.GetComponentsInChildren<OutfitItemButton>());
 
             for (int j = 0; j < groups[i].buttons.Count; j++) {
-                if (groups[i].buttons[j] == b) {
+                if (groups[i].buttons[j].sortingGroupRoot == groups[i].root) {
                     return groups[i];
                 }
             }

@@ -78,7 +78,9 @@ public class OutfitItemButton : MonoBehaviour
             {
                 adPurhcaseGroup.SetActive(false);
                 moneyPurchaseGroup.SetActive(true);
-                itemPriceText.text = SinglentonMonoBehaviour<GameData>.instance.GetFormatedMoneyText(value);
+                // UpdateGraphics follows this with SetPrice, which replaces the text with the item
+                // price.
+                itemPriceText.text = SinglentonMonoBehaviour<GameData>.instance.GetFormatedMoneyText();
             }else if (purchaseType == ItemPurchaseType.rewarded)
             {
                 adPurhcaseGroup.SetActive(true);

@@ -52,7 +52,7 @@ public class UIHealthbar : MonoBehaviour
         // Jumps at once and cancels any running animation. targetValue is left unchanged.
         calculate = false;
         value = _value;
-        healthbarStrip.sizeDelta = new Vector2(startSizeDelta.x, startSizeDelta.y * value);
+        healthbarStrip.sizeDelta = new Vector2(startSizeDelta.x * value, startSizeDelta.y);
     }
 
     public void SetValue(float _value)

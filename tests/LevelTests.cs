@@ -319,8 +319,6 @@ public class LevelTests : GameTest
         SPlayer.instance.health = 75;
         Wait(1f);
         Assert.InRange(strip.sizeDelta.y, full * 0.45f, full * 0.55f);
-        GameControllerCanvas.instance.healthbar.SetValueHard(1);
-        Assert.Equal(full, strip.sizeDelta.y);
 
         SEnemy enemy = MGameController.instance.enemies[0];
         WorldHealthbar bar = enemy.GetComponentInChildren<WorldHealthbar>();

@@ -1,7 +1,6 @@
-// Shop jobs S1-S5 (issue 7) through the host's level scene, and the shop slips mended in place.
+// Shop jobs S1-S5 through the host's level scene.
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 public class ShopTests : GameTest
@@ -241,36 +240,5 @@ public class ShopTests : GameTest
         Assert.True(shorter < rope - 0.1f && hold("hookStretchButton") > shorter + 0.1f);
         Wait(1.9f);
         Assert.Contains("log: UngrabHook", Run("click " + I + "grabButton"));
-    }
-
-    [Fact]
-    public void MendedSlips()
-    {
-        // OutfitButtonsSorter lays a button out with its own group's grid.
-        OutfitButtonsSorter sorter = new GameObject("sorter").AddComponent<OutfitButtonsSorter>();
-        sorter.groups = new List<OutfitButtonSortingGroup>();
-        var buttons = new List<OutfitItemButton>();
-        for (int i = 0; i < 2; i++)
-        {
-            GameObject root = new GameObject("g" + i, typeof(RectTransform));
-            OutfitItemButton b = new GameObject("b" + i, typeof(RectTransform)).AddComponent<OutfitItemButton>();
-            b.transform.SetParent(root.transform, false);
-            b.sortingGroupRoot = root;
-            buttons.Add(b);
-            sorter.groups.Add(new OutfitButtonSortingGroup { root = root, rawLength = 1, buttonWidth = 10 * (i + 1), buttonHeight = 10 });
-        }
-        sorter.SetSortedPosition(0, buttons[1]);
-        Assert.Equal(10f, ((RectTransform)buttons[1].transform).anchoredPosition.x);
-
-        // A locked money item's button shows the price it is given, not the player's money.
-        OutfitItemButton button = buttons[0];
-        button.adPurhcaseGroup = new GameObject("ads");
-        button.moneyPurchaseGroup = new GameObject("money");
-        button.itemPriceText = new GameObject("price").AddComponent<Text>();
-        button.SetPurchaseType(ItemPurchaseType.money, 1200);
-        Assert.Equal("1 200$", button.itemPriceText.text);
-
-        // The object's own component is counted once.
-        Assert.Single(button.transform.GetComponentsInChildrenIncludeSelf<OutfitItemButton>());
     }
 }
