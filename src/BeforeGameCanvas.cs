@@ -244,15 +244,18 @@ public class BeforeGameCanvas:MonoBehaviour
 			SPlayer.instance.controller.controllerSettings.useAutoGrab = autoGrabEnabled;
 		}
 
-		PlayerPrefs.SetInt("autoGrab", autoGrabEnabled?1:0);
-		PlayerPrefs.Save();
-
+		// "none" is stored before autoGrab is saved. The refresh still reads the old autoGrab
+		// value 1, but it already finds "none".
 		if (!autoGrabEnabled)
 		{
 			PlayerPrefs.SetString("current-special-equipment", "none");
 			PlayerPrefs.Save();
 			UpdateSpecialEquipmentIcon();
 		}
+
+
+		PlayerPrefs.SetInt("autoGrab", autoGrabEnabled?1:0);
+		PlayerPrefs.Save();
 	}
 
 	/// <summary>

@@ -160,7 +160,7 @@ public class MapEvent : MonoBehaviour, ILevelRestartable
 
     public void InvokeEvent(MapEventTrigger eventTrigger)
     {
-        if (eventTrigger.triggerEvent != null)
+        if (triggerEnterEvent != null)
         {
             eventTrigger.triggerEvent.InvokeAction(this);
         }

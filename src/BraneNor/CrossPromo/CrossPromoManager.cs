@@ -265,7 +265,7 @@ namespace BraneNor.CrossPromo
                     WWW interstitialWWW = new WWW(ftpStorageURL + currentCrossPromoApp.GetAttribute("interstitial").value);
                     yield return interstitialWWW;
 
-                    if (interstitialWWW.isDone)
+                    if (www.isDone)
                     {
                         Texture2D v_targetAppInterstitialTexture = interstitialWWW.texture;
                         targetAppInterstitialSprite = Sprite.Create(
