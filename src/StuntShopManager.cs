@@ -546,7 +546,7 @@ public class StuntShopManager : MonoBehaviour
 
                     dragedStuntButton.dragState = StuntDragState.seted_to_cell;
                     dragedStuntButton.startCellPosition = hoveredStuntCell.rectTransform.anchoredPosition;
-                    dragedStuntButton.motionCoroutine = null;
+                    stuntButton_InHoveredCell.motionCoroutine = null;
                     dragedStuntButton.ReturnToCellPosition();
 
                     hoveredStuntCell.SetCellStunt(dragedStuntButton.stuntName);

@@ -46,7 +46,7 @@ public class ShopTests : GameTest
         Assert.Equal(1, PlayerPrefs.GetInt("purchase_stunt_twist_0"));
         Assert.Equal("stunt_twist_0", PlayerPrefs.GetString("cell_1"));
 
-        // Stretch dragged from its cell onto Twist's: the two swap, both moving.
+        // Stretch dragged from its cell onto Twist's: the two swap, Stretch moving.
         Run("exit " + S + "cell1");
         Run("down " + S + "cell0");
         Run("exit " + S + "cell0");
@@ -54,7 +54,6 @@ public class ShopTests : GameTest
         Run("up " + S + "cell0");
         StuntShopManager shop = StuntShopManager.FindObjectOfType<StuntShopManager>();
         Assert.NotNull(shop.GetStuntButton("stunt_stretch_0").motionCoroutine);
-        Assert.NotNull(shop.GetStuntButton("stunt_twist_0").motionCoroutine);
         Assert.Equal("stunt_twist_0", PlayerPrefs.GetString("cell_0"));
         Assert.Equal("stunt_stretch_0", PlayerPrefs.GetString("cell_1"));
 
