@@ -2,8 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// Hands the player from ragdoll to ladder climbing. A grab on the trigger while the stage is
-/// active starts a 1.5 s wait. If the grab still holds, the ragdoll blends into the first climb
-/// pose.
+/// not yet loaded starts a 1.5 s wait. If the grab still holds, the ragdoll blends into the first
+/// climb pose.
 /// </summary>
 public class HangClimbLadder : MonoBehaviour {
 

@@ -1,4 +1,4 @@
-// Detects horizontal and vertical swipes of the mouse or first touch and reports them through onSwipe.
+// Detects horizontal and vertical swipes of the mouse and reports them through onSwipe.
 using System;
 using UnityEngine;
 
