@@ -1,6 +1,8 @@
 using UnityEngine;
 
-// Blood splash at a hit point; its size follows the damage.
+/// <summary>
+/// Blood splash at a hit point; its size follows the damage.
+/// </summary>
 public class BloodParticle : PooledParticle
 {
     public float baseScale = 1f;

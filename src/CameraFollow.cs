@@ -1,5 +1,3 @@
-// The level camera: follows a named limb of a stickman rig, can zoom out on z, and can follow another
-// target for a while (TempFollow) before coming back.
 using UnityEngine;
 
 public class TempFollowSettings
@@ -14,6 +12,10 @@ public class TempFollowSettings
     public bool useTimeDelta;
 }
 
+/// <summary>
+/// The level camera: follows a named limb of a stickman rig, can zoom out on z, and can follow
+/// another target for a while (TempFollow) before coming back.
+/// </summary>
 public class CameraFollow : MonoBehaviour
 {
     public static CameraFollow instance;
@@ -59,7 +61,9 @@ public class CameraFollow : MonoBehaviour
         tempTime = 0f;
     }
 
-    // Skips to the way back, starting from the current blend.
+    /// <summary>
+    /// Skips to the way back, starting from the current blend.
+    /// </summary>
     public void StopTempFollow()
     {
         if (tempSettings != null)
@@ -69,7 +73,9 @@ public class CameraFollow : MonoBehaviour
         }
     }
 
-    // 0 = main target, 1 = temporary target: delay, ease in, hold, ease out.
+    /// <summary>
+    /// 0 = main target, 1 = temporary target: delay, ease in, hold, ease out.
+    /// </summary>
     float GetTempWeight()
     {
         TempFollowSettings s = tempSettings;

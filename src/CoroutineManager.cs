@@ -1,8 +1,10 @@
-// Runs delayed actions for objects that have no coroutine of their own (scaled or real time).
 using System;
 using System.Collections;
 using UnityEngine;
 
+/// <summary>
+/// Runs delayed actions for objects that have no coroutine of their own (scaled or real time).
+/// </summary>
 public class CoroutineManager : SinglentonMonoBehaviour<CoroutineManager>
 {
     public Coroutine RunAction(Action action, float delay)

@@ -1,6 +1,8 @@
-// Cross-promo kinds; XmlSerializer reads them by member name.
 namespace BraneNor.CrossPromo
 {
+    /// <summary>
+    /// Cross-promo kinds; XmlSerializer reads them by member name.
+    /// </summary>
     public enum CrossPromoType
     {
         video,

@@ -1,4 +1,6 @@
-// Dust puff at a body impact.
+/// <summary>
+/// Dust puff at a body impact.
+/// </summary>
 public class DustParticle : PooledParticle
 {
 }

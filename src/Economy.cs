@@ -1,6 +1,8 @@
 using UnityEngine;
 
-// The player's money, saved in PlayerPrefs on every change.
+/// <summary>
+/// The player's money, saved in PlayerPrefs on every change.
+/// </summary>
 public class Economy
 {
     public const string MONEY_KEY = "money";

@@ -1,7 +1,9 @@
-// Scene-wide event bus: listeners per event type, once-listeners removed after their first call.
 using System;
 using System.Collections.Generic;
 
+/// <summary>
+/// Scene-wide event bus: listeners per event type, once-listeners removed after their first call.
+/// </summary>
 public class EventManager : SinglentonMonoBehaviour<EventManager>
 {
     class Listener
@@ -59,7 +61,9 @@ public class EventManager : SinglentonMonoBehaviour<EventManager>
         return null;
     }
 
-    // Listeners added while dispatching wait for the next event; removed ones are skipped.
+    /// <summary>
+    /// Listeners added while dispatching wait for the next event; removed ones are skipped.
+    /// </summary>
     public void TriggerEvent(GameEvent e)
     {
         List<Listener> list;

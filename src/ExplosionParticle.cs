@@ -1,4 +1,6 @@
-// Explosion flash of a detonated barrel.
+/// <summary>
+/// Explosion flash of a detonated barrel.
+/// </summary>
 public class ExplosionParticle : PooledParticle
 {
 }

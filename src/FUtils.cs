@@ -2,7 +2,9 @@ using UnityEngine;
 
 namespace ValdatixUtils.Common
 {
-    // Small shared helpers.
+    /// <summary>
+    /// Small shared helpers.
+    /// </summary>
     public static class FUtils
     {
         /// <summary>

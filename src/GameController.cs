@@ -1,8 +1,11 @@
-// Base of the level scene's game controller (campaign MGameController, parkour PGameController): starts
-// the scene up, runs the game state, pays the reward and saves progress, restarts, and leaves the scene.
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
+/// <summary>
+/// Base of the level scene's game controller (campaign MGameController, parkour PGameController):
+/// starts the scene up, runs the game state, pays the reward and saves progress, restarts, and
+/// leaves the scene.
+/// </summary>
 public abstract class GameController : MonoBehaviour
 {
     public static GameController instance;
@@ -14,7 +17,9 @@ public abstract class GameController : MonoBehaviour
     public int levelID;
     public bool mapIsConfigured;
 
-    // The HUD shows lifes + 1 / maxLifes + 1; an in-game restart during gameplay uses one.
+    /// <summary>
+    /// The HUD shows lifes + 1 / maxLifes + 1; an in-game restart during gameplay uses one.
+    /// </summary>
     public int maxLifes = 2;
     public int lifes;
 
@@ -22,7 +27,9 @@ public abstract class GameController : MonoBehaviour
     public GameResult gameResult;
     public bool isAbleToRestart;
 
-    // Runs before the subclass's own start-up: instances and canvases must exist for it.
+    /// <summary>
+    /// Runs before the subclass's own start-up: instances and canvases must exist for it.
+    /// </summary>
     protected virtual void Awake()
     {
         instance = this;
@@ -38,7 +45,9 @@ public abstract class GameController : MonoBehaviour
         canvasController.Initialize();
     }
 
-    // Every Awake has run, so enemies and flags are counted before the player is spawned.
+    /// <summary>
+    /// Every Awake has run, so enemies and flags are counted before the player is spawned.
+    /// </summary>
     protected virtual void Start()
     {
         if (SceneTransition.instance != null)
@@ -68,7 +77,9 @@ public abstract class GameController : MonoBehaviour
         PlayerPrefs.Save();
     }
 
-    // Called by the first input of every stage, so only the first call changes anything.
+    /// <summary>
+    /// Called by the first input of every stage, so only the first call changes anything.
+    /// </summary>
     public virtual void StartGameplay()
     {
         if (gameState == GameState.beforeGameplay)
@@ -77,7 +88,10 @@ public abstract class GameController : MonoBehaviour
         }
     }
 
-    // Accepts the first result only; a win pays the level's reward and saves the level as completed.
+    /// <summary>
+    /// Accepts the first result only; a win pays the level's reward and saves the level as
+    /// completed.
+    /// </summary>
     public virtual bool EndGameplay(GameResult result)
     {
         if (gameState == GameState.ended)
@@ -117,7 +131,9 @@ public abstract class GameController : MonoBehaviour
         }
     }
 
-    // Back to the start stage: the restart event, every stage loadable again, map events reset.
+    /// <summary>
+    /// Back to the start stage: the restart event, every stage loadable again, map events reset.
+    /// </summary>
     public virtual void InGameRestart()
     {
         if (!isAbleToRestart || gameState == GameState.ended)
@@ -171,7 +187,9 @@ public abstract class GameController : MonoBehaviour
         LeaveScene(() => SceneManager.LoadScene(sceneName));
     }
 
-    // The next level is opened for play even if it was still locked.
+    /// <summary>
+    /// The next level is opened for play even if it was still locked.
+    /// </summary>
     public void NextLevel()
     {
         LevelInfo next = GameData.instance.GetLevelInfo(levelID + 1);
@@ -185,14 +203,18 @@ public abstract class GameController : MonoBehaviour
         LeaveScene(() => SceneManager.LoadScene(next.sceneName));
     }
 
-    // The menu is build index 0.
+    /// <summary>
+    /// The menu is build index 0.
+    /// </summary>
     public virtual void GotoMenu()
     {
         LeaveScene(() => SceneManager.LoadScene(0));
     }
 
-    // Normal time again (pause and slow motion run on the time scale), then the load behind the
-    // scene transition when there is one.
+    /// <summary>
+    /// Normal time again (pause and slow motion run on the time scale), then the load behind the
+    /// scene transition when there is one.
+    /// </summary>
     void LeaveScene(System.Action load)
     {
         SinglentonMonoBehaviour<SlowmotionManager>.instance.ResetTimeScale();

@@ -12,14 +12,18 @@ public class GameData : SinglentonMonoBehaviour<GameData>
     public static float winAddRewardedModifier = 1f;
     public static int moneyRoundPercistence = 10;
     public static int startMoney = 500;
-    // How many of the first stunts a new player owns, set in the first cells.
+    /// <summary>
+    /// How many of the first stunts a new player owns, set in the first cells.
+    /// </summary>
     public static int startStuntsCount = 2;
 
     private const string CURRENT_WEAPON_KEY = "current-weapon";
 
     public LevelsGroup[] levels;
     public List<StuntInfo> stuntsInfo = new List<StuntInfo>();
-    // Every weapon of the weapon menu except "none".
+    /// <summary>
+    /// Every weapon of the weapon menu except "none".
+    /// </summary>
     public List<string> weaponNames = new List<string>();
     public string[] outfitItemsPropertiesNames = { "bullet_protection", "collision_protection", "weight", "agility" };
 

@@ -1,4 +1,7 @@
-// Game-wide state of a level scene: what GameController is doing, which mode runs and how it ended.
+/// <summary>
+/// Game-wide state of a level scene: what GameController is doing, which mode runs and how it
+/// ended.
+/// </summary>
 public enum GameState
 {
     beforeGameplay,

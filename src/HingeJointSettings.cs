@@ -1,6 +1,8 @@
 using UnityEngine;
 
-// A template for a hinge made at runtime; a struct, so "s = template; s.x = ..." edits a copy.
+/// <summary>
+/// A template for a hinge made at runtime; a struct, so "s = template; s.x = ..." edits a copy.
+/// </summary>
 [System.Serializable]
 public struct HingeJointSettings
 {

@@ -1,4 +1,6 @@
-// Scene objects that put themselves back when the player restarts from the start stage.
+/// <summary>
+/// Scene objects that put themselves back when the player restarts from the start stage.
+/// </summary>
 public interface ILevelRestartable
 {
     void OnLevelRestart();

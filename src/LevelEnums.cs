@@ -1,5 +1,7 @@
-// Level progress and menu button enums. LevelState is saved as an int under "level-progress"+levelID;
-// every completed state is at or above completed1Stars.
+/// <summary>
+/// Level progress and menu button enums. LevelState is saved as an int under
+/// "level-progress"+levelID; every completed state is at or above completed1Stars.
+/// </summary>
 public enum LevelState
 {
     locked = 0,

@@ -1,8 +1,10 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// One outfit item of the shop. ID = type index * 100 + index in the type; the properties are in
-// the fixed order bullet protection, collision protection, weight, agility.
+/// <summary>
+/// One outfit item of the shop. ID = type index * 100 + index in the type; the properties are in
+/// the fixed order bullet protection, collision protection, weight, agility.
+/// </summary>
 [System.Serializable]
 public class OutfitItemData
 {

@@ -1,6 +1,9 @@
-// A physics vehicle: the motion input (0..1) drives its wheels, or pushes the body when it has none.
 using UnityEngine;
 
+/// <summary>
+/// A physics vehicle: the motion input (0..1) drives its wheels, or pushes the body when it has
+/// none.
+/// </summary>
 public class PVehicle : MonoBehaviour
 {
     public Rigidbody mainBodyRB;

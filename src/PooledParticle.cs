@@ -1,7 +1,9 @@
 using UnityEngine;
 
-// Base of the particle effects EffectsManager keeps in pools: a summoned particle plays and goes
-// back to its pool (inactive) when its life time is over.
+/// <summary>
+/// Base of the particle effects EffectsManager keeps in pools: a summoned particle plays and goes
+/// back to its pool (inactive) when its life time is over.
+/// </summary>
 public class PooledParticle : MonoBehaviour
 {
     public float lifeTime = 1f;

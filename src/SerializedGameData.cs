@@ -1,4 +1,7 @@
-// Save keys of the generated parkour / knockout level grid (value 0 locked, 1 unlocked, 2 completed).
+/// <summary>
+/// Save keys of the generated parkour / knockout level grid (value 0 locked, 1 unlocked, 2
+/// completed).
+/// </summary>
 public class SerializedGameData
 {
     public static readonly SerializedGameData instance = new SerializedGameData();

@@ -1,4 +1,6 @@
-// Shop item states; the ints are saved in PlayerPrefs.
+/// <summary>
+/// Shop item states; the ints are saved in PlayerPrefs.
+/// </summary>
 public enum OutfitItemPurchaseState
 {
     locked = 0,

@@ -127,7 +127,9 @@ public class ShopStuntButton : MonoBehaviour, IPointerDownHandler, IPointerUpHan
         MoveTo(startCellPosition);
     }
 
-    // Back in the shop the button takes the pointer again.
+    /// <summary>
+    /// Back in the shop the button takes the pointer again.
+    /// </summary>
     public void ReturnToStartPosition()
     {
         EnableRaycastTargets(true);

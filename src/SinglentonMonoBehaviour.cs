@@ -1,6 +1,9 @@
-// Base of the scene singletons: instance finds the scene's object of type T, or creates one on first use.
 using UnityEngine;
 
+/// <summary>
+/// Base of the scene singletons: instance finds the scene's object of type T, or creates one on
+/// first use.
+/// </summary>
 public class SinglentonMonoBehaviour<T> : MonoBehaviour where T : MonoBehaviour
 {
     private static T _instance;

@@ -1,8 +1,10 @@
-// Slow motion: eases Time.timeScale down to a target, holds it (for a time, until StopSlowmotion, or
-// until the end trigger returns true), then eases it back to 1. Runs in real time.
 using System;
 using UnityEngine;
 
+/// <summary>
+/// Slow motion: eases Time.timeScale down to a target, holds it (for a time, until StopSlowmotion,
+/// or until the end trigger returns true), then eases it back to 1. Runs in real time.
+/// </summary>
 public class SlowmotionManager : SinglentonMonoBehaviour<SlowmotionManager>
 {
     public class SlowmotionParams
@@ -14,7 +16,9 @@ public class SlowmotionManager : SinglentonMonoBehaviour<SlowmotionManager>
         public Func<bool> endTrigger;
         public bool useSound = true;
 
-        // Without arguments: a pause that lasts until StopSlowmotion.
+        /// <summary>
+        /// Without arguments: a pause that lasts until StopSlowmotion.
+        /// </summary>
         public SlowmotionParams()
         {
         }
@@ -27,7 +31,9 @@ public class SlowmotionManager : SinglentonMonoBehaviour<SlowmotionManager>
             this.outTime = outTime;
         }
 
-        // With an end trigger the hold lasts until the trigger returns true.
+        /// <summary>
+        /// With an end trigger the hold lasts until the trigger returns true.
+        /// </summary>
         public SlowmotionParams(float timeScale, float inTime, float holdTime, float outTime, Func<bool> endTrigger)
             : this(timeScale, inTime, holdTime, outTime)
         {
@@ -62,7 +68,9 @@ public class SlowmotionManager : SinglentonMonoBehaviour<SlowmotionManager>
         }
     }
 
-    // Ignored while canStopSlowmotion is false.
+    /// <summary>
+    /// Ignored while canStopSlowmotion is false.
+    /// </summary>
     public void StopSlowmotion()
     {
         if (canStopSlowmotion && current != null && phase != Phase.easeOut)
@@ -71,7 +79,9 @@ public class SlowmotionManager : SinglentonMonoBehaviour<SlowmotionManager>
         }
     }
 
-    // Back to normal time at once, whatever runs (used when leaving the scene).
+    /// <summary>
+    /// Back to normal time at once, whatever runs (used when leaving the scene).
+    /// </summary>
     public void ResetTimeScale()
     {
         current = null;

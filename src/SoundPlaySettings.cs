@@ -1,6 +1,8 @@
 using UnityEngine;
 
-// How EffectsManager plays one sound.
+/// <summary>
+/// How EffectsManager plays one sound.
+/// </summary>
 public class SoundPlaySettings
 {
     public float pitch = 1f;

@@ -1,4 +1,6 @@
-// States and kinds of the level stages (run, jump, ladder, vehicle) and of their flags.
+/// <summary>
+/// States and kinds of the level stages (run, jump, ladder, vehicle) and of their flags.
+/// </summary>
 public enum StageState
 {
     none,

@@ -1,6 +1,9 @@
-// The flag shown at a run or jump stage; its active graphics are visible while the stage is current.
 using UnityEngine;
 
+/// <summary>
+/// The flag shown at a run or jump stage; its active graphics are visible while the stage is
+/// current.
+/// </summary>
 public class StageFlag : MonoBehaviour
 {
     public StageFlagState state;

@@ -38,7 +38,9 @@ public enum ControllTorqueType
     hanging
 }
 
-// Saved as an int ("jointParamsValue", slider default 6); member names equal the preset names.
+/// <summary>
+/// Saved as an int ("jointParamsValue", slider default 6); member names equal the preset names.
+/// </summary>
 public enum JointsParamsState
 {
     weak_6_joint,

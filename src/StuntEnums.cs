@@ -1,4 +1,7 @@
-// Stunt shop states; the purchase state is saved as an int ("purchase_"+name == 1 means purchased).
+/// <summary>
+/// Stunt shop states; the purchase state is saved as an int ("purchase_"+name == 1 means
+/// purchased).
+/// </summary>
 public enum StuntPurchaseState
 {
     notPurchased = 0,

@@ -1,4 +1,6 @@
-// One stunt of the shop; GameData keeps the list and the shop changes it in place.
+/// <summary>
+/// One stunt of the shop; GameData keeps the list and the shop changes it in place.
+/// </summary>
 [System.Serializable]
 public class StuntInfo
 {

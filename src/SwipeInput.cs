@@ -1,4 +1,3 @@
-// Detects horizontal and vertical swipes of the mouse and reports them through onSwipe.
 using System;
 using UnityEngine;
 
@@ -15,11 +14,16 @@ public class SwipeAction
     public SwipeDirection direction;
 }
 
+/// <summary>
+/// Detects horizontal and vertical swipes of the mouse and reports them through onSwipe.
+/// </summary>
 public class SwipeInput : MonoBehaviour
 {
     public event Action<SwipeAction> onSwipe;
 
-    // Minimum travel in pixels for a press-drag-release to count as a swipe.
+    /// <summary>
+    /// Minimum travel in pixels for a press-drag-release to count as a swipe.
+    /// </summary>
     public float minSwipeDistance = 50f;
 
     private Vector3 startPosition;

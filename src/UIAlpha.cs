@@ -1,10 +1,12 @@
-// Fades every UI Graphic under an object: a fade-in activates the object first, a fade-out deactivates it
-// at the end. A new fade on the same object replaces the running one.
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
+/// <summary>
+/// Fades every UI Graphic under an object: a fade-in activates the object first, a fade-out
+/// deactivates it at the end. A new fade on the same object replaces the running one.
+/// </summary>
 public static class UIAlpha
 {
     public static void Lerp(GameObject target, bool show, float duration = 0.3f, bool unscaledTime = true)
@@ -24,7 +26,10 @@ public static class UIAlpha
     }
 }
 
-// Runs the fades of one object; keeps the authored alpha of each Graphic so fades can be interrupted.
+/// <summary>
+/// Runs the fades of one object; keeps the authored alpha of each Graphic so fades can be
+/// interrupted.
+/// </summary>
 public class UIAlphaFade : MonoBehaviour
 {
     public float factor = 1f;

@@ -1,7 +1,9 @@
-// Button states, pointer delegates and dialog button settings shared by the UI classes.
 using UnityEngine;
 using UnityEngine.EventSystems;
 
+/// <summary>
+/// Button states, pointer delegates and dialog button settings shared by the UI classes.
+/// </summary>
 public enum UIButtonState
 {
     none,

@@ -1,5 +1,3 @@
-// Fades a UI group between two alphas (cross-promo notifications); the root is activated for a fade-in
-// and deactivated after a fade-out.
 using UnityEngine;
 
 public class FadeSettings
@@ -12,6 +10,10 @@ public class FadeSettings
     public bool activateRoot;
 }
 
+/// <summary>
+/// Fades a UI group between two alphas (cross-promo notifications); the root is activated for a
+/// fade-in and deactivated after a fade-out.
+/// </summary>
 public class UIFader : SinglentonMonoBehaviour<UIFader>
 {
     public void Fade(FadeSettings s)

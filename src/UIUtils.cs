@@ -1,7 +1,9 @@
-// UI tween helpers: click bounce and appear (scale) animations that ignore the time scale.
 using System.Collections.Generic;
 using UnityEngine;
 
+/// <summary>
+/// UI tween helpers: click bounce and appear (scale) animations that ignore the time scale.
+/// </summary>
 public class UIUtils : SinglentonMonoBehaviour<UIUtils>
 {
     public static float ButtonClickTweenDuration = 0.06f;
@@ -20,8 +22,10 @@ public class UIUtils : SinglentonMonoBehaviour<UIUtils>
             .setUpdateType(GoUpdateType.TimeScaleIndependentUpdate);
     }
 
-    // Refused (false) while an animation started here still runs on the same target, so repeated
-    // clicks do not stack bounces.
+    /// <summary>
+    /// Refused (false) while an animation started here still runs on the same target, so repeated
+    /// clicks do not stack bounces.
+    /// </summary>
     public bool StartAnimation(Transform target, float duration, GoTweenConfig config)
     {
         GoTween running;
@@ -33,7 +37,9 @@ public class UIUtils : SinglentonMonoBehaviour<UIUtils>
         return true;
     }
 
-    // Replaces any running tween on the target.
+    /// <summary>
+    /// Replaces any running tween on the target.
+    /// </summary>
     public void StartDefaultAppearAnimation(Transform target, Vector3 fromScale, Vector3 toScale, float duration)
     {
         Go.killAllTweensWithTarget(target);

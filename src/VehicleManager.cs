@@ -1,4 +1,3 @@
-// Spawns the vehicle of a vehicle stage from its named composition and joins the rider's ragdoll to it.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -16,6 +15,10 @@ public class VehicleComposition
     public List<PVehicle> vehicles;
 }
 
+/// <summary>
+/// Spawns the vehicle of a vehicle stage from its named composition and joins the rider's ragdoll
+/// to it.
+/// </summary>
 public class VehicleManager : MonoBehaviour
 {
     public List<VehicleComposition> compositions;

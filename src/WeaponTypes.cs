@@ -12,7 +12,9 @@ public enum EnemyWeapnControllerState
     attacking
 }
 
-// Clock of shoot and reload delays: scaledTime (Time.time) or realTime (Time.unscaledTime).
+/// <summary>
+/// Clock of shoot and reload delays: scaledTime (Time.time) or realTime (Time.unscaledTime).
+/// </summary>
 public enum WeaponTimingType
 {
     scaledTime,
