@@ -117,6 +117,7 @@ public static class LevelScene
         foreach (ThingData f in data.flags)
         {
             GameObject go = PlayerPrefab.Obj("Flag" + flags.Count, null);
+            go.layer = LayerMask.NameToLayer("Ignore Raycast"); // triggers the weapons' rays pass
             go.transform.position = new Vector3(f.x, f.y, 0);
             go.AddComponent<BoxCollider>().isTrigger = true;
             GameFlag flag = go.AddComponent<GameFlag>();
@@ -214,10 +215,18 @@ public static class LevelScene
                 HangClimbLadder climb = PlayerPrefab.Obj("stageClimbTransition", go.transform).AddComponent<HangClimbLadder>();
                 climb.targetStage = ladder;
                 Wiring.Fill(climb);
+                // The climb starts when a hand grabs the ladder: a grabbable trigger along it.
+                climb.grabTrigger.gameObject.layer = LayerMask.NameToLayer("grabable");
+                BoxCollider grab = climb.grabTrigger.gameObject.AddComponent<BoxCollider>();
+                grab.isTrigger = true;
+                grab.size = new Vector3(0.5f, s.length * ladder.ladderUnitLength, 1);
+                grab.center = new Vector3(0, s.length * ladder.ladderUnitLength / 2, 0);
                 ladder.stageClimbTransition = climb;
                 ladder.nextStageController = ladder;
                 Wiring.Fill(ladder);
                 ladder.nextStageController = null;
+                ladder.grabCollidersHolder.layer = LayerMask.NameToLayer("grabable");
+                ladder.grabCollidersAreTriggers = true;
                 ladder.ConfigureLadder(ladder.ladderLength); // the editor's ladder set-up
                 stage = ladder;
                 break;
@@ -257,6 +266,7 @@ public static class LevelScene
     static void EnterTrigger(StageController stage, Transform parent)
     {
         GameObject go = PlayerPrefab.Obj("EnterTrigger_" + stage.name, parent);
+        go.layer = LayerMask.NameToLayer("Ignore Raycast");
         go.transform.position = stage.transform.position;
         BoxCollider box = go.AddComponent<BoxCollider>();
         box.isTrigger = true;
@@ -282,6 +292,7 @@ public static class LevelScene
     static void MapEventAt(EventData e)
     {
         GameObject go = PlayerPrefab.Obj("MapEvent", null);
+        go.layer = LayerMask.NameToLayer("Ignore Raycast");
         go.transform.position = new Vector3(e.x, e.y, 0);
         BoxCollider box = go.AddComponent<BoxCollider>();
         box.isTrigger = true;

@@ -293,6 +293,7 @@ public static class PlayerPrefab
         {
             RifleWeapon g = go.AddComponent<RifleWeapon>();
             g.shootMask = shootable;
+            g.damage = 40;
             g.shotSoundName = "rifle_shot";
             g.bulletLine = Obj("bulletLine", go.transform).AddComponent<LineRenderer>();
             s = g;
