@@ -267,7 +267,7 @@ public static class GameHost
         return null;
     }
 
-    // The "screen": every active button and text under a canvas, by hierarchy path.
+    // The "screen": every active button, text, slider and health bar under a canvas, by hierarchy path, then the world.
     public static string Show()
     {
         StringBuilder sb = new StringBuilder();
@@ -279,17 +279,86 @@ public static class GameHost
                 ShowTree(root.transform, root.name, sb);
             }
         }
+        World(sb);
         return sb.ToString();
+    }
+
+    // The level's world as the camera shows it: the player's body (the animated one while it plays, else the
+    // ragdoll), each enemy, and the scenery that moves.
+    static void World(StringBuilder sb)
+    {
+        SPlayer player = SPlayer.instance;
+        if (player != null && player.gameObject.activeInHierarchy)
+        {
+            SController c = player.controller;
+            ISLimbsHolder body = Body(c);
+            Transform spine = SUtils.GetLimb(body, "spine0").GetTransform();
+            sb.Append('\n').Append(Path(player.transform)).Append(": at ").Append(At(spine.position)).Append(", angle ").Append(Angle(spine.eulerAngles.z));
+            if (player.condition == SCondition.dead) sb.Append(", dead");
+            else sb.Append(", health ").Append(Num(player.health)).Append('/').Append(Num(player.maxHealth));
+            Animator anim = c.animationController.anim;
+            if (anim.enabled && anim.stateName.Length > 0) sb.Append(", playing ").Append(anim.stateName);
+            List<OutfitItem> items = body.GetCurrentEquipedItems();
+            if (items != null && items.Count > 0) sb.Append(", wears ").Append(string.Join(", ", items.ConvertAll(i => i.name.Replace("(Clone)", ""))));
+        }
+        foreach (SEnemy e in UnityEngine.Object.FindObjectsOfType<SEnemy>())
+        {
+            sb.Append('\n').Append(Path(e.transform)).Append(": at ").Append(At(SUtils.GetLimb(Body(e.controller), "spine0").GetTransform().position));
+            if (e.condition == SCondition.dead) sb.Append(", dead");
+            else sb.Append(", health ").Append(Num(e.health)).Append('/').Append(Num(e.maxHealth));
+            // The world bar's strip is built at width 1: its width is the fill.
+            if (e.healthbar.aboveSpriteRenderer.enabled) sb.Append(", health bar ").Append(Fill(e.healthbar.t.localScale.x));
+        }
+        foreach (MovingPlatform m in UnityEngine.Object.FindObjectsOfType<MovingPlatform>()) sb.Append('\n').Append(Path(m.transform)).Append(": at ").Append(At(m.transform.position));
+        foreach (BasicRotation r in UnityEngine.Object.FindObjectsOfType<BasicRotation>()) sb.Append('\n').Append(Path(r.transform)).Append(": angle y ").Append(Angle(r.transform.eulerAngles.y));
+        foreach (MoveTexture m in UnityEngine.Object.FindObjectsOfType<MoveTexture>()) sb.Append('\n').Append(Path(m.transform)).Append(": offset ").Append(Fill(m.GetComponent<Renderer>().material.GetTextureOffset("_MainTex").x));
+        foreach (Cannon k in UnityEngine.Object.FindObjectsOfType<Cannon>()) sb.Append('\n').Append(Path(k.transform)).Append(": angle ").Append(Angle(k.cannonRotationAnchor.eulerAngles.z));
+        foreach (LaserSight l in UnityEngine.Object.FindObjectsOfType<LaserSight>()) sb.Append('\n').Append(Path(l.transform)).Append(": from ").Append(At(l.line.GetPosition(0))).Append(" to ").Append(At(l.line.GetPosition(1)));
+    }
+
+    static ISLimbsHolder Body(SController c)
+    {
+        return c.controllerState == SCState.animation ? (ISLimbsHolder)c.animationController : c.physicsController;
+    }
+
+    static string Path(Transform t)
+    {
+        return t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
+    }
+
+    static string At(Vector3 p)
+    {
+        return string.Format(CultureInfo.InvariantCulture, "{0:0.00} {1:0.00}", p.x, p.y);
+    }
+
+    // Degrees from -180 to 180.
+    static string Angle(float degrees)
+    {
+        return Num(Mathf.DeltaAngle(0, Mathf.Round(degrees)));
+    }
+
+    static string Num(float v)
+    {
+        return v.ToString("0.##", CultureInfo.InvariantCulture);
+    }
+
+    static string Fill(float v)
+    {
+        return v.ToString("0.00", CultureInfo.InvariantCulture);
     }
 
     static void ShowTree(Transform t, string path, StringBuilder sb)
     {
         Button b = t.GetComponent<Button>();
         Image image = t.GetComponent<Image>();
-        string look = (image != null && image.enabled ? Tint(image.color) : "") + Scale(t);
+        string look = (image != null && image.enabled ? Tint(image.color) + (image.sprite != null && !string.IsNullOrEmpty(image.sprite.name) ? ", sprite " + image.sprite.name : "") : "") + Scale(t);
         if (b != null && b.enabled) sb.Append('\n').Append(path).Append(b.interactable ? " [button" : " [button, off").Append(look).Append(']');
         else if (t.GetComponent<UIButton>() != null) sb.Append('\n').Append(path).Append(" [hold button]");
         else if (image != null && look.Length > 0) sb.Append('\n').Append(path).Append(" [image").Append(look).Append(']');
+        Slider slider = t.GetComponent<Slider>();
+        if (slider != null && slider.enabled) sb.Append('\n').Append(path).Append(" [slider, value ").Append(Num(slider.value)).Append(']');
+        UIHealthbar bar = t.GetComponent<UIHealthbar>();
+        if (bar != null) sb.Append('\n').Append(path).Append(" [health bar, fill ").Append(Fill(HudFill(bar))).Append(']');
         Text text = t.GetComponent<Text>();
         if (text != null && text.enabled && text.text.Length > 0) sb.Append('\n').Append(path).Append(": ").Append(text.text).Append(b == null && Scale(t).Length > 0 ? " [" + Scale(t).Substring(2) + "]" : "");
         for (int i = 0; i < t.childCount; i++)
@@ -297,6 +366,14 @@ public static class GameHost
             Transform ch = t.GetChild(i);
             if (ch.gameObject.activeSelf) ShowTree(ch, path + "/" + ch.name, sb);
         }
+    }
+
+    // The strip's height over the bar's own, as drawn: none once the bar hides its strip.
+    static float HudFill(UIHealthbar bar)
+    {
+        RectTransform strip = bar.healthbarStrip;
+        if (!strip.gameObject.activeInHierarchy || !strip.GetComponent<Image>().enabled) return 0;
+        return strip.sizeDelta.y / ((RectTransform)bar.transform).sizeDelta.y;
     }
 
     // The colour of a tinted image (white, the default, says nothing), by name where it has one.

@@ -392,7 +392,8 @@ public static class LevelScene
         ig.jointParamsStateSlider.onValueChanged.AddListener(ig.JointParamsStateSlider);
         int cells = Math.Max(cc.stuntShopCanvas.stuntCells.Count, 4);
         ig.inGameStuntButtons = new InGameStuntButton[cells];
-        ig.stuntIcons = new StuntIcon[0];
+        // Blank icons, each named after its stunt.
+        ig.stuntIcons = Content.Stunts().ConvertAll(s => new StuntIcon { stuntName = s.technicalStuntName, stuntSprite = Icon(s.technicalStuntName) }).ToArray();
         for (int i = 0; i < cells; i++)
         {
             ig.inGameStuntButtons[i] = UI("stuntButton" + i, ig.transform).AddComponent<InGameStuntButton>();
@@ -428,6 +429,9 @@ public static class LevelScene
         {
             part.SetParent(g.pauseGroup.transform, false);
         }
+        // The strip fills its bar, which keeps the full size; the bar scales the strip's height.
+        ((RectTransform)g.healthbar.transform).sizeDelta = new Vector2(20, 200);
+        g.healthbar.healthbarStrip.sizeDelta = new Vector2(20, 200);
         g.healthbar.healthbarStrip.gameObject.AddComponent<Image>();
         g.winGroup.SetActive(false);
         g.loseGroup.SetActive(false);
@@ -451,6 +455,13 @@ public static class LevelScene
         }
         Shops.Build(cc);
         return cc;
+    }
+
+    static Sprite Icon(string name)
+    {
+        Sprite sprite = Sprite.Create(new Texture2D(8, 8), new Rect(0, 0, 8, 8), new Vector2(0.5f, 0.5f));
+        sprite.name = name;
+        return sprite;
     }
 
     static GameObject UI(string name, Transform parent)
