@@ -1,8 +1,11 @@
 // Base of the tests that run the game as the host starts it: a fresh data folder, a reset engine, the menu scene loaded.
 // (Tests run one at a time: parallelization is disabled by the assembly attribute in RuleTests.cs.)
 using System;
+using System.Globalization;
 using System.IO;
+using System.Text.RegularExpressions;
 using UnityEngine;
+using Xunit;
 
 public abstract class GameTest : IDisposable
 {
@@ -28,4 +31,12 @@ public abstract class GameTest : IDisposable
     protected static GameObject Find(string path) { return GameHost.Find(path); }
 
     protected static T Find<T>(string path) where T : Component { return GameHost.Find(path).GetComponent<T>(); }
+
+    // The number `show` prints right after the text matching `before`, e.g. "platform: at 25.00 " for the platform's height.
+    protected static float Number(string show, string before)
+    {
+        Match m = Regex.Match(show, before + "(-?[0-9.]+)");
+        Assert.True(m.Success, "no '" + before + "' in:\n" + show);
+        return float.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture);
+    }
 }

@@ -201,30 +201,28 @@ public class HazardTests : GameTest
     public void H5_PlatformLaserTextureRotationAndImpactSound()
     {
         Run("load Level2");
-        Transform platform = Find("platform").transform;
         Wait(1);
-        Assert.True(platform.position.y > 0.5f);
+        Assert.True(Number(Run("show"), "\nplatform: at 25.00 ") > 0.5f);
         Wait(1.3f);
-        Assert.True(platform.position.y > 2.9f);
+        Assert.True(Number(Run("show"), "\nplatform: at 25.00 ") > 2.9f);
         Wait(2.4f);
-        Assert.True(platform.position.y < 0.1f);
+        Assert.True(Number(Run("show"), "\nplatform: at 25.00 ") < 0.1f);
 
+        // A wall in the laser's way, where a level would place one.
         Run("load Level4");
         GameObject wall = new GameObject("wall");
         wall.layer = LayerMask.NameToLayer("ground");
         wall.AddComponent<BoxCollider>();
         wall.transform.position = new Vector3(25, 8, 0);
         Wait(0.5f);
-        LineRenderer line = Find<LineRenderer>("laser");
-        Assert.Equal(new Vector3(18, 8, 0), line.GetPosition(0));
-        Assert.Equal(24.5f, line.GetPosition(1).x, 2);
+        Assert.Contains("\nlaser: from 18.00 8.00 to 24.50 8.00", Run("show"));
 
         Run("load Level3");
         Wait(1);
-        Assert.True(Find<Renderer>("texture").material.GetTextureOffset("_MainTex").x > 0.09f);
-        Input.SetAxis("Mouse X", 2);
+        Assert.True(Number(Run("show"), "\ntexture: offset ") > 0.09f);
+        Run("axis \"Mouse X\" 2");
         Run("hold Mouse0");
-        Assert.NotEqual(Quaternion.identity, Find("rotation").transform.rotation);
+        Assert.NotEqual(0f, Number(Run("show"), "\nrotation: angle y "));
         Run("release Mouse0");
 
         SPhysicsLimb limb = Limb("spine0");

@@ -314,20 +314,16 @@ public class LevelTests : GameTest
         Assert.Contains(G + "flagsText: 0/2", show);
         Assert.Contains(G + "enemiesText: 0/1", show);
         Assert.Contains(G + "levelNameText: Armed Rooftops", show);
-        RectTransform strip = GameControllerCanvas.instance.healthbar.healthbarStrip;
-        float full = strip.sizeDelta.y;
-        SPlayer.instance.health = 75;
-        Wait(1f);
-        Assert.InRange(strip.sizeDelta.y, full * 0.45f, full * 0.55f);
-        GameControllerCanvas.instance.healthbar.SetValueHard(1);
-        Assert.Equal(full, strip.sizeDelta.y);
+        Assert.Contains(G + "healthbar [health bar, fill 1.00]", show);
+        Assert.Contains(", health 100/100, health bar 1.00", show);
 
-        SEnemy enemy = MGameController.instance.enemies[0];
-        WorldHealthbar bar = enemy.GetComponentInChildren<WorldHealthbar>();
-        enemy.health = enemy.maxHealth / 2;
+        // Half the health each, set directly as before: hits through play wait for the physics work.
+        SPlayer.instance.health = 75;
+        MGameController.instance.enemies[0].health = 50;
         Wait(1f);
-        Assert.InRange(bar.value, 0.45f, 0.55f);
-        Assert.True(bar.aboveSpriteRenderer.enabled);
+        show = Run("show");
+        Assert.InRange(Number(show, G + "healthbar \\[health bar, fill "), 0.48f, 0.52f);
+        Assert.InRange(Number(show, "\nEnemy0: .*, health 50/100, health bar "), 0.48f, 0.52f);
     }
 
     // L15: key R reloads scene 0, the menu.

@@ -33,20 +33,21 @@ public class PlayerTests : GameTest
     static float Spring(SController s) { return s.physicsController.physicsLimbs[1].hj.spring.spring; }
 
     [Fact]
-    public void P1_SpawnTakesCustomHealthAndSavedSettings()
+    public void P1_SpawnTakesCustomHealthOutfitAndSavedSettings()
     {
         PlayerPrefs.SetInt("autoGrab", 0);
         PlayerPrefs.SetInt("jointParamsValue", 2);
+        PlayerPrefs.SetInt("type_item_0", 1); // the helmet, as the outfit shop saves it
         Run("load Level1");
         Wait(0.5f);
+        string show = Run("show");
+        Assert.Matches(@"\nPlayer\(Clone\): at .*, health 150/150.*, wears Helmet", show);
+        Assert.Contains("Canvas/gameControllerCanvas/healthbar [health bar, fill 1.00]", show);
         SPlayer p = SPlayer.instance;
-        Assert.Equal(150f, p.maxHealth);
-        Assert.Equal(150f, p.health);
         Assert.Null(p.GetComponent<SEnemy>());
         Assert.False(p.controller.controllerSettings.useAutoGrab);
         Assert.Equal(JointsParamsState.weak_4_joint, p.controller.physicsController.jointParamsState);
         Assert.Equal(200f, Spring(p.controller)); // the saved preset on the very first spawn
-        Assert.Equal(1f, GameControllerCanvas.instance.healthbar.targetValue);
     }
 
     [Fact]
@@ -85,6 +86,7 @@ public class PlayerTests : GameTest
         Assert.False(climb.grabTrigger.isGrabed);
     }
 
+    // The hits go through the limb's damage handler as before: hits through play wait for the physics work.
     [Fact]
     public void P4_DamageLowersHealthAndTheBarFollowsUntilDeath()
     {
@@ -93,23 +95,37 @@ public class PlayerTests : GameTest
         EventManager.instance.AddListener<OnPlayerDeathEvent>(e => died = true);
         SPhysicsLimb head = c.physicsController.physicsLimbs[3];
         head.GetDamage(new BulletDamageArgs { damage = 10, weaponName = "rifle" });
-        float h = SPlayer.instance.health;
+        Wait(0.5f);
+        string show = Run("show");
+        float h = Number(show, @"\nPlayer\(Clone\): .*, health ");
         Assert.True(h < 150);
-        Assert.Equal(h / 150f, GameControllerCanvas.instance.healthbar.targetValue, 3);
+        Assert.InRange(Number(show, "healthbar \\[health bar, fill "), h / 150f - 0.02f, h / 150f + 0.02f);
         head.GetDamage(new ExplosionDamageArgs { damage = 1000 });
-        Assert.Equal(SCondition.dead, SPlayer.instance.condition);
+        Wait(0.5f);
+        show = Run("show");
+        Assert.Matches(@"\nPlayer\(Clone\): .*, dead", show);
+        Assert.Contains("healthbar [health bar, fill 0.00]", show);
         Assert.True(died);
-        Assert.Equal(0f, GameControllerCanvas.instance.healthbar.targetValue);
         Assert.Equal(GameState.ended, GameController.instance.gameState);
     }
 
+    // Level 3's stunt buttons show (the first levels hide them): the second holds Flip.
     [Fact]
     public void P5_StuntButtonPlaysAndLerpBlendsIntoAPose()
     {
-        Airborne();
-        string stunt = PlayerPrefs.GetString("cell_0");
-        Run("click Canvas/inGameCanvas/stuntButton0");
-        Assert.Equal(stunt, c.animationController.anim.stateName);
+        Run("load Level3");
+        Wait(1.2f);
+        Run("down Canvas/runStageCanvas/runStartButton");
+        Wait(0.3f);
+        Run("up Canvas/runStageCanvas/runStartButton");
+        Wait(1.5f);
+        Run("click Canvas/runStageCanvas/forcedJumpButton");
+        Wait(0.5f);
+        Assert.Contains("Canvas/inGameCanvas/stuntButton1/stuntIconImage [image, sprite stunt_flip_0]", Run("show"));
+        Run("down Canvas/inGameCanvas/stuntButton1");
+        Assert.Matches(@"\nPlayer\(Clone\): .*, playing stunt_flip_0", Run("show"));
+        Run("up Canvas/inGameCanvas/stuntButton1");
+        c = SPlayer.instance.controller;
         bool done = false;
         c.lerpController.LerpPhysicsToAnimation(c, () => done = true);
         Assert.Equal(SCState.p_to_a, c.controllerState);

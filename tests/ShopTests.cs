@@ -73,12 +73,13 @@ public class ShopTests : GameTest
         Wait(0.5f);
         Assert.False(Find("Canvas/stuntShopCanvas").activeSelf);
         Assert.False(Find("Canvas/stuntShopCanvas/cell2/blockedGroup").activeSelf);
-        Assert.Equal("stunt_twist_0", Find<InGameStuntButton>("Canvas/inGameCanvas/stuntButton0").currentStunt);
-        Assert.False(Find("Canvas/inGameCanvas/stuntButton1").activeSelf);
 
         StartGame();
+        shown = Run("show");
+        Assert.Contains("Canvas/inGameCanvas/stuntButton0/stuntIconImage [image, sprite stunt_twist_0]", shown);
+        Assert.DoesNotContain("Canvas/inGameCanvas/stuntButton1", shown);
         Run("down Canvas/inGameCanvas/stuntButton0");
-        Assert.Equal("stunt_twist_0", SPlayer.instance.controller.animationController.anim.stateName);
+        Assert.Matches(@"\nPlayer\(Clone\): .*, playing stunt_twist_0", Run("show"));
     }
 
     [Fact]
@@ -117,8 +118,7 @@ public class ShopTests : GameTest
 
         Run("click " + O + "closeButton");
         Wait(0.5f);
-        List<OutfitItem> worn = SPlayer.instance.controller.animationController.GetCurrentEquipedItems();
-        Assert.Equal("Helmet(Clone)", Assert.Single(worn).name);
+        Assert.Matches(@"\nPlayer\(Clone\): .*, wears Helmet(\n|$)", Run("show"));
     }
 
     [Fact]
