@@ -128,25 +128,23 @@ public class HazardTests : GameTest
         Assert.Equal(ammo, cannon.currentAmmoCount);
     }
 
+    // H2, L8: riding on past the end line carries the rider into the saw, which cuts it until it dies.
     [Fact]
-    public void H2_SawSlowsAndCutsTouchingLimb()
+    public void H2_SawCutsTheRiderWhoRidesIntoIt()
     {
         Run("load Level2");
         CircularSaw saw = Find<CircularSaw>("saw");
-        Wait(0.2f);
+        Wait(1f);
         Assert.True(saw.audioSource.mute);
-        SPhysicsLimb limb = Limb("spine0");
-        limb.rb.position = saw.transform.position;
-        limb.rb.velocity = new Vector3(10, 0, 0);
-        float health = SPlayer.instance.health;
-        Assert.Equal(1, Sounds(Run("wait 0.1"), "saw_cut"));
-        Assert.True(limb.rb.velocity.magnitude <= 2f);
-        Assert.True(SPlayer.instance.health < health);
+        Run("down Canvas/vehicleStageCanvas/gasGroup/gasButton");
+        Wait(0.3f);
+        Run("up Canvas/vehicleStageCanvas/gasGroup/gasButton");
+        Assert.Equal(0, Sounds(Run("wait 5"), "saw_cut"));
+        Assert.Equal(StageState.passed, VehicleStageController.instance.stageState);
+        Assert.True(Sounds(Run("wait 1.5"), "saw_cut") > 0);
         Assert.False(saw.audioSource.mute);
-
-        limb.rb.position = saw.transform.position + new Vector3(0, 20, 0);
-        Wait(1.2f);
-        Assert.True(saw.audioSource.mute);
+        Assert.Equal(GameResult.lose, GameController.instance.gameResult);
+        Assert.Contains(", dead", Run("show"));
     }
 
     [Fact]

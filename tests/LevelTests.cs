@@ -128,28 +128,30 @@ public class LevelTests : GameTest
         }
     }
 
-    // L6: gas, then dismount at an angle passes the stage; the gas alone passes it at the end line.
+    // L6, L7: the rider stays on the bike while it rides; a dismount at an angle passes the stage and
+    // flies over the saw into the jump stage's gate, whose jump reaches the flag and wins.
     [Fact]
-    public void L6_VehicleGasRideAndDismount()
+    public void L6_VehicleGasRideDismountAndWin()
     {
         Run("load Level2");
-        Wait(1.2f);
-        VehicleStageController stage = VehicleStageController.instance;
+        Wait(1f);
         Hold(C + "vehicleStageCanvas/gasGroup/gasButton", 0.3f);
         Assert.Equal(GameState.gameplay, GameController.instance.gameState);
-        Wait(0.5f);
-        Assert.True(stage.currentVehicle.mainBodyRB.velocity.x > 0);
-        Assert.Contains("dismountGroup/dismountButton [hold button]", Run("show"));
+        float x = Number(Run("show"), "\nPlayer\(Clone\): at ");
+        Wait(3f);
+        string show = Run("show");
+        Assert.True(Number(show, "\nPlayer\(Clone\): at ") > x + 2);
+        Assert.Contains("dismountGroup/dismountButton [hold button]", show);
         Hold(C + "vehicleStageCanvas/dismountGroup/dismountButton", 0.2f);
-        Assert.Equal(StageState.passed, stage.stageState);
-        Assert.Equal(SCState.physics, SPlayer.instance.controller.controllerState);
-
-        Run("load Level2");
-        Wait(1.2f);
-        Hold(C + "vehicleStageCanvas/gasGroup/gasButton", 0.3f);
-        Wait(4f);
         Assert.Equal(StageState.passed, VehicleStageController.instance.stageState);
-        Assert.False(Shown(C + "vehicleStageCanvas"));
+        Assert.Equal(SCState.physics, SPlayer.instance.controller.controllerState);
+        Wait(2f);
+        Assert.Equal(StageState.active, JumpStageController.instance.stageState);
+        Hold(C + "jumpStageCanvas/jumpStartButton", 0.3f);
+        Wait(2.5f);
+        Assert.Equal(GameResult.win, GameController.instance.gameResult);
+        Assert.Equal(750, Economy.instance.money);
+        Assert.Contains(G + "flagsText: 1/1", Run("show"));
     }
 
     // L8: the player's death ends gameplay with the lose screen.

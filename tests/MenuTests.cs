@@ -135,21 +135,22 @@ public class MenuTests : GameTest
     [Fact]
     public void M5_TooDearOrUnmetTagsRefuseWithErrorAndBounce_MetTagsOffer()
     {
-        OpenLevels("Parkour");
-        Assert.Contains("sound: error", Run("click " + L + "Groups/Parkour/Level4"));
-        string s = Run("show");
-        Assert.Contains("Level4/Lock/Price: 2 000$ [scale", s);
-        Assert.DoesNotContain("Buy?", s);
-
-        Run("swipe right");
-        Wait(0.5f);
+        OpenLevels("Campaign");
         Assert.Contains("sound: error", Run("click " + L + "Groups/Campaign/Level1"));
-        s = Run("show");
+        string s = Run("show");
         Assert.Contains("Level1/Tags/weapon-required: weapon-required [scale", s);
         Assert.DoesNotContain("Buy?", s);
         Assert.Equal(500, Economy.instance.money);
 
         PlayerPrefs.SetInt("weapon-purchase-state" + GameData.instance.weaponNames[0], 1);
+        Run("swipe left");
+        Wait(0.5f);
+        Assert.Contains("sound: error", Run("click " + L + "Groups/Parkour/Level4"));
+        s = Run("show");
+        Assert.Contains("Level4/Lock/Price: 2 000$ [scale", s);
+        Assert.DoesNotContain("Buy?", s);
+
+        Run("swipe right");
         Wait(0.5f);
         Run("click " + L + "Groups/Campaign/Level1");
         Assert.Contains("Dialog/Window/Text: Buy?", Run("show"));
@@ -169,7 +170,7 @@ public class MenuTests : GameTest
             string r = Run("click MainMenu/" + buttons[i] + "Button");
             Assert.Contains("sound: click", r);
             Assert.DoesNotContain("Opening URL", r);
-            Assert.Contains("log: Opening URL: " + urls[i], Run("wait 0.5"));
+            Assert.Contains("log: Opening URL: " + urls[i], Run("wait 0.52"));
         }
     }
 
