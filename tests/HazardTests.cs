@@ -128,25 +128,6 @@ public class HazardTests : GameTest
         Assert.Equal(ammo, cannon.currentAmmoCount);
     }
 
-    // H2, L8: riding on past the end line carries the rider into the saw, which cuts it until it dies.
-    [Fact]
-    public void H2_SawCutsTheRiderWhoRidesIntoIt()
-    {
-        Run("load Level2");
-        CircularSaw saw = Find<CircularSaw>("saw");
-        Wait(1f);
-        Assert.True(saw.audioSource.mute);
-        Run("down Canvas/vehicleStageCanvas/gasGroup/gasButton");
-        Wait(0.3f);
-        Run("up Canvas/vehicleStageCanvas/gasGroup/gasButton");
-        Assert.Equal(0, Sounds(Run("wait 5"), "saw_cut"));
-        Assert.Equal(StageState.passed, VehicleStageController.instance.stageState);
-        Assert.True(Sounds(Run("wait 1.5"), "saw_cut") > 0);
-        Assert.False(saw.audioSource.mute);
-        Assert.Equal(GameResult.lose, GameController.instance.gameResult);
-        Assert.Contains(", dead", Run("show"));
-    }
-
     [Fact]
     public void H3_BulletDetonatesBarrelWhichChainsPushesAndDamages()
     {

@@ -137,10 +137,12 @@ public class LevelTests : GameTest
         Wait(1f);
         Hold(C + "vehicleStageCanvas/gasGroup/gasButton", 0.3f);
         Assert.Equal(GameState.gameplay, GameController.instance.gameState);
-        float x = Number(Run("show"), "\nPlayer\(Clone\): at ");
+        Rigidbody bike = VehicleStageController.instance.currentVehicle.mainBodyRB;
+        float x = bike.position.x;
         Wait(3f);
         string show = Run("show");
-        Assert.True(Number(show, "\nPlayer\(Clone\): at ") > x + 2);
+        Assert.True(bike.position.x > x + 2);
+        Assert.True(SPlayer.instance.controller.physicsController.physicsLimbs[0].t.position.x > x + 2); // the rider on it
         Assert.Contains("dismountGroup/dismountButton [hold button]", show);
         Hold(C + "vehicleStageCanvas/dismountGroup/dismountButton", 0.2f);
         Assert.Equal(StageState.passed, VehicleStageController.instance.stageState);

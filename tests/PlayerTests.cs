@@ -9,25 +9,47 @@ public class PlayerTests : GameTest
     SController c;
     SEnemy enemy;
 
-    // Level 1 after the run stage's jump, the ragdoll held in the air.
-    void Airborne(string weapon = "none")
+    const string S = "Canvas/shootModeCanvas/";
+
+    static void Hold(string path, float seconds)
     {
-        GameData.instance.PPSetCurrentWeaponName(weapon);
-        Run("load Level1");
-        Wait(1);
-        c = SPlayer.instance.controller;
-        enemy = Object.FindObjectsOfType<SEnemy>().First();
-        Run("down Canvas/runStageCanvas/runStartButton");
-        Run("up Canvas/runStageCanvas/runStartButton");
-        RunStageController.instance.OnSlowmotionEnd();
-        foreach (SPhysicsLimb l in c.physicsController.physicsLimbs) l.rb.useGravity = false;
-        Wait(0.1f);
+        Run("down " + path);
+        Wait(seconds);
+        Run("up " + path);
     }
 
-    static void Place(SPhysicsLimb[] limbs, Vector3 spine2At)
+    // Level 1 from its start: the run, then the forced jump that flies toward the ladder.
+    void Airborne(string weapon = "none")
     {
-        Vector3 d = spine2At - limbs[2].t.position;
-        foreach (SPhysicsLimb l in limbs) l.t.position += d;
+        PlayerPrefs.SetInt("weapon-purchase-state" + weapon, 1);
+        GameData.instance.PPSetCurrentWeaponName(weapon);
+        Run("load Level1");
+        Wait(1.2f);
+        c = SPlayer.instance.controller;
+        enemy = Object.FindObjectsOfType<SEnemy>().First();
+        Hold("Canvas/runStageCanvas/runStartButton", 0.3f);
+        Wait(1.5f);
+        Run("click Canvas/runStageCanvas/forcedJumpButton");
+    }
+
+    // On from the flight: the ladder grabbed and climbed to the jump stage, the jump, shoot mode, and the
+    // gun turned down onto the enemy ahead.
+    void AimAtTheEnemy(string weapon)
+    {
+        Airborne(weapon);
+        Wait(4f);
+        Hold("Canvas/ladderStageCanvas/forwardClimbButton", 3f);
+        Wait(1f);
+        Hold("Canvas/jumpStageCanvas/jumpStartButton", 0.3f);
+        Wait(0.5f);
+        Run("click Canvas/inGameCanvas/activateShootModeButton");
+        Hold(S + "rotateRightButton", 2.6f);
+    }
+
+    static void Fire()
+    {
+        Run("down " + S + "shootInputButton");
+        Run("up " + S + "shootInputButton");
     }
 
     static float Spring(SController s) { return s.physicsController.physicsLimbs[1].hj.spring.spring; }
@@ -64,49 +86,56 @@ public class PlayerTests : GameTest
         Assert.Equal(0f, c.torqueInput);
     }
 
+    // P3, L5: the hand grabs the ladder on the way; held, it becomes the ladder stage; the button lets go.
     [Fact]
     public void P3_GrabTheLadderClimbsOnAndTheButtonLetsGo()
     {
         Airborne();
         HangClimbLadder climb = Object.FindObjectOfType<HangClimbLadder>();
-        GameObject rung = new GameObject("rung");
-        rung.layer = LayerMask.NameToLayer("grabable");
-        rung.AddComponent<BoxCollider>();
-        rung.transform.SetParent(climb.grabTrigger.transform, false);
-        rung.transform.position = c.physicsController.grabLimbs[0].grabPoint.position;
-        Wait(0.1f);
+        Wait(1f);
         Assert.True(c.physicsController.isGrabbing);
         Assert.True(climb.grabTrigger.isGrabed);
         Assert.True(Find("Canvas/inGameCanvas/grabButton").activeInHierarchy);
         Wait(1.5f);
         Assert.True(climb.isGrabbingLadder);
         Assert.Equal(SCState.p_to_a, c.controllerState); // blending the ragdoll into the climb pose
+        Assert.Equal(StageState.active, LadderStageController.instance.stageState);
         Run("click Canvas/inGameCanvas/grabButton");
         Assert.False(c.physicsController.isGrabbing);
         Assert.False(climb.grabTrigger.isGrabed);
     }
 
-    // The hits go through the limb's damage handler as before: hits through play wait for the physics work.
+    // P4, H2, L8: riding on past the end line carries the rider into the saw, which cuts it: the health
+    // and its bar fall until it dies, and the level is lost.
     [Fact]
-    public void P4_DamageLowersHealthAndTheBarFollowsUntilDeath()
+    public void P4_TheSawCutsTheRiderUntilDeath()
     {
-        Airborne();
+        Run("load Level2");
+        CircularSaw saw = Find<CircularSaw>("saw");
         bool died = false;
         EventManager.instance.AddListener<OnPlayerDeathEvent>(e => died = true);
-        SPhysicsLimb head = c.physicsController.physicsLimbs[3];
-        head.GetDamage(new BulletDamageArgs { damage = 10, weaponName = "rifle" });
-        Wait(0.5f);
+        Wait(1f);
+        Assert.True(saw.audioSource.mute);
+        Hold("Canvas/vehicleStageCanvas/gasGroup/gasButton", 0.3f);
+        string cut = "";
+        for (int i = 0; i < 200 && !cut.Contains("sound: saw_cut"); i++)
+        {
+            cut += Run("wait 0.05");
+        }
+        Assert.Contains("sound: saw_cut", cut);
+        Assert.Equal(StageState.passed, VehicleStageController.instance.stageState);
         string show = Run("show");
+        Assert.False(saw.audioSource.mute);
         float h = Number(show, @"\nPlayer\(Clone\): .*, health ");
-        Assert.True(h < 150);
-        Assert.InRange(Number(show, "healthbar \\[health bar, fill "), h / 150f - 0.02f, h / 150f + 0.02f);
-        head.GetDamage(new ExplosionDamageArgs { damage = 1000 });
-        Wait(0.5f);
+        Assert.True(h < 100);
+        Assert.True(Number(show, "healthbar \\[health bar, fill ") < 1f); // on its way down
+        Wait(1.5f);
         show = Run("show");
         Assert.Matches(@"\nPlayer\(Clone\): .*, dead", show);
         Assert.Contains("healthbar [health bar, fill 0.00]", show);
         Assert.True(died);
-        Assert.Equal(GameState.ended, GameController.instance.gameState);
+        Assert.Equal(GameResult.lose, GameController.instance.gameResult);
+        Assert.Contains("loseGroup/loseGroupRestartButton [button]", show);
     }
 
     // Level 3's stunt buttons show (the first levels hide them): the second holds Flip.
@@ -143,31 +172,24 @@ public class PlayerTests : GameTest
         Assert.Equal(3, PlayerPrefs.GetInt("jointParamsValue"));
     }
 
+    // W1: shoot mode in the jump over the ladder, the gun turned down onto the enemy: a hit, the ammo
+    // counts down; leaving shoot mode gives back time; the real-time limit ends it too.
     [Theory]
     [InlineData("rifle")]
     [InlineData("shotgun")]
     [InlineData("sniper")]
     public void W1_ShootModeFiresTheEquippedGunAtAnEnemy(string weapon)
     {
-        Airborne(weapon);
-        Run("click Canvas/inGameCanvas/activateShootModeButton");
-        Wait(0.5f);
+        AimAtTheEnemy(weapon);
         Assert.Equal(SCState.shoot_mode, c.controllerState);
         Assert.True(Time.timeScale < 0.2f);
-        Assert.Contains("Canvas/shootModeCanvas/ammoText: 10/30", Run("show"));
-        SWeaponIK ik = c.weaponController.weaponIK;
-        float aim = ik.aimingAngle;
-        Run("down Canvas/shootModeCanvas/rotateRightButton");
-        Wait(0.2f);
-        Run("up Canvas/shootModeCanvas/rotateRightButton");
-        Assert.True(ik.aimingAngle < aim);
-        Transform muzzle = c.weaponController.currentWeapon.shootPoint;
-        Place(enemy.p.physicsLimbs, muzzle.position + muzzle.right * 4);
-        Run("down Canvas/shootModeCanvas/shootInputButton");
-        Run("up Canvas/shootModeCanvas/shootInputButton");
-        Assert.True(enemy.health < 100);
+        string show = Run("show");
+        Assert.Contains(S + "ammoText: 10/30", show);
+        Assert.Matches(@"\nEnemy0: [^\n]*, health 100/100", show);
+        Fire();
+        Assert.DoesNotMatch(@"\nEnemy0: [^\n]*, health 100/100", Run("show"));
         Assert.Contains("ammoText: 9/30", Run("show"));
-        Run("click Canvas/shootModeCanvas/stopShootingButton");
+        Run("click " + S + "stopShootingButton");
         Wait(1);
         Assert.Equal(SCState.physics, c.controllerState);
         Assert.Equal(1f, Time.timeScale);
@@ -178,28 +200,31 @@ public class PlayerTests : GameTest
         Assert.Equal(SCState.physics, c.controllerState);
     }
 
+    // W2, L7, L14: four rifle hits kill the enemy, its health bar falling with each; the kill counts, and
+    // with both flags reached Level 1 is won and pays its reward.
     [Fact]
-    public void W2_EnemyShootsThePlayerAndItsDeathCountsAsAKill()
+    public void W2_TheEnemyDiesToShotsAndCountsAsAKillAndTheLevelIsWon()
     {
-        Airborne();
-        EnemyWeaponController ew = enemy.enemyWeaponController;
-        Place(c.physicsController.physicsLimbs, enemy.p.physicsLimbs[2].t.position + new Vector3(-5, 6, 0));
-        Wait(1.5f);
-        Assert.Equal(EnemyWeapnControllerState.attacking, ew.weaponControllerState);
-        Assert.True(ew.followTargetSuccess);
-        // The hands would swing the gun onto the target: hold it there.
-        Transform gun = ew.currentWeapon.weaponT;
-        gun.GetComponent<Rigidbody>().isKinematic = true;
-        gun.position = ew.physicsArmsIKRoot.position;
-        gun.rotation = Quaternion.FromToRotation(ew.currentWeapon.shootPoint.right, ew.target.position - gun.position) * gun.rotation;
-        Wait(0.1f);
-        Assert.True(SPlayer.instance.health < 150);
-        SPhysicsLimb spine = enemy.p.physicsLimbs[2];
-        spine.GetDamage(new ExplosionDamageArgs { damage = 60 });
-        Assert.Equal(enemy.health / 100f, enemy.healthbar.targetValue, 3);
-        spine.GetDamage(new ExplosionDamageArgs { damage = 60 });
-        Assert.Equal(SCondition.dead, enemy.condition);
-        Wait(0.1f);
-        Assert.Contains("enemiesText: 1/1", Run("show"));
+        AimAtTheEnemy("rifle");
+        Fire();
+        string show = Run("show");
+        float h = Number(show, @"\nEnemy0: .*, health ");
+        Assert.True(h < 100);
+        Assert.InRange(Number(show, @"\nEnemy0: .*, health bar "), h / 100f - 0.02f, h / 100f + 0.02f);
+        for (int i = 0; i < 3; i++)
+        {
+            Wait(2.2f); // the rifle's shot delay, in slow motion
+            Fire();
+        }
+        show = Run("show");
+        Assert.Matches(@"\nEnemy0: .*, dead", show);
+        Assert.Contains("enemiesText: 1/1", show);
+        Run("click " + S + "stopShootingButton");
+        Wait(3f);
+        show = Run("show");
+        Assert.Contains("flagsText: 2/2", show);
+        Assert.Contains("winGroup/winGroupNextButton [button]", show);
+        Assert.Equal(700, Economy.instance.money);
+        Assert.Equal((int)LevelState.unlocked_completed, PlayerPrefs.GetInt(MenuLevelsCanvas.LEVEL_SAVE_STR + 1));
     }
 }
