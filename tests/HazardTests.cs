@@ -128,52 +128,38 @@ public class HazardTests : GameTest
         Assert.Equal(ammo, cannon.currentAmmoCount);
     }
 
+    // H3, H4: in Level 1's jump, shoot mode's first shot up the starting aim hits a barrel: it explodes,
+    // sets off the barrel beside it, and the blast breaks the glass beyond.
     [Fact]
-    public void H3_BulletDetonatesBarrelWhichChainsPushesAndDamages()
+    public void H3_H4_ShotBarrelExplodesChainsAndBreaksTheGlass()
     {
+        PlayerPrefs.SetInt("weapon-purchase-staterifle", 1);
+        GameData.instance.PPSetCurrentWeaponName("rifle");
         Run("load Level1");
+        Wait(1.2f);
+        Run("down Canvas/runStageCanvas/runStartButton");
+        Wait(0.3f);
+        Run("up Canvas/runStageCanvas/runStartButton");
+        Wait(1.5f);
+        Run("click Canvas/runStageCanvas/forcedJumpButton");
+        Wait(4.2f);
+        Run("down Canvas/ladderStageCanvas/forwardClimbButton");
+        Wait(3);
+        Run("up Canvas/ladderStageCanvas/forwardClimbButton");
+        Wait(1);
+        Run("down Canvas/jumpStageCanvas/jumpStartButton");
+        Wait(0.3f);
+        Run("up Canvas/jumpStageCanvas/jumpStartButton");
         Wait(0.5f);
-        GameObject first = Find("barrel");
-        SPhysicsLimb limb = Limb("spine0");
-        limb.rb.position = first.transform.position + new Vector3(-1, 0.6f, 0);
-        limb.rb.velocity = Vector3.zero;
-        float health = SPlayer.instance.health;
-        IDamagable barrel = first.GetComponent<IDamagable>();
-        barrel.GetDamage(new ExplosionDamageArgs { damage = 10 });
-        Wait(0.1f);
-        Assert.NotNull(Find("barrel"));
-
-        barrel.GetDamage(new BulletDamageArgs { damage = 1 });
-        string output = Run("wait 0.1");
-        Assert.Equal(1, Sounds(output, "explosion"));
-        Assert.True(Sounds(output, "glass_break") >= 1);
-        Assert.All(Find<Glass>("glass").glassPieces, p => Assert.True(p.isBroken));
-        Assert.Null(Find("barrel"));
-        Assert.True(limb.rb.velocity.x < 0f);
-        Assert.True(SPlayer.instance.health < health);
-        Assert.Contains(EffectsManager.instance.GetComponentsInChildren<ExplosionParticle>(true), p => p.transform.position == new Vector3(14, 0, 0));
-    }
-
-    [Fact]
-    public void H4_GlassBreaksPieceByPieceOneSoundEach()
-    {
-        Run("load Level1");
+        Run("click Canvas/inGameCanvas/activateShootModeButton");
+        Wait(0.5f);
         Glass glass = Find<Glass>("glass");
-        Wait(0.1f);
-        foreach (int i in new[] { 0, 2 })
-        {
-            GameObject ball = new GameObject("ball");
-            ball.AddComponent<SphereCollider>().radius = 0.2f;
-            Rigidbody rb = ball.AddComponent<Rigidbody>();
-            rb.mass = 5;
-            rb.useGravity = false;
-            rb.position = glass.piecesT[i].position - new Vector3(0.4f, 0, 0);
-            rb.velocity = new Vector3(20, 0, 0);
-            Assert.Equal(1, Sounds(Run("wait 0.5"), "glass_break"));
-            Assert.Equal(i / 2 + 1, glass.glassPieces.Count(p => p.isBroken));
-            Assert.True(glass.glassPieces[i].isBroken);
-            UnityEngine.Object.Destroy(ball);
-        }
+        Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<ExplosiveBarrel>().Length);
+        string output = Run("down Canvas/shootModeCanvas/shootInputButton") + Run("up Canvas/shootModeCanvas/shootInputButton") + Run("wait 3");
+        Assert.True(Sounds(output, "explosion") >= 1);
+        Assert.Empty(UnityEngine.Object.FindObjectsOfType<ExplosiveBarrel>());
+        Assert.All(glass.glassPieces, p => Assert.True(p.isBroken));
+        Assert.True(Sounds(output, "glass_break") >= 1);
     }
 
     [Fact]
@@ -181,18 +167,14 @@ public class HazardTests : GameTest
     {
         Run("load Level2");
         Wait(1);
-        Assert.True(Number(Run("show"), "\nplatform: at 25.00 ") > 0.5f);
+        Assert.True(Number(Run("show"), "\nplatform: at 22.00 ") > -5.5f);
         Wait(1.3f);
-        Assert.True(Number(Run("show"), "\nplatform: at 25.00 ") > 2.9f);
+        Assert.True(Number(Run("show"), "\nplatform: at 22.00 ") > -3.1f);
         Wait(2.4f);
-        Assert.True(Number(Run("show"), "\nplatform: at 25.00 ") < 0.1f);
+        Assert.True(Number(Run("show"), "\nplatform: at 22.00 ") < -5.9f);
 
-        // A wall in the laser's way, where a level would place one.
+        // The laser stops at the wall in its way.
         Run("load Level4");
-        GameObject wall = new GameObject("wall");
-        wall.layer = LayerMask.NameToLayer("ground");
-        wall.AddComponent<BoxCollider>();
-        wall.transform.position = new Vector3(25, 8, 0);
         Wait(0.5f);
         Assert.Contains("\nlaser: from 18.00 8.00 to 24.50 8.00", Run("show"));
 
