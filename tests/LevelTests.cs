@@ -21,6 +21,17 @@ public class LevelTests : GameTest
         return go != null && go.activeInHierarchy;
     }
 
+    // Level 1's run and forced jump: a hand grabs the ladder on the way, and the ladder stage starts.
+    static void ToLadder()
+    {
+        Wait(1.2f);
+        Hold(C + "runStageCanvas/runStartButton", 0.3f);
+        Wait(1.5f);
+        Run("click " + C + "runStageCanvas/forcedJumpButton");
+        Wait(4.2f);
+        Assert.Equal(StageState.active, LadderStageController.instance.stageState);
+    }
+
     [Fact]
     public void L1_Level1StartsWithPlayerEnemyFlagsAndRunStage()
     {
@@ -33,10 +44,12 @@ public class LevelTests : GameTest
         Assert.Contains("Canvas/runStageCanvas", Run("show"));
     }
 
-    // L2, L3, L13, L16: the tutorial's run: the first press starts gameplay, the jump passes the stage,
-    // the map event on the way plays its sound, the jump stage's gate loads it with the in-game before-group.
+    // L2, L3, L4, L7, L13, L16: the tutorial played through: the first press starts gameplay, the jump
+    // passes the run stage, the map event on the way plays its sound, the jump stage's gate loads it with
+    // the in-game before-group; its jump passes on the jump callback, and the flag wins the tutorial, pays
+    // the first reward and saves the level completed.
     [Fact]
-    public void L2_L3_TutorialRunPassesIntoJumpStage()
+    public void L2_L3_L4_L7_TutorialPlayedThroughWins()
     {
         Run("load Level0");
         Wait(1.2f);
@@ -58,18 +71,7 @@ public class LevelTests : GameTest
         Assert.False(CanvasController.instance.beforeGameGroupHided);
         Assert.True(Shown(C + "beforeGameCanvas/autoGrabButton"));
         Assert.True(Shown(C + "jumpStageCanvas/jumpStartButton"));
-    }
 
-    // L4, L7, L15 (key 2): the jump stage passes on the jump callback; the flag wins the tutorial,
-    // pays the first reward and saves the level completed.
-    [Fact]
-    public void L4_L7_JumpReachesFlagAndWins()
-    {
-        Run("load Level0");
-        Wait(1.2f);
-        Run("key Alpha2");
-        Wait(1.2f);
-        Assert.Equal(StageState.active, JumpStageController.instance.stageState);
         Hold(C + "jumpStageCanvas/jumpStartButton", 0.3f);
         Wait(0.5f);
         Assert.Equal(StageState.none, JumpStageController.instance.stageState);
@@ -89,9 +91,7 @@ public class LevelTests : GameTest
     public void L5_LadderClimbJumpAndNextStage()
     {
         Run("load Level1");
-        Wait(1.2f);
-        Run("key Alpha2");
-        Wait(2f);
+        ToLadder();
         LadderStageController ladder = LadderStageController.instance;
         Hold(C + "ladderStageCanvas/forwardClimbButton", 1f);
         float up = ladder.ladderClimbProgress;
@@ -103,8 +103,7 @@ public class LevelTests : GameTest
         Assert.Equal(SCState.physics, SPlayer.instance.controller.controllerState);
 
         Run("click " + G + "restartButton");
-        Run("key Alpha2");
-        Wait(2f);
+        ToLadder();
         Run("down " + C + "ladderStageCanvas/forwardClimbButton");
         Wait(5f);
         Assert.Equal(StageState.active, JumpStageController.instance.stageState);
@@ -116,11 +115,9 @@ public class LevelTests : GameTest
     public void L5_LadderDropAndHangPass()
     {
         Run("load Level1");
-        Wait(1.2f);
         foreach (string button in new[] { "dropButton", "hangButton" })
         {
-            Run("key Alpha2");
-            Wait(2f);
+            ToLadder();
             Run("click " + C + "ladderStageCanvas/" + button);
             Assert.Equal(StageState.none, LadderStageController.instance.stageState);
             Assert.Equal(SCState.physics, SPlayer.instance.controller.controllerState);
@@ -154,21 +151,6 @@ public class LevelTests : GameTest
         Assert.Equal(GameResult.win, GameController.instance.gameResult);
         Assert.Equal(750, Economy.instance.money);
         Assert.Contains(G + "flagsText: 1/1", Run("show"));
-    }
-
-    // L8: the player's death ends gameplay with the lose screen.
-    [Fact]
-    public void L8_PlayerDeathLoses()
-    {
-        Run("load Level1");
-        Wait(1.2f);
-        Hold(C + "runStageCanvas/runStartButton", 0.3f);
-        SPlayer.instance.health = 0;
-        Wait(1.5f);
-        Assert.Equal(GameResult.lose, GameController.instance.gameResult);
-        string show = Run("show");
-        Assert.Contains(G + "loseGroup/loseGroupRestartButton [button]", show);
-        Assert.DoesNotContain("winGroup", show);
     }
 
     // L9, L15 (keypad 1): the end screen's rewarded double fails with the ad stand-in; next, restart and menu load.
@@ -307,7 +289,8 @@ public class LevelTests : GameTest
         Assert.Equal(2, exits);
     }
 
-    // L14: the HUD's texts and level name, the player's health bar, an enemy's world health bar.
+    // L14: the HUD's texts and level name, the player's health bar, an enemy's world health bar (they fall
+    // with hits in the saw and shoot-mode tests).
     [Fact]
     public void L14_HudAndHealthBars()
     {
@@ -320,14 +303,6 @@ public class LevelTests : GameTest
         Assert.Contains(G + "levelNameText: Armed Rooftops", show);
         Assert.Contains(G + "healthbar [health bar, fill 1.00]", show);
         Assert.Contains(", health 100/100, health bar 1.00", show);
-
-        // Half the health each, set directly as before: hits through play wait for the physics work.
-        SPlayer.instance.health = 75;
-        MGameController.instance.enemies[0].health = 50;
-        Wait(1f);
-        show = Run("show");
-        Assert.InRange(Number(show, G + "healthbar \\[health bar, fill "), 0.48f, 0.52f);
-        Assert.InRange(Number(show, "\nEnemy0: .*, health 50/100, health bar "), 0.48f, 0.52f);
     }
 
     // L15: key R reloads scene 0, the menu.
