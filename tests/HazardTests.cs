@@ -109,20 +109,25 @@ public class HazardTests : GameTest
     public void H1_CannonTurnsTowardPhysicsPlayerAndFires()
     {
         Run("load Level4");
-        Wait(0.5f);
+        Wait(1.2f);
         Cannon cannon = Find<Cannon>("cannon");
-        GameController.instance.StartGameplay();
-        SController pc = SPlayer.instance.controller;
-        pc.controllerState = SCState.physics;
+        Assert.Contains("\ncannon: angle 180", Run("show"));
+        Run("down Canvas/runStageCanvas/runStartButton");
+        Wait(0.3f);
+        Run("up Canvas/runStageCanvas/runStartButton");
         Wait(1.5f);
+        Run("click Canvas/runStageCanvas/forcedJumpButton");
+        Wait(0.6f);
         Assert.Equal(Cannon.CannonState.attack, cannon.cannonState);
         Assert.Equal(Color.red, cannon.indicatorSprite.color);
-        Assert.InRange(cannon.currentAmmoCount, 3, 4);
+        Assert.True(cannon.currentAmmoCount < cannon.maxAmmoCount);
+        Assert.True(Number(Run("show"), "\ncannon: angle ") < -100); // turned down toward the player
         Rigidbody ball = Find<Rigidbody>("CannonBall(Clone)");
         Assert.True(ball.velocity.x < 0f && cannon.target == SPlayer.instance.controller.physicsController.physicsLimbs[SUtils.GetLimb("spine0")].GetTransform());
 
-        // Auto-selected, the player is tracked only while physics-driven (the slip: it never was).
-        pc.controllerState = SCState.animation;
+        // Auto-selected, the player is tracked only while physics-driven: not on the jump stage.
+        Wait(2.5f);
+        Assert.Equal(SCState.animation, SPlayer.instance.controller.controllerState);
         int ammo = cannon.currentAmmoCount;
         Wait(2);
         Assert.Equal(ammo, cannon.currentAmmoCount);
