@@ -51,10 +51,6 @@ public abstract class GameController : MonoBehaviour
 
     protected virtual void Update()
     {
-        if (SPlayer.instance != null)
-        {
-            InGameCanvas.instance.DoUpdate();
-        }
     }
 
     public virtual void StartGame()
@@ -171,10 +167,15 @@ public abstract class GameController : MonoBehaviour
         LeaveScene(() => SceneManager.LoadScene(sceneName));
     }
 
-    // The next level is opened for play even if it was still locked.
+    // The next level is opened for play even if it was still locked; after the last level, the menu.
     public void NextLevel()
     {
         LevelInfo next = GameData.instance.GetLevelInfo(levelID + 1);
+        if (next == null)
+        {
+            GotoMenu();
+            return;
+        }
         string key = MenuLevelsCanvas.LEVEL_SAVE_STR + next.levelID;
         if (PlayerPrefs.GetInt(key, 0) == (int)LevelState.locked)
         {

@@ -344,7 +344,7 @@ public class GameControllerCanvas : MonoBehaviour
         EffectsManager.instance.PlayClickSound();
         UIUtils.instance.StartAnimation(winGroupRewardedButton.transform, 0.1f, UIUtils.ButtonClickTweenConfig(winGroupRewardedButton.transform.localScale));
 
-        // Once set, further clicks still sound and animate but request no ad.
+        // While an answer is awaited, further clicks still sound and animate but request no ad.
         if (isGettingRewarded)
             return;
 
@@ -355,6 +355,7 @@ public class GameControllerCanvas : MonoBehaviour
             {
                 callback = result =>
                 {
+                    isGettingRewarded = false;
                     if (result == RewardedResult.complete)
                     {
                         GetMultipliedWinReward();

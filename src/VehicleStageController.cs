@@ -25,8 +25,8 @@ public class VehicleStageController : StageController {
 	void Update () {
 		
         if (stageState == StageState.active) {
-            // Compared on x only. vehicleControllBlocked makes this fire once, and after a
-            // dismount it never fires.
+            // Compared on x only. vehicleControllBlocked makes this fire once per stage entry, and
+            // not after a dismount.
             if (currentVehicle.lineCrossCheck.position.x > vehicleEndLine.position.x && !vehicleControllBlocked) {
                 BlockVehicleControll();
 
@@ -40,6 +40,11 @@ public class VehicleStageController : StageController {
         vehicleManager.EquipStickmanWithVehicle(new VehicleSpawnArgs() { compositionName = compositionName, vehicleName = vehicleName, spawnPosition = vehicleSpawnPoint.position }, SPlayer.instance.GetComponent<VehicleRider>());
         currentVehicle = vehicleManager.currentVehicle;
         CanvasController.instance.ActivateVehicleStageCanvas(true);
+        // An in-game restart enters the stage again: controls unblocked, gas shown, both buttons re-armed.
+        vehicleControllBlocked = false;
+        VehicleStageCanvas.instance.ActivateGasGroup();
+        VehicleStageCanvas.instance.GetComponentInChildren<VehicleGasButton>(true).Initialize();
+        VehicleStageCanvas.instance.GetComponentInChildren<VehicleDismountButton>(true).Initialize();
     }
 
     public override void OnResetToInitialStage() {

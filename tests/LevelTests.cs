@@ -1,4 +1,5 @@
 // Level scene jobs (JOBS.md L1-L16), typed as a user would through the host's level scenes.
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -167,7 +168,8 @@ public class LevelTests : GameTest
         Assert.DoesNotContain("winGroup", show);
     }
 
-    // L9, L15 (keypad 1): the end screen's rewarded double fails with the ad stand-in; next, restart and menu load.
+    // L9, L15 (keypad 1): the end screen's rewarded double fails with the ad stand-in, and a later press asks
+    // again; next, restart and menu load; next after the last level goes to the menu.
     [Fact]
     public void L9_EndScreenActions()
     {
@@ -176,13 +178,27 @@ public class LevelTests : GameTest
         Run("key Keypad1");
         Wait(2f);
         Assert.Equal(750, Economy.instance.money);
-        Run("click " + G + "winGroup/winGroupRewardedButton");
-        Wait(0.5f);
-        Assert.Contains("dialogText: Video error! Try later.", Run("show"));
+        for (int i = 0; i < 2; i++)
+        {
+            Run("click " + G + "winGroup/winGroupRewardedButton");
+            Wait(0.5f);
+            Assert.Contains("dialogText: Video error! Try later.", Run("show"));
+            Run("click " + C + "dialogWindow/singleButtonGroup/Button0");
+            Wait(0.5f);
+            Assert.DoesNotContain("Video error!", Run("show"));
+        }
         Assert.Equal(750, Economy.instance.money);
         Run("click " + G + "winGroup/winGroupNextButton");
         Wait(2f);
         Assert.Equal("Level3", SceneManager.GetActiveScene().name);
+
+        Run("load Level4");
+        Wait(1.2f);
+        Run("key Keypad1");
+        Wait(2f);
+        Run("click " + G + "winGroup/winGroupNextButton");
+        Wait(2f);
+        Assert.Equal("Menu", SceneManager.GetActiveScene().name);
 
         Run("load Level2");
         Wait(1.2f);
@@ -245,6 +261,18 @@ public class LevelTests : GameTest
         Assert.Equal(StageState.active, RunStageController.instance.stageState);
         Assert.Equal(RunStageController.RunStageState.none, RunStageController.instance.runStageState);
         Assert.True(Shown(C + "runStageCanvas/runStartButton"));
+
+        // On a vehicle start stage the restart brings the gas back, and the bike rides to the end line again.
+        Run("load Level2");
+        Wait(1.2f);
+        Hold(C + "vehicleStageCanvas/gasGroup/gasButton", 0.3f);
+        Wait(0.5f);
+        Run("click " + C + "gameControllerCanvas/restartButton");
+        Wait(1.5f);
+        Assert.Contains("vehicleStageCanvas/gasGroup/gasButton [hold button]", Run("show"));
+        Hold(C + "vehicleStageCanvas/gasGroup/gasButton", 0.3f);
+        Wait(4f);
+        Assert.Equal(StageState.passed, VehicleStageController.instance.stageState);
     }
 
     // L12: parkour counts a flag only during gameplay, and once; the HUD shows lifes and flags.
@@ -267,40 +295,30 @@ public class LevelTests : GameTest
         Assert.Contains(G + "lifesText: 3/3", show);
     }
 
-    // L13: enter, stay and exit run after their delay, once or again after the use delay.
+    // L13: the tutorial's flight leaves an exit event (once), crosses a stay event (again after its use delay)
+    // and enters an enter event whose sound comes after its delay.
     [Fact]
-    public void L13_MapEventRepeatRules()
+    public void L13_MapEventsFireAsThePlayerPasses()
     {
         Run("load Level0");
         Wait(1.2f);
-        MapEvent me = Object.FindObjectOfType<MapEvent>();
-        Collider limb = SPlayer.instance.controller.physicsController.physicsLimbs[0].col;
-        int fired = 0;
-        me.triggerEnterEvent.triggerEvent.actionEvent.AddListener(() => fired++);
-        me.SendMessage("OnTriggerEnter", limb);
-        Assert.Equal(0, fired);
-        Wait(0.6f);
-        Assert.Equal(1, fired);
-        me.SendMessage("OnTriggerEnter", limb);
-        Wait(0.6f);
-        Assert.Equal(1, fired);
-
-        me.triggerExitEvent.repeatType = MapEvent.EventRepeatType.multiple;
-        me.triggerExitEvent.currentEventState = MapEvent.EventState.ready_to_use;
-        me.triggerExitEvent.useDelay = 1f;
-        int exits = 0;
-        me.triggerExitEvent.triggerEvent.actionEvent = new UnityEngine.Events.UnityEvent();
-        me.triggerExitEvent.triggerEvent.actionEvent.AddListener(() => exits++);
-        me.SendMessage("OnTriggerExit", limb);
-        me.SendMessage("OnTriggerExit", limb);
-        Assert.Equal(1, exits);
-        Wait(1.1f);
-        me.SendMessage("OnTriggerExit", limb);
-        Assert.Equal(2, exits);
-        me.triggerMask = 0;
-        Wait(1.1f);
-        me.SendMessage("OnTriggerExit", limb);
-        Assert.Equal(2, exits);
+        MapEvent.MapEventTrigger enter = Object.FindObjectOfType<MapEvent>().triggerEnterEvent;
+        Hold(C + "runStageCanvas/runStartButton", 0.3f);
+        Wait(1.5f);
+        Run("click " + C + "runStageCanvas/forcedJumpButton");
+        var steps = new System.Collections.Generic.List<string>();
+        int entered = -1;
+        for (int i = 0; i < 30; i++)
+        {
+            steps.Add(Run("wait 0.1"));
+            if (entered < 0 && enter.currentEventState == MapEvent.EventState.used) entered = i;
+        }
+        System.Func<string, int> count = sound => steps.Sum(s => s.Split('\n').Count(l => l == "sound: " + sound));
+        Assert.Equal(1, count("ui_swoosh"));
+        Assert.True(count("glass_break_1") >= 2);
+        Assert.All(steps, s => Assert.True(s.Split('\n').Count(l => l == "sound: glass_break_1") <= 1));
+        Assert.Equal(1, count("ui_smash"));
+        Assert.True(steps.FindIndex(s => s.Contains("sound: ui_smash")) >= entered + 4);
     }
 
     // L14: the HUD's texts and level name, the player's health bar, an enemy's world health bar.

@@ -230,15 +230,17 @@ public class ShopTests : GameTest
         Wait(0.2f);
         Assert.Contains(I + "currentHookUsesCount: 2", Run("show"));
         HookController hook = SPlayer.instance.controller.specialEquipmentHolder.hookController;
+        // Held, the rope changes at its speed in game time (once a frame): the ratio of change to speed x time is near 1.
         System.Func<string, float> hold = button =>
         {
+            float rope = hook.hookConnection.connectedAnchor.magnitude, start = Time.time;
             Run("down " + I + button);
             Wait(0.3f);
             Run("up " + I + button);
-            return hook.hookConnection.connectedAnchor.magnitude;
+            return (hook.hookConnection.connectedAnchor.magnitude - rope) / (hook.lengthChangeSpeed * (Time.time - start));
         };
-        float rope = hook.hookConnection.connectedAnchor.magnitude, shorter = hold("hookShortenButton");
-        Assert.True(shorter < rope - 0.1f && hold("hookStretchButton") > shorter + 0.1f);
+        Assert.InRange(hold("hookShortenButton"), -1.05f, -0.8f);
+        Assert.InRange(hold("hookStretchButton"), 0.8f, 1.05f);
         Wait(1.9f);
         Assert.Contains("log: UngrabHook", Run("click " + I + "grabButton"));
     }
