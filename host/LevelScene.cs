@@ -316,8 +316,13 @@ public static class LevelScene
             }
         }
 
-        // Shop cells, paired by index with the in-game stunt buttons.
+        // Shop cells, paired by index with the in-game stunt buttons. The dragged button and the
+        // hovered cell are set in play; in a scene they start empty.
         StuntShopManager shop = cc.stuntShopCanvas;
+        UnityEngine.Object.DestroyImmediate(shop.dragedStuntButton.gameObject);
+        UnityEngine.Object.DestroyImmediate(shop.hoveredStuntCell.gameObject);
+        shop.dragedStuntButton = null;
+        shop.hoveredStuntCell = null;
         for (int i = 0; i < 4; i++)
         {
             ShopStuntInventoryCell cell = UI("cell" + i, shop.transform).AddComponent<ShopStuntInventoryCell>();
@@ -377,8 +382,9 @@ public static class LevelScene
         Join(b.autoGrabButton, b.AutoGrabButtonClick);
         Join(b.inGameAutoGrabButton, b.InGameAutoGrabButtonClick);
 
-        // In-game controls.
+        // In-game controls, with the in-game auto-grab toggle.
         InGameCanvas ig = cc.inGameCanvas;
+        b.inGameAutoGrabButton.transform.SetParent(ig.transform, false);
         Join(ig.activateHookButton, () => ig.ActivateHook(true));
         Join(ig.activateShootModeButton, () => ig.EnterShootMode(true));
         Join(ig.activateParachuteButton, () => ig.ActivateParachute(true));

@@ -49,7 +49,7 @@ public static class MenuScene
         Transform transition = TransitionPrefab(prefabs.transform);
 
         DialogWindow dialog = Dialog();
-        Rate();
+        RateDialog rate = Rate();
         Promo.Build();
 
         GameObject root = Wiring.Ui("MainMenu", null);
@@ -70,6 +70,7 @@ public static class MenuScene
         menu.vkButton = Wiring.Button("VkButton", t, menu.VkButton).gameObject;
         menu.moreGamesButton = Wiring.Button("MoreGamesButton", t, menu.MoreGamesButtonClick).gameObject;
         Wiring.Label("Text", menu.moreGamesButton.transform, "More games");
+        Wiring.Label("Text", Wiring.Button("RateButton", t, () => rate.Activate(true)).transform, "Rate us");
         menu.miniModeComingSoon = Wiring.Label("MiniModeComingSoon", t, "Mini mode: coming soon!").gameObject;
         menu.miniModeComingSoon.SetActive(false);
         menu.levelsMenu = LevelsMenu(t, menu);
@@ -117,8 +118,8 @@ public static class MenuScene
         return g;
     }
 
-    // Held by the scene; nothing in the code opens it.
-    static void Rate()
+    // Held by the scene and opened by the menu's rate button.
+    static RateDialog Rate()
     {
         GameObject go = Wiring.Ui("RateDialog", null);
         go.AddComponent<Canvas>();
@@ -140,6 +141,7 @@ public static class MenuScene
         Wiring.Button("OkButton", r.thanksGroup.transform, r.ThanksOKButtonClick);
         r.thanksGroup.SetActive(false);
         r.root.SetActive(false);
+        return r;
     }
 
     static MenuLevelsCanvas LevelsMenu(Transform parent, MainMenuCanvas menu)
@@ -211,7 +213,6 @@ public static class MenuScene
         {
             Text icon = Wiring.Label(TagNames[i], tags, TagNames[i]);
             GameObject tick = Wiring.Label("Tick", icon.transform, "met").gameObject;
-            tick.SetActive(false);
             lb.levelTagIcons[i] = new LevelTagIcon { tagName = TagNames[i], iconRect = (RectTransform)icon.transform, tick = tick };
             lb.tagsAnchoredPositions[i] = new Vector2(40f * i, 0f);
         }

@@ -122,9 +122,9 @@ public class EffectsManager : SinglentonMonoBehaviour<EffectsManager>
     }
 
     /// <summary>
-    /// Takes a free particle of type T from its pool (creating one when all are busy), places it
-    /// and, with play, runs it and hands it to onSpawn. Without play a new particle is only added
-    /// to the pool (warming).
+    /// Takes a free particle of type T from its pool (creating one when all are busy), places and
+    /// runs it and, with play, hands it to onSpawn. Without play (warming, out of view) it is busy
+    /// for its life time too, so warming a pool that is already warm adds nothing.
     /// </summary>
     public T SummonParticle<T>(Vector3 position, Quaternion rotation, Action<T> onSpawn = null, bool play = true) where T : PooledParticle
     {
@@ -135,15 +135,12 @@ public class EffectsManager : SinglentonMonoBehaviour<EffectsManager>
             particlePools.Add(typeof(T), pool);
         }
         T particle = null;
-        if (play)
+        for (int i = 0; i < pool.Count; i++)
         {
-            for (int i = 0; i < pool.Count; i++)
+            if (pool[i] != null && !pool[i].gameObject.activeSelf)
             {
-                if (pool[i] != null && !pool[i].gameObject.activeSelf)
-                {
-                    particle = (T)pool[i];
-                    break;
-                }
+                particle = (T)pool[i];
+                break;
             }
         }
         if (particle == null)
@@ -153,13 +150,10 @@ public class EffectsManager : SinglentonMonoBehaviour<EffectsManager>
         }
         particle.transform.position = position;
         particle.transform.rotation = rotation;
-        if (play)
+        particle.Play();
+        if (play && onSpawn != null)
         {
-            particle.Play();
-            if (onSpawn != null)
-            {
-                onSpawn(particle);
-            }
+            onSpawn(particle);
         }
         return particle;
     }

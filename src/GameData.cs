@@ -52,6 +52,11 @@ public class GameData : SinglentonMonoBehaviour<GameData>
         {
             PlayerPrefs.SetString("current-special-equipment", "none");
         }
+        // What the special equipment menu writes for the equipped "none", so the chooser owns it from the start.
+        if (!PlayerPrefs.HasKey("special-equipment-purchasenone"))
+        {
+            PlayerPrefs.SetInt("special-equipment-purchasenone", 2);
+        }
         List<StuntInfo> stunts = instance.stuntsInfo;
         for (int i = 0; i < startStuntsCount && i < stunts.Count; i++)
         {

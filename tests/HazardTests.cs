@@ -257,5 +257,11 @@ public class HazardTests : GameTest
         Assert.Empty(fx.GetComponentsInChildren<BloodParticle>());
         fx.SummonParticle<BloodParticle>(Vector3.zero, Quaternion.identity);
         Assert.Equal(pooled + 1, fx.GetComponentsInChildren<BloodParticle>(true).Length);
+
+        // Another visit to the menu warms the kept pools only up to what they miss.
+        Run("load Menu");
+        Wait(2);
+        Assert.Equal(pooled + 1, fx.GetComponentsInChildren<BloodParticle>(true).Length);
+        Assert.Equal(pooled, fx.GetComponentsInChildren<DustParticle>(true).Length);
     }
 }

@@ -69,7 +69,20 @@ public class MenuTests : GameTest
         Run("click " + L + "BackButton");
         Wait(0.7f);
         Assert.DoesNotContain("LevelsMenu", Run("show"));
-        Assert.Equal((int)LevelState.locked, PlayerPrefs.GetInt("level-progress4", -1));
+        Assert.Equal((int)LevelState.locked, PlayerPrefs.GetInt("level-progress10", -1));
+
+        // Back in the menu after buying the rifle in a level, Level1's weapon tag is met and shows its tick.
+        Run("load Level1");
+        Wait(0.5f);
+        Run("click Canvas/beforeGameCanvas/weaponMenuButton");
+        Wait(0.5f);
+        Run("click Canvas/weaponMenu/weapon_rifle");
+        Run("click Canvas/weaponMenu/purchaseButton");
+        Run("click Canvas/dialogWindow/doubleButtonGroup/Button1");
+        Run("load Menu");
+        Wait(1f);
+        OpenLevels();
+        Assert.Contains(L + "Groups/Campaign/Level1/Tags/weapon-required/Tick: met", Run("show"));
     }
 
     [Fact]
@@ -136,9 +149,9 @@ public class MenuTests : GameTest
     public void M5_TooDearOrUnmetTagsRefuseWithErrorAndBounce_MetTagsOffer()
     {
         OpenLevels("Parkour");
-        Assert.Contains("sound: error", Run("click " + L + "Groups/Parkour/Level4"));
+        Assert.Contains("sound: error", Run("click " + L + "Groups/Parkour/Level10"));
         string s = Run("show");
-        Assert.Contains("Level4/Lock/Price: 2 000$ [scale", s);
+        Assert.Contains("Level10/Lock/Price: 2 000$ [scale", s);
         Assert.DoesNotContain("Buy?", s);
 
         Run("swipe right");
@@ -257,7 +270,7 @@ public class MenuTests : GameTest
     [Fact]
     public void X3_RateDialogLightsStarsShowsThanksAndOnlyFiveStarsOpenTheStore()
     {
-        Find<RateDialog>("RateDialog").Activate(true);
+        Run("click MainMenu/RateButton");
         Wait(0.4f);
         Assert.DoesNotContain("Opening URL", Run("click RateDialog/Root/Stars/Star2"));
         Assert.DoesNotContain("Opening URL", Run("click RateDialog/Root/Stars/Star4"));
@@ -274,7 +287,7 @@ public class MenuTests : GameTest
         Assert.DoesNotContain("RateDialog", Run("show"));
 
         Run("load Menu");
-        Find<RateDialog>("RateDialog").Activate(true);
+        Run("click MainMenu/RateButton");
         Wait(0.4f);
         Assert.Contains("log: Opening URL: market://details?id=com.example.app", Run("click RateDialog/Root/Stars/Star4"));
     }

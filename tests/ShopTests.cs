@@ -36,6 +36,13 @@ public class ShopTests : GameTest
         Run("click Canvas/beforeGameCanvas/stuntMenuButton");
         Wait(0.5f);
 
+        // A tap in the freshly opened shop selects a stunt: its info shows and nothing is asked.
+        Run("down " + S + "stunt_stunt_twist_0");
+        string tapped = Screen("up " + S + "stunt_stunt_twist_0");
+        Assert.Contains(S + "stuntNameText: Twist", tapped);
+        Assert.DoesNotContain("dialogText", tapped);
+        Wait(0.5f);
+
         // Twist (150) dropped on the cell holding Flip: asked, bought, Flip goes back to the shop.
         Run("down " + S + "stunt_stunt_twist_0");
         Run("enter " + S + "cell1");
@@ -156,6 +163,7 @@ public class ShopTests : GameTest
         PlayerPrefs.SetInt("money", 1000);
         Run("load Level1");
         Wait(0.5f);
+        Assert.DoesNotContain("chooseNoneButton/lock", Run("show"));
         Run("click Canvas/beforeGameCanvas/specialEquipmentButton");
         Wait(0.5f);
         Run("click " + E + "equipment_jetpack");
@@ -183,12 +191,17 @@ public class ShopTests : GameTest
         Assert.Contains("Canvas/beforeGameCanvas/chooseJetpackButton/selected/Text: selected", shown);
         Assert.Contains("Canvas/beforeGameCanvas/chosedButtonUsesAmountText: 1", shown);
 
-        // Auto-grab (its buttons are hidden below level 7 by the tutorial helper): off drops the equipment.
-        BeforeGameCanvas before = Find<BeforeGameCanvas>("Canvas/beforeGameCanvas");
-        before.AutoGrabButtonClick();
+        // Auto-grab, shown from level ID 10 on: off before the game drops the equipment; the in-game toggle turns it on.
+        Run("load Level4");
+        Wait(0.5f);
+        Run("click Canvas/beforeGameCanvas/autoGrabButton");
         Assert.Equal(0, PlayerPrefs.GetInt("autoGrab"));
         Assert.Equal("none", PlayerPrefs.GetString("current-special-equipment"));
         Assert.False(SPlayer.instance.controller.controllerSettings.useAutoGrab);
+        StartGame();
+        Run("click Canvas/inGameCanvas/inGameAutoGrabButton");
+        Assert.Equal(1, PlayerPrefs.GetInt("autoGrab"));
+        Assert.True(SPlayer.instance.controller.controllerSettings.useAutoGrab);
     }
 
     [Fact]
