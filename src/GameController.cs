@@ -60,10 +60,6 @@ public abstract class GameController : MonoBehaviour
 
     protected virtual void Update()
     {
-        if (SPlayer.instance != null)
-        {
-            InGameCanvas.instance.DoUpdate();
-        }
     }
 
     public virtual void StartGame()
@@ -188,11 +184,16 @@ public abstract class GameController : MonoBehaviour
     }
 
     /// <summary>
-    /// The next level is opened for play even if it was still locked.
+    /// The next level is opened for play even if it was still locked; after the last level, the menu.
     /// </summary>
     public void NextLevel()
     {
         LevelInfo next = GameData.instance.GetLevelInfo(levelID + 1);
+        if (next == null)
+        {
+            GotoMenu();
+            return;
+        }
         string key = MenuLevelsCanvas.LEVEL_SAVE_STR + next.levelID;
         if (PlayerPrefs.GetInt(key, 0) == (int)LevelState.locked)
         {

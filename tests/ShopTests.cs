@@ -35,6 +35,13 @@ public class ShopTests : GameTest
         Run("click Canvas/beforeGameCanvas/stuntMenuButton");
         Wait(0.5f);
 
+        // A tap in the freshly opened shop selects a stunt: its info shows and nothing is asked.
+        Run("down " + S + "stunt_stunt_twist_0");
+        string tapped = Screen("up " + S + "stunt_stunt_twist_0");
+        Assert.Contains(S + "stuntNameText: Twist", tapped);
+        Assert.DoesNotContain("dialogText", tapped);
+        Wait(0.5f);
+
         // Twist (150) dropped on the cell holding Flip: asked, bought, Flip goes back to the shop.
         Run("down " + S + "stunt_stunt_twist_0");
         Run("enter " + S + "cell1");
@@ -154,6 +161,7 @@ public class ShopTests : GameTest
         PlayerPrefs.SetInt("money", 1000);
         Run("load Level1");
         Wait(0.5f);
+        Assert.DoesNotContain("chooseNoneButton/lock", Run("show"));
         Run("click Canvas/beforeGameCanvas/specialEquipmentButton");
         Wait(0.5f);
         Run("click " + E + "equipment_jetpack");
@@ -181,12 +189,17 @@ public class ShopTests : GameTest
         Assert.Contains("Canvas/beforeGameCanvas/chooseJetpackButton/selected/Text: selected", shown);
         Assert.Contains("Canvas/beforeGameCanvas/chosedButtonUsesAmountText: 1", shown);
 
-        // Auto-grab (its buttons are hidden below level 7 by the tutorial helper): off drops the equipment.
-        BeforeGameCanvas before = Find<BeforeGameCanvas>("Canvas/beforeGameCanvas");
-        before.AutoGrabButtonClick();
+        // Auto-grab, shown from level ID 10 on: off before the game drops the equipment; the in-game toggle turns it on.
+        Run("load Level4");
+        Wait(0.5f);
+        Run("click Canvas/beforeGameCanvas/autoGrabButton");
         Assert.Equal(0, PlayerPrefs.GetInt("autoGrab"));
         Assert.Equal("none", PlayerPrefs.GetString("current-special-equipment"));
         Assert.False(SPlayer.instance.controller.controllerSettings.useAutoGrab);
+        StartGame();
+        Run("click Canvas/inGameCanvas/inGameAutoGrabButton");
+        Assert.Equal(1, PlayerPrefs.GetInt("autoGrab"));
+        Assert.True(SPlayer.instance.controller.controllerSettings.useAutoGrab);
     }
 
     [Fact]
@@ -228,15 +241,17 @@ public class ShopTests : GameTest
         Wait(0.2f);
         Assert.Contains(I + "currentHookUsesCount: 2", Run("show"));
         HookController hook = SPlayer.instance.controller.specialEquipmentHolder.hookController;
+        // Held, the rope changes at its speed in game time (once a frame): the ratio of change to speed x time is near 1.
         System.Func<string, float> hold = button =>
         {
+            float rope = hook.hookConnection.connectedAnchor.magnitude, start = Time.time;
             Run("down " + I + button);
             Wait(0.3f);
             Run("up " + I + button);
-            return hook.hookConnection.connectedAnchor.magnitude;
+            return (hook.hookConnection.connectedAnchor.magnitude - rope) / (hook.lengthChangeSpeed * (Time.time - start));
         };
-        float rope = hook.hookConnection.connectedAnchor.magnitude, shorter = hold("hookShortenButton");
-        Assert.True(shorter < rope - 0.1f && hold("hookStretchButton") > shorter + 0.1f);
+        Assert.InRange(hold("hookShortenButton"), -1.05f, -0.8f);
+        Assert.InRange(hold("hookStretchButton"), 0.8f, 1.05f);
         Wait(1.9f);
         Assert.Contains("log: UngrabHook", Run("click " + I + "grabButton"));
     }
