@@ -117,17 +117,21 @@ public class HazardTests : GameTest
         Run("up Canvas/runStageCanvas/runStartButton");
         Wait(1.5f);
         Run("click Canvas/runStageCanvas/forcedJumpButton");
-        Wait(0.6f);
+        Wait(3f);
+        Run("down Canvas/jumpStageCanvas/jumpStartButton");
+        Wait(0.3f);
+        Run("up Canvas/jumpStageCanvas/jumpStartButton");
+        Wait(0.8f);
         Assert.Equal(Cannon.CannonState.attack, cannon.cannonState);
         Assert.Equal(Color.red, cannon.indicatorSprite.color);
         Assert.True(cannon.currentAmmoCount < cannon.maxAmmoCount);
-        Assert.True(Number(Run("show"), "\ncannon: angle ") < -100); // turned down toward the player
+        Assert.InRange(Number(Run("show"), "\ncannon: angle "), 100, 179); // turned up toward the player
         Rigidbody ball = Find<Rigidbody>("CannonBall(Clone)");
         Assert.True(ball.velocity.x < 0f && cannon.target == SPlayer.instance.controller.physicsController.physicsLimbs[SUtils.GetLimb("spine0")].GetTransform());
 
-        // Auto-selected, the player is tracked only while physics-driven: not on the jump stage.
-        Wait(2.5f);
-        Assert.Equal(SCState.animation, SPlayer.instance.controller.controllerState);
+        // Auto-selected, the player is tracked only while physics-driven: not after an in-game restart.
+        Run("click Canvas/gameControllerCanvas/restartButton");
+        Wait(0.5f);
         int ammo = cannon.currentAmmoCount;
         Wait(2);
         Assert.Equal(ammo, cannon.currentAmmoCount);

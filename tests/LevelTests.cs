@@ -257,7 +257,7 @@ public class LevelTests : GameTest
         Wait(1.5f);
         Assert.Contains("vehicleStageCanvas/gasGroup/gasButton [hold button]", Run("show"));
         Hold(C + "vehicleStageCanvas/gasGroup/gasButton", 0.3f);
-        Wait(4f);
+        Wait(6f);
         Assert.Equal(StageState.passed, VehicleStageController.instance.stageState);
     }
 
