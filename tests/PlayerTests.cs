@@ -154,20 +154,32 @@ public class PlayerTests : GameTest
         Run("down Canvas/inGameCanvas/stuntButton1");
         Assert.Matches(@"\nPlayer\(Clone\): .*, playing stunt_flip_0", Run("show"));
         Run("up Canvas/inGameCanvas/stuntButton1");
+        // The jump stage's gate blends the ragdoll into the stage's pose.
         c = SPlayer.instance.controller;
-        bool done = false;
-        c.lerpController.LerpPhysicsToAnimation(c, () => done = true);
-        Assert.Equal(SCState.p_to_a, c.controllerState);
-        Wait(1);
-        Assert.True(done);
+        bool blended = false;
+        for (int i = 0; i < 60 && !blended; i++)
+        {
+            Wait(0.05f);
+            blended = c.controllerState == SCState.p_to_a;
+        }
+        Assert.True(blended);
+        Wait(1.5f);
         Assert.Equal(SCState.animation, c.controllerState);
+        Assert.Equal(StageState.active, JumpStageController.instance.stageState);
     }
 
     [Fact]
     public void P6_JointSliderAppliesAndSavesThePreset()
     {
-        Airborne();
+        Run("load Level4"); // High Tower's ID shows the slider
+        Wait(1.2f);
+        Hold("Canvas/runStageCanvas/runStartButton", 0.3f);
+        Wait(1.5f);
+        Run("click Canvas/runStageCanvas/forcedJumpButton");
+        c = SPlayer.instance.controller;
+        Assert.Contains("Canvas/inGameCanvas/jointParamsStateSlider [slider, value 6]", Run("show"));
         Run("set Canvas/inGameCanvas/jointParamsStateSlider 3");
+        Assert.Contains("Canvas/inGameCanvas/jointParamsStateSlider [slider, value 3]", Run("show"));
         Assert.Equal(250f, Spring(c));
         Assert.Equal(3, PlayerPrefs.GetInt("jointParamsValue"));
     }
