@@ -212,12 +212,16 @@ public class PlayerTests : GameTest
         Assert.Equal(SCState.physics, c.controllerState);
     }
 
-    // W2, L7, L14: four rifle hits kill the enemy, its health bar falling with each; the kill counts, and
+    // W2, L7, L14: the enemy takes the flying player as its target and aims; four rifle hits kill it, its health bar falling with each; the kill counts, and
     // with both flags reached Level 1 is won and pays its reward.
     [Fact]
     public void W2_TheEnemyDiesToShotsAndCountsAsAKillAndTheLevelIsWon()
     {
         AimAtTheEnemy("rifle");
+        EnemyWeaponController ew = enemy.enemyWeaponController;
+        Assert.Equal(EnemyWeapnControllerState.attacking, ew.weaponControllerState); // the player is in its range
+        Assert.True(ew.followTargetSuccess);
+        Assert.NotEqual(0f, ew.aimingAngle);
         Fire();
         string show = Run("show");
         float h = Number(show, @"\nEnemy0: .*, health ");
