@@ -95,24 +95,31 @@ public static class MenuScene
         GameObject go = Wiring.Ui("Dialog", null);
         go.AddComponent<Canvas>();
         DialogWindow d = go.AddComponent<DialogWindow>();
-        d.canvasRoot = Wiring.Ui("Window", go.transform);
-        d.rectRoot = d.canvasRoot;
-        d.dialogText = Wiring.Label("Text", d.canvasRoot.transform, "");
-        d.defaultYesColor = Color.green;
-        d.defaultNoColor = Color.red;
-        d.defaultNeutralColor = Color.white;
-        d.singleButtonGroup = ButtonGroup("Single", d.canvasRoot.transform, 1);
-        d.doubleButtonGroup = ButtonGroup("Double", d.canvasRoot.transform, 2);
-        d.canvasRoot.SetActive(false);
+        GameObject window = Wiring.Ui("Window", go.transform);
+        d.dialogText = Wiring.Label("Text", window.transform, "");
+        Dialog(d, window, Wiring.Ui("Single", window.transform), Wiring.Ui("Double", window.transform));
+        window.SetActive(false);
         return d;
     }
 
-    static DialogWindow.DialogButtonGroup ButtonGroup(string name, Transform parent, int count)
+    // The dialog's window, colours and button groups, as the menu and the level scenes hold them.
+    public static void Dialog(DialogWindow d, GameObject window, GameObject single, GameObject pair)
     {
-        DialogWindow.DialogButtonGroup g = new DialogWindow.DialogButtonGroup { groupRoot = Wiring.Ui(name, parent), buttons = new List<DialogButton>() };
+        d.canvasRoot = window;
+        d.rectRoot = window;
+        d.defaultYesColor = Color.green;
+        d.defaultNoColor = Color.red;
+        d.defaultNeutralColor = Color.white;
+        d.singleButtonGroup = ButtonGroup(single, 1);
+        d.doubleButtonGroup = ButtonGroup(pair, 2);
+    }
+
+    static DialogWindow.DialogButtonGroup ButtonGroup(GameObject root, int count)
+    {
+        DialogWindow.DialogButtonGroup g = new DialogWindow.DialogButtonGroup { groupRoot = root, buttons = new List<DialogButton>() };
         for (int i = 0; i < count; i++)
         {
-            Button b = Wiring.Button("Button" + i, g.groupRoot.transform, null);
+            Button b = Wiring.Button("Button" + i, root.transform, null);
             g.buttons.Add(new DialogButton { buttonComponent = b, buttonImage = b.GetComponent<Image>(), buttonText = Wiring.Label("Text", b.transform, "") });
         }
         return g;

@@ -61,21 +61,9 @@ public static class Shops
 
     static void Dialog(DialogWindow d)
     {
-        d.canvasRoot = d.gameObject;
-        d.rectRoot = d.gameObject;
-        d.defaultYesColor = Color.green;
-        d.defaultNoColor = Color.red;
-        d.defaultNeutralColor = Color.white;
-        foreach (DialogWindow.DialogButtonGroup g in new[] { d.singleButtonGroup, d.doubleButtonGroup })
-        {
-            int count = g == d.singleButtonGroup ? 1 : 2;
-            g.groupRoot.name = count == 1 ? "singleButtonGroup" : "doubleButtonGroup";
-            for (int i = 0; i < count; i++)
-            {
-                Button b = Wiring.Button("Button" + i, g.groupRoot.transform, null);
-                g.buttons.Add(new DialogButton { buttonComponent = b, buttonImage = b.GetComponent<Image>(), buttonText = Wiring.Label("Text", b.transform, "") });
-            }
-        }
+        d.singleButtonGroup.groupRoot.name = "singleButtonGroup";
+        d.doubleButtonGroup.groupRoot.name = "doubleButtonGroup";
+        MenuScene.Dialog(d, d.gameObject, d.singleButtonGroup.groupRoot, d.doubleButtonGroup.groupRoot);
     }
 
     static void Stunts(CanvasController cc, Transform prefabs)
