@@ -321,7 +321,7 @@ public static class LevelScene
         {
             if (!f.IsStatic && typeof(Component).IsAssignableFrom(f.FieldType))
             {
-                Component c = UI(f.Name, root.transform).AddComponent(f.FieldType);
+                Component c = Wiring.Ui(f.Name, root.transform).AddComponent(f.FieldType);
                 Wiring.Fill(c);
                 f.SetValue(cc, c);
             }
@@ -336,14 +336,14 @@ public static class LevelScene
         shop.hoveredStuntCell = null;
         for (int i = 0; i < 4; i++)
         {
-            ShopStuntInventoryCell cell = UI("cell" + i, shop.transform).AddComponent<ShopStuntInventoryCell>();
+            ShopStuntInventoryCell cell = Wiring.Ui("cell" + i, shop.transform).AddComponent<ShopStuntInventoryCell>();
             Wiring.Fill(cell);
             shop.stuntCells.Add(cell);
         }
 
         foreach (StuntInfo stunt in Content.Stunts())
         {
-            ShopStuntButton button = UI("stunt_" + stunt.technicalStuntName, shop.transform).AddComponent<ShopStuntButton>();
+            ShopStuntButton button = Wiring.Ui("stunt_" + stunt.technicalStuntName, shop.transform).AddComponent<ShopStuntButton>();
             button.stuntName = stunt.technicalStuntName;
             Wiring.Fill(button);
             shop.stuntButtons.Add(button);
@@ -360,10 +360,10 @@ public static class LevelScene
         outfit.selectionFrames = new RectTransform[types];
         for (int i = 0; i < types; i++)
         {
-            outfit.itemTypeGroups[i] = UI("group" + i, outfit.transform);
+            outfit.itemTypeGroups[i] = Wiring.Ui("group" + i, outfit.transform);
             outfit.scrollRects[i] = outfit.itemTypeGroups[i].AddComponent<ScrollRect>();
-            outfit.contentHolders[i] = (RectTransform)UI("content", outfit.itemTypeGroups[i].transform).transform;
-            outfit.selectionFrames[i] = (RectTransform)UI("selection", outfit.itemTypeGroups[i].transform).transform;
+            outfit.contentHolders[i] = (RectTransform)Wiring.Ui("content", outfit.itemTypeGroups[i].transform).transform;
+            outfit.selectionFrames[i] = (RectTransform)Wiring.Ui("selection", outfit.itemTypeGroups[i].transform).transform;
             int type = i;
             outfit.itemTypeSwitches[i] = (RectTransform)Wiring.Button("tab" + i, outfit.transform, () => outfit.SwitchToItemType(type)).transform;
         }
@@ -381,9 +381,9 @@ public static class LevelScene
             {
                 equipmentName = e,
                 buttonRoot = chooser,
-                selectedButtonGroup = UI("selected", chooser.transform),
-                lockGroup = UI("lock", chooser.transform),
-                usesCount = UI("usesCount", chooser.transform).AddComponent<Text>()
+                selectedButtonGroup = Wiring.Ui("selected", chooser.transform),
+                lockGroup = Wiring.Ui("lock", chooser.transform),
+                usesCount = Wiring.Ui("usesCount", chooser.transform).AddComponent<Text>()
             });
         }
         Join(b.weaponMenuButton, () => cc.ActivateWeaponMenu(true));
@@ -401,7 +401,7 @@ public static class LevelScene
         Join(ig.activateParachuteButton, () => ig.ActivateParachute(true));
         Join(ig.activateJetpackButton, () => ig.ActivateJetpack(true));
         Join(ig.grabButton, ig.Ungrab);
-        Join(UI("restartButton", ig.transform), ig.Restart);
+        Join(Wiring.Ui("restartButton", ig.transform), ig.Restart);
         ig.jointParamsStateSlider.minValue = 0;
         ig.jointParamsStateSlider.maxValue = 6;
         ig.jointParamsStateSlider.wholeNumbers = true;
@@ -413,17 +413,17 @@ public static class LevelScene
         ig.stuntIcons = Content.Stunts().ConvertAll(s => new StuntIcon { stuntName = s.technicalStuntName, stuntSprite = Icon(s.technicalStuntName) }).ToArray();
         for (int i = 0; i < cells; i++)
         {
-            ig.inGameStuntButtons[i] = UI("stuntButton" + i, ig.transform).AddComponent<InGameStuntButton>();
+            ig.inGameStuntButtons[i] = Wiring.Ui("stuntButton" + i, ig.transform).AddComponent<InGameStuntButton>();
             Wiring.Fill(ig.inGameStuntButtons[i]);
         }
 
         // HUD, end screens and pause.
         GameControllerCanvas g = cc.gameControllerCanvas;
-        Join(UI("pauseButton", g.transform), () => g.ActivatePauseMenu(true));
+        Join(Wiring.Ui("pauseButton", g.transform), () => g.ActivatePauseMenu(true));
         Join(g.pauseGroup, g.PauseBackgroundClick);
         Join(g.continueButton.gameObject, g.ContinueButtonClick);
         Join(g.menuButton.gameObject, g.MenuButtonClick);
-        Join(UI("restartButton", g.transform), g.RestartButtonClick);
+        Join(Wiring.Ui("restartButton", g.transform), g.RestartButtonClick);
         Join(g.winGroupNextButton.gameObject, g.WinMenuNext);
         Join(g.winGroupRestartButton, g.WinMenuRestart);
         Join(g.winGroupMenuButton, g.WinMenuMenu);
@@ -455,13 +455,13 @@ public static class LevelScene
         g.pauseGroup.SetActive(false);
 
         // Stage controls.
-        Join(UI("forcedJumpButton", cc.runStageCanvas.transform), cc.runStageCanvas.ForcedJump);
-        Join(UI("dropButton", cc.ladderStageCanvas.transform), cc.ladderStageCanvas.ForcedDrop);
-        Join(UI("hangButton", cc.ladderStageCanvas.transform), cc.ladderStageCanvas.Hang);
-        Join(UI("stopShootingButton", cc.shootModeCanvas.transform), cc.shootModeCanvas.StopShooting);
+        Join(Wiring.Ui("forcedJumpButton", cc.runStageCanvas.transform), cc.runStageCanvas.ForcedJump);
+        Join(Wiring.Ui("dropButton", cc.ladderStageCanvas.transform), cc.ladderStageCanvas.ForcedDrop);
+        Join(Wiring.Ui("hangButton", cc.ladderStageCanvas.transform), cc.ladderStageCanvas.Hang);
+        Join(Wiring.Ui("stopShootingButton", cc.shootModeCanvas.transform), cc.shootModeCanvas.StopShooting);
         // The vehicle canvas reaches its buttons only through the scene: gas in the gas group, dismount in the dismount group.
-        Wiring.Fill(UI("gasButton", cc.vehicleStageCanvas.gasGroup.transform).AddComponent<VehicleGasButton>());
-        Wiring.Fill(UI("dismountButton", cc.vehicleStageCanvas.dismountGroup.transform).AddComponent<VehicleDismountButton>());
+        Wiring.Fill(Wiring.Ui("gasButton", cc.vehicleStageCanvas.gasGroup.transform).AddComponent<VehicleGasButton>());
+        Wiring.Fill(Wiring.Ui("dismountButton", cc.vehicleStageCanvas.dismountGroup.transform).AddComponent<VehicleDismountButton>());
         cc.vehicleStageCanvas.dismountGroup.SetActive(false);
 
         // Stage canvases, shoot mode and the menus start hidden; the game shows them.
@@ -479,13 +479,6 @@ public static class LevelScene
         Sprite sprite = Sprite.Create(new Texture2D(8, 8), new Rect(0, 0, 8, 8), new Vector2(0.5f, 0.5f));
         sprite.name = name;
         return sprite;
-    }
-
-    static GameObject UI(string name, Transform parent)
-    {
-        GameObject go = new GameObject(name, typeof(RectTransform));
-        go.transform.SetParent(parent, false);
-        return go;
     }
 
     static void Join(GameObject go, UnityAction action)

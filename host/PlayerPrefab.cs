@@ -188,7 +188,7 @@ public static class PlayerPrefab
         e.equipmentHolder = c.equipmentHolder;
         e.dbs = Damage();
         e.orientation = SOrientation.left;
-        // No joint solver here: the enemy's ragdoll holds its pose (kinematic) instead of falling apart.
+        // The enemy stands where the level places it: no ground holds a ragdoll up, so it is kinematic.
         e.startSettings = new PInitSettings { kinematic = true, jointParamsState = JointsParamsState.default_joint };
         e.currentPreset = new OutfitItemsPreset { items = new List<Transform>() };
         e.outfitPresets = new List<OutfitItemsPreset>();

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine (engine not available here): joints that keep their settings and can break.
+// Stand-in for UnityEngine (engine not available here): joints that hold their bodies together and can break.
 using System;
 
 namespace UnityEngine

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine (engine not available here): rigid bodies moved by velocity and gravity.
+// Stand-in for UnityEngine (engine not available here): rigid bodies moved by velocity, gravity and forces.
 using System;
 
 namespace UnityEngine
