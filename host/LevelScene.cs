@@ -108,6 +108,7 @@ public static class LevelScene
             if (!string.IsNullOrEmpty(e.gun))
             {
                 WeaponSpawnPrefab gun = t.GetComponent<SWeaponController>().prefabs.Find(w => w.weaponName == e.gun);
+                gun.weaponPrefab.GetComponent<SWeapon>().aimingRotationOffset = 180; // the enemy's gun model faces its way, left
                 enemy.enemyWeaponController.weaponSpawnPrefabs = new[] { gun };
                 enemy.enemyWeaponController.currentSpawnPrefab = gun;
             }
