@@ -109,7 +109,7 @@ public class CameraFollow : MonoBehaviour
         float camSize = defaultCamSize;
         if (tempSettings != null)
         {
-            tempTime += tempSettings.useTimeDelta ? Time.deltaTime : dt;
+            tempTime += dt;
             float weight = GetTempWeight();
             if (tempSettings.target != null)
             {
