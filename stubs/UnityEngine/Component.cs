@@ -10,7 +10,6 @@ namespace UnityEngine
         public GameObject gameObject { get; internal set; }
         public Transform transform { get { return gameObject.transform; } }
         public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
-        public bool CompareTag(string t) { return gameObject.tag == t; }
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
         public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
         public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
@@ -99,18 +98,5 @@ namespace UnityEngine
                 if (c.owner == this && match(c)) Engine.Finish(c);
             }
         }
-
-        public void Invoke(string methodName, float time) { InvokeRepeating(methodName, time, 0f); }
-
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-        {
-            Engine.invokes.Add(new Engine.Invocation { target = this, method = methodName, due = Time.time + time, rate = repeatRate });
-        }
-
-        public void CancelInvoke() { Engine.invokes.RemoveAll(i => i.target == this); }
-        public void CancelInvoke(string methodName) { Engine.invokes.RemoveAll(i => i.target == this && i.method == methodName); }
-        public bool IsInvoking() { return Engine.invokes.Exists(i => i.target == this); }
-        public bool IsInvoking(string methodName) { return Engine.invokes.Exists(i => i.target == this && i.method == methodName); }
-
     }
 }

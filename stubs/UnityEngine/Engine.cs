@@ -9,18 +9,9 @@ namespace UnityEngine
 {
     public static class Engine
     {
-        internal sealed class Invocation
-        {
-            public MonoBehaviour target;
-            public string method;
-            public float due;
-            public float rate;
-        }
-
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<Behaviour> behaviours = new List<Behaviour>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        internal static readonly List<Invocation> invokes = new List<Invocation>();
         internal static readonly List<KeyValuePair<Object, float>> pendingDestroy = new List<KeyValuePair<Object, float>>();
         static readonly List<Behaviour> pendingStart = new List<Behaviour>();
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
@@ -70,7 +61,6 @@ namespace UnityEngine
             RunStarts();
             if (input != null) input();
             Broadcast("Update");
-            RunInvokes();
             RunCoroutines(false);
             Broadcast("LateUpdate");
             RunCoroutines(true);
@@ -91,7 +81,6 @@ namespace UnityEngine
             behaviours.Clear();
             pendingStart.Clear();
             coroutines.Clear();
-            invokes.Clear();
             pendingDestroy.Clear();
             fixedAccumulator = 0f;
             inFrame = false;
@@ -311,7 +300,6 @@ namespace UnityEngine
             behaviours.Remove(b);
             MonoBehaviour mb = b as MonoBehaviour;
             if (mb == null) return;
-            invokes.RemoveAll(i => i.target == mb);
             coroutines.RemoveAll(co =>
             {
                 if (co.owner != mb) return false;
@@ -328,21 +316,6 @@ namespace UnityEngine
                 if (d.Value > Time.time) continue;
                 pendingDestroy.Remove(d);
                 DestroyNow(d.Key);
-            }
-        }
-
-        static void RunInvokes()
-        {
-            foreach (Invocation inv in invokes.ToArray())
-            {
-                if (!invokes.Contains(inv) || inv.due > Time.time) continue;
-                if (!inv.target.gameObject.activeInHierarchy) continue;
-                if (inv.rate > 0f) inv.due += inv.rate;
-                else invokes.Remove(inv);
-                if (!Send(inv.target, inv.method, null))
-                {
-                    Debug.LogError("Trying to Invoke method: " + inv.target.GetType().Name + "." + inv.method + " couldn't be called.");
-                }
             }
         }
 
