@@ -54,9 +54,6 @@ namespace UnityEngine
             else axes.Remove(axisName);
         }
 
-        // Touches seen during the next frame only.
-        public static void SetTouches(params Touch[] list) { touchList = list ?? new Touch[0]; }
-
         internal static void EndFrame()
         {
             down.Clear();
@@ -75,9 +72,7 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId;
         public Vector2 position;
-        public Vector2 deltaPosition;
         public TouchPhase phase;
     }
 

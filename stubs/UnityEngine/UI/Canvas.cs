@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine (engine not available here): Canvas, CanvasRenderer, CanvasGroup.
+// Stand-in for UnityEngine (engine not available here): Canvas, CanvasRenderer.
 namespace UnityEngine
 {
     public class Canvas : Behaviour
@@ -7,12 +7,5 @@ namespace UnityEngine
 
     public class CanvasRenderer : Component
     {
-    }
-
-    public class CanvasGroup : Behaviour
-    {
-        public float alpha { get; set; } = 1f;
-        public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
     }
 }

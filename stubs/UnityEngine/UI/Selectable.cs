@@ -8,23 +8,6 @@ namespace UnityEngine.UI
     public class Selectable : UIBehaviour
     {
         public bool interactable = true;
-
-        // False when this or a parent CanvasGroup is not interactable.
-        public bool IsInteractable()
-        {
-            if (!interactable)
-            {
-                return false;
-            }
-            foreach (CanvasGroup g in GetComponentsInParent<CanvasGroup>())
-            {
-                if (!g.interactable)
-                {
-                    return false;
-                }
-            }
-            return true;
-        }
     }
 
     public class Button : Selectable, IPointerClickHandler
@@ -40,7 +23,7 @@ namespace UnityEngine.UI
             {
                 return;
             }
-            if (IsActive() && IsInteractable())
+            if (IsActive() && interactable)
             {
                 onClick.Invoke();
             }
