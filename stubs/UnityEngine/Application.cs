@@ -40,8 +40,6 @@ namespace UnityEngine
 
         public static string dataPath { get { return persistentDataPath; } }
 
-        public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
-
         internal static void Report(string message, string stackTrace, LogType type)
         {
             LogCallback handler = logMessageReceived;

@@ -118,9 +118,7 @@ namespace UnityEngine
 
     public class HingeJoint : Joint
     {
-        public bool useLimits { get; set; }
         public JointLimits limits { get; set; }
-        public bool useSpring { get; set; }
         public JointSpring spring { get; set; }
     }
 }

@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    public class WWW : CustomYieldInstruction, IDisposable
+    public class WWW : CustomYieldInstruction
     {
         static readonly HttpClient client = new HttpClient();
         readonly Task task;
@@ -68,9 +68,5 @@ namespace UnityEngine
         public byte[] bytes { get { return isDone && data != null ? data : new byte[0]; } }
         public string text { get { return Encoding.UTF8.GetString(bytes); } }
         public Texture2D texture { get { return isDone ? tex ?? (tex = Texture2D.FromBytes(bytes)) : new Texture2D(8, 8); } }
-
-        public void Dispose()
-        {
-        }
     }
 }
