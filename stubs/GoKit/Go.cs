@@ -4,7 +4,7 @@ using UnityEngine;
 
 public enum GoEaseType
 {
-    Linear, QuadIn, QuadOut, QuadInOut, SineIn, SineOut, SineInOut, ExpoIn, ExpoOut, ExpoInOut, BackOut
+    Linear, QuadOut, QuadInOut, SineIn, SineOut, ExpoIn, ExpoInOut
 }
 
 public enum GoLoopType

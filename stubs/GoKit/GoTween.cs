@@ -33,14 +33,6 @@ public abstract class AbstractGoTween
         Go.addTween(this);
     }
 
-    public void pause()
-    {
-        if (state == GoTweenState.Running)
-        {
-            state = GoTweenState.Paused;
-        }
-    }
-
     public void rewind()
     {
         goTo(0);
@@ -50,21 +42,6 @@ public abstract class AbstractGoTween
     {
         rewind();
         play();
-    }
-
-    public void complete()
-    {
-        if (iterations < 0 || state == GoTweenState.Destroyed)
-        {
-            return;
-        }
-        goTo(totalDuration);
-        state = GoTweenState.Complete;
-        Go.removeTween(this);
-        if (onCompleteHandler != null)
-        {
-            onCompleteHandler(this);
-        }
     }
 
     public void destroy()

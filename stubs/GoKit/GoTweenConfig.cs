@@ -19,16 +19,6 @@ public class GoTweenConfig
         return this;
     }
 
-    public GoTweenConfig position(Vector3 endValue, bool isRelative = false)
-    {
-        return add("position", endValue, isRelative);
-    }
-
-    public GoTweenConfig localPosition(Vector3 endValue, bool isRelative = false)
-    {
-        return add("localPosition", endValue, isRelative);
-    }
-
     public GoTweenConfig scale(float endValue, bool isRelative = false)
     {
         return add("localScale", new Vector3(endValue, endValue, endValue), isRelative);
@@ -52,12 +42,6 @@ public class GoTweenConfig
     public GoTweenConfig colorProp(string propertyName, Color endValue, bool isRelative = false)
     {
         return add(propertyName, endValue, isRelative);
-    }
-
-    public GoTweenConfig setIterations(int iterations)
-    {
-        this.iterations = iterations;
-        return this;
     }
 
     public GoTweenConfig setIterations(int iterations, GoLoopType loopType)
@@ -90,23 +74,17 @@ public class GoTweenConfig
         const float halfPi = (float)(Math.PI / 2);
         switch (type)
         {
-            case GoEaseType.QuadIn: return t * t;
             case GoEaseType.QuadOut: return t * (2 - t);
             case GoEaseType.QuadInOut: return t < 0.5f ? 2 * t * t : -1 + (4 - 2 * t) * t;
             case GoEaseType.SineIn: return 1 - (float)Math.Cos(t * halfPi);
             case GoEaseType.SineOut: return (float)Math.Sin(t * halfPi);
-            case GoEaseType.SineInOut: return (1 - (float)Math.Cos(t * Math.PI)) / 2;
             case GoEaseType.ExpoIn: return t <= 0 ? 0 : (float)Math.Pow(2, 10 * (t - 1));
-            case GoEaseType.ExpoOut: return t >= 1 ? 1 : 1 - (float)Math.Pow(2, -10 * t);
             case GoEaseType.ExpoInOut:
                 if (t <= 0 || t >= 1)
                 {
                     return t <= 0 ? 0 : 1;
                 }
                 return t < 0.5f ? (float)Math.Pow(2, 20 * t - 10) / 2 : (2 - (float)Math.Pow(2, 10 - 20 * t)) / 2;
-            case GoEaseType.BackOut:
-                float u = t - 1;
-                return 1 + 2.70158f * u * u * u + 1.70158f * u * u;
             default: return t;
         }
     }
