@@ -21,10 +21,7 @@ namespace ValdatixUtils.Monetization
 
     public class AdManager : MonoBehaviour
     {
-        // What a rewarded request answers; tests may set complete. Engine.Reset puts back failed.
-        public static RewardedResult rewardedResultForTests = RewardedResult.failed;
         public static int interstitialRequests;
-        public static string lastRewardedPlacement;
 
         private static AdManager _instance;
 
@@ -32,9 +29,7 @@ namespace ValdatixUtils.Monetization
         {
             Engine.OnReset += () =>
             {
-                rewardedResultForTests = RewardedResult.failed;
                 interstitialRequests = 0;
-                lastRewardedPlacement = null;
                 _instance = null;
             };
         }
@@ -70,10 +65,9 @@ namespace ValdatixUtils.Monetization
 
         public void ShowRewarded(RewardedParams p)
         {
-            lastRewardedPlacement = p.placement;
             if (p.callback != null)
             {
-                p.callback(rewardedResultForTests);
+                p.callback(RewardedResult.failed);
             }
         }
     }
