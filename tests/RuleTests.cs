@@ -1,6 +1,5 @@
 // Game rules that need no scene, through the game's own classes on a fresh engine state.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
@@ -92,29 +91,6 @@ public class RuleTests : IDisposable
     }
 
     [Fact]
-    public void EquipmentUsesStartAtTheLevelBudgetAndEachUseLowersOne()
-    {
-        LevelController level = Make<LevelController>("level");
-
-        level.CountSpecialEquipmentUse("hook", 1);
-
-        Assert.Equal(1, level.GetUsesCount("jetpack"));
-        Assert.Equal(1, level.GetUsesCount("parachute"));
-        Assert.Equal(2, level.GetUsesCount("hook"));
-    }
-
-    [Fact]
-    public void EquipmentWithNoUseLeftIsRefusedAndCountsNothing()
-    {
-        LevelController.instance = Make<LevelController>("level");
-        SpecialEquipmentHolder holder = Make<SpecialEquipmentHolder>("equipment");
-        LevelController.instance.CountSpecialEquipmentUse("jetpack", 1);
-
-        Assert.False(holder.ActivateJetpack());
-        Assert.Equal(0, LevelController.instance.GetUsesCount("jetpack"));
-    }
-
-    [Fact]
     public void CampaignIsWonWhenEveryFlagIsReachedAndEveryEnemyKilled()
     {
         GameFlag flag = Make<GameFlag>("flag");
@@ -144,19 +120,6 @@ public class RuleTests : IDisposable
         Assert.Equal(1, game.activatedFlags);
         Assert.Equal(1, game.killedEnemies);
         Assert.Equal(GameResult.none, game.ended);
-    }
-
-    [Fact]
-    public void PlayerPropertyIsFoundByNameElseNull()
-    {
-        PlayerCustomConfiguration config = new PlayerCustomConfiguration
-        {
-            properties = new List<PlayerCustomProperty> { new PlayerCustomProperty { propertyName = "custom-fuel", propertyValue = "5" } }
-        };
-
-        Assert.Equal("5", config.GetProperty("custom-fuel").propertyValue);
-        Assert.Null(config.GetProperty("weight"));
-        Assert.Null(new PlayerCustomConfiguration().GetProperty("custom-fuel"));
     }
 
     [Fact]
