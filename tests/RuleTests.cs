@@ -1,155 +1,63 @@
-// Game rules that need no scene, through the game's own classes on a fresh engine state.
-using System;
-using System.IO;
-using UnityEngine;
-using UnityEngine.UI;
+// Level rules that no job test reaches, played through the host's level scenes.
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-public class RuleTests : IDisposable
+public class RuleTests : GameTest
 {
-    readonly string dataDir = Path.Combine(Path.GetTempPath(), "rules-" + Guid.NewGuid().ToString("N"));
+    const string C = "Canvas/";
 
-    public RuleTests()
+    static void Hold(string path, float seconds)
     {
-        Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
-        Engine.Reset();
+        Run("down " + path);
+        Wait(seconds);
+        Run("up " + path);
     }
 
-    public void Dispose()
-    {
-        Engine.Reset();
-        if (Directory.Exists(dataDir)) Directory.Delete(dataDir, true);
-    }
-
-    static T Make<T>(string name) where T : Component
-    {
-        return new GameObject(name).AddComponent<T>();
-    }
-
-    // Campaign controller without the scene's canvases and player: the end of gameplay is only recorded.
-    class CampaignGame : MGameController
-    {
-        public GameResult ended;
-
-        protected override void Awake()
-        {
-            GameController.instance = this;
-            Initialize();
-        }
-
-        public override bool EndGameplay(GameResult result)
-        {
-            ended = result;
-            return true;
-        }
-    }
-
-    // A jump stage that counts what LevelController hands it.
-    class CountingStage : JumpStageController
-    {
-        public int entered;
-        public int passed;
-
-        void Awake()
-        {
-            inputType = StageInputType.jump;
-        }
-
-        public override void OnEnterStage(GameEvent e)
-        {
-            entered++;
-            stageState = StageState.active;
-        }
-
-        public override void OnPassStage(GameEvent e)
-        {
-            passed++;
-            base.OnPassStage(e);
-        }
-    }
-
-    // Flags and enemies already in the scene are counted when the controller wakes.
-    static CampaignGame StartCampaign()
-    {
-        GameData.instance.levels = new LevelsGroup[0];
-        GameControllerCanvas hud = Make<GameControllerCanvas>("hud");
-        hud.lifesText = Make<Text>("lifes");
-        hud.flagsText = Make<Text>("flags");
-        hud.enemiesText = Make<Text>("enemies");
-        hud.levelNameText = Make<Text>("level name");
-        GameControllerCanvas.instance = hud;
-        CampaignGame game = Make<CampaignGame>("game");
-        game.StartGameplay();
-        return game;
-    }
-
-    static void Kill(SEnemy enemy)
-    {
-        SinglentonMonoBehaviour<EventManager>.instance.TriggerEvent(new EnemyDeathEvent { enemy = enemy });
-    }
-
+    // A campaign level is won only when every flag is reached and every enemy killed: in level 4 a
+    // bought rifle kills the enemy during the jump, before the flag counts; the flag then wins.
     [Fact]
-    public void CampaignIsWonWhenEveryFlagIsReachedAndEveryEnemyKilled()
+    public void CampaignIsWonOnlyWhenEveryFlagIsReachedAndEveryEnemyKilled()
     {
-        GameFlag flag = Make<GameFlag>("flag");
-        SEnemy enemy = Make<SEnemy>("enemy");
-        CampaignGame game = StartCampaign();
+        Run("load Level4");
+        Wait(0.5f);
+        Run("click " + C + "beforeGameCanvas/weaponMenuButton");
+        Wait(0.5f);
+        Run("click " + C + "weaponMenu/weapon_rifle");
+        Run("click " + C + "weaponMenu/purchaseButton");
+        Run("click " + C + "dialogWindow/doubleButtonGroup/Button1");
+        Run("click " + C + "weaponMenu/closeButton");
+        Wait(0.5f);
+        Hold(C + "runStageCanvas/runStartButton", 0.3f);
+        Wait(1.5f);
+        Run("click " + C + "runStageCanvas/forcedJumpButton");
+        Wait(3f);
+        Hold(C + "jumpStageCanvas/jumpStartButton", 0.3f);
+        Wait(0.5f);
+        Run("click " + C + "inGameCanvas/activateShootModeButton");
+        Hold(C + "shootModeCanvas/rotateRightButton", 2.6f);
+        Hold(C + "shootModeCanvas/shootInputButton", 6f);
+        string show = Run("show");
+        Assert.Contains("enemiesText: 1/1", show);
+        Assert.Contains("flagsText: 0/1", show);
+        Assert.Equal(GameResult.none, GameController.instance.gameResult);
 
-        Kill(enemy);
-        Assert.Equal(GameResult.none, game.ended);
-
-        game.ActivateGameFlag(flag);
-        Assert.Equal(GameResult.win, game.ended);
+        Run("click " + C + "shootModeCanvas/stopShootingButton");
+        Wait(2f);
+        Assert.Contains("flagsText: 1/1", Run("show"));
+        Assert.Equal(GameResult.win, GameController.instance.gameResult);
     }
 
+    // A loaded stage is entered once: key 1 during the run fires the run stage's enter again, which
+    // its spent listener ignores, so the run goes on.
     [Fact]
-    public void CampaignCountsTheSameFlagOrEnemyOnce()
+    public void LoadedStageIsEnteredOnce()
     {
-        GameFlag flag = Make<GameFlag>("flag");
-        SEnemy first = Make<SEnemy>("enemy 1");
-        Make<SEnemy>("enemy 2");
-        CampaignGame game = StartCampaign();
-
-        game.ActivateGameFlag(flag);
-        game.ActivateGameFlag(flag);
-        Kill(first);
-        Kill(first);
-
-        Assert.Equal(1, game.activatedFlags);
-        Assert.Equal(1, game.killedEnemies);
-        Assert.Equal(GameResult.none, game.ended);
-    }
-
-    [Fact]
-    public void LoadedStageIsEnteredAndPassedOnlyOnce()
-    {
-        LevelController level = Make<LevelController>("level");
-        CountingStage stage = Make<CountingStage>("stage");
-        EventManager events = SinglentonMonoBehaviour<EventManager>.instance;
-
-        level.LoadStage(new LevelStage { stageController = stage });
-        level.TriggerStartStageEnter();
-        events.TriggerEvent(new OnJumpStageEnterEvent());
-        events.TriggerEvent(new OnJumpStagePassEvent());
-        events.TriggerEvent(new OnJumpStagePassEvent());
-
-        Assert.Equal(1, stage.entered);
-        Assert.Equal(1, stage.passed);
-    }
-
-    [Fact]
-    public void RestartRemovesTheAbandonedStagePassListener()
-    {
-        LevelController level = Make<LevelController>("level");
-        CountingStage stage = Make<CountingStage>("stage");
-
-        level.LoadStage(new LevelStage { stageController = stage });
-        level.TriggerStartStageEnter();
-        level.RemoveCurrentStageOnPassListener();
-        SinglentonMonoBehaviour<EventManager>.instance.TriggerEvent(new OnJumpStagePassEvent());
-
-        Assert.Equal(0, stage.passed);
+        Run("load Level0");
+        Wait(1.2f);
+        Hold(C + "runStageCanvas/runStartButton", 0.3f);
+        Run("key Alpha1");
+        Wait(0.5f);
+        Assert.Equal(RunStageController.RunStageState.isRunning, RunStageController.instance.runStageState);
     }
 }
