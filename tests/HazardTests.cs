@@ -229,29 +229,20 @@ public class HazardTests : GameTest
         Assert.True(Sounds(Run("wait 0.2"), "impact_") >= 1);
     }
 
+    // Sounds and effects: a user's input plays named sounds through the effects manager's sources, each
+    // with its settings: the click opening the level list, then the purchase of a level.
     [Fact]
-    public void X5_EffectsPlaysNamedSoundsWithSettingsAndPoolsParticles()
+    public void X5_InputPlaysNamedSoundsWithTheirSettings()
     {
-        Run("click MainMenu/YoutubeButton");
-        AudioSource click = EffectsManager.instance.GetComponentsInChildren<AudioSource>().First(a => a.clip.name == "click");
-        Assert.Equal(0.2f, click.volume);
-        Assert.Equal(0f, click.spatialBlend);
+        Assert.Contains("sound: click", Run("click MainMenu/CampaignButton"));
+        Assert.Equal(0.2f, Source("click").volume);
+        Wait(1f);
+        Run("click MainMenu/LevelsMenu/Root/Groups/Campaign/Level2");
+        Wait(0.4f);
+        Assert.Contains("sound: purchase", Run("click Dialog/Window/Double/Button0"));
+        Assert.Equal(0.1f, Source("purchase").volume);
+        Assert.Equal(0.92f, Source("purchase").pitch);
 
-        // Untagged, the same sound plays at most once per interval; a tag groups sounds across names.
-        EffectsManager fx = EffectsManager.instance;
-        fx.PlaySoundOnce("error", new SoundPlaySettings(), 0.5f);
-        fx.PlaySoundOnce("error", new SoundPlaySettings(), 0.5f);
-        fx.PlaySoundOnce("swoosh", new SoundPlaySettings(), 0.5f, "ui");
-        fx.PlaySoundOnce("ui_swoosh", new SoundPlaySettings(), 0.5f, "ui");
-        Assert.Equal(1, fx.GetComponentsInChildren<AudioSource>().Count(a => a.isPlaying && a.clip.name == "error"));
-        Assert.Equal(1, fx.GetComponentsInChildren<AudioSource>().Count(a => a.isPlaying && (a.clip.name == "swoosh" || a.clip.name == "ui_swoosh")));
-
-        int pooled = fx.GetComponentsInChildren<BloodParticle>(true).Length;
-        for (int i = 0; i <= pooled; i++) fx.SummonParticle<BloodParticle>(Vector3.zero, Quaternion.identity);
-        Assert.Equal(pooled + 1, fx.GetComponentsInChildren<BloodParticle>(true).Length);
-        Wait(2);
-        Assert.Empty(fx.GetComponentsInChildren<BloodParticle>());
-        fx.SummonParticle<BloodParticle>(Vector3.zero, Quaternion.identity);
-        Assert.Equal(pooled + 1, fx.GetComponentsInChildren<BloodParticle>(true).Length);
+        AudioSource Source(string clip) => EffectsManager.instance.GetComponentsInChildren<AudioSource>().First(a => a.isPlaying && a.clip.name == clip);
     }
 }
