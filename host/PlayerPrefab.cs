@@ -157,7 +157,7 @@ public static class PlayerPrefab
         se.hookController.p = p;
         se.hookController.a = a;
         se.hookController.line = root.AddComponent<LineRenderer>();
-        se.jetpackPrefab = Equipment<JetpackController>("jetpack", prefabs);
+        se.jetpackPrefab = Jetpack(prefabs);
         se.parachutePrefab = Grabbable("parachute", prefabs);
         // The hook's rope hangs from "ground" things; the handle is what the hands grab, its child 0 where the rope ends.
         HookController hook = se.hookController;
@@ -322,6 +322,35 @@ public static class PlayerPrefab
             weaponLocalPositionOffset = new Vector3(x, 0, 0),
             weaponLocalRotationOffset = Quaternion.identity
         };
+    }
+
+    // The jetpack as its prefab holds it: the body on the root, strapped to spine1 when equipped; its grip a
+    // grabbable trigger where the hands are when it is put at spine0; thrust while a rotate button is held.
+    static Transform Jetpack(Transform prefabs)
+    {
+        GameObject go = Obj("jetpack", prefabs);
+        JetpackController j = go.AddComponent<JetpackController>();
+        j.rb = go.AddComponent<Rigidbody>();
+        j.rb.mass = 3;
+        j.maxFuel = 2;
+        j.force = 300;
+        j.maxRbVelocityMagnitude = 12;
+        j.graphicsHolder = Obj("graphics", go.transform).transform;
+        j.indicatorSprite = Obj("indicator", j.graphicsHolder).AddComponent<SpriteRenderer>();
+        j.indicatorTransform = j.indicatorSprite.transform;
+        j.indicatorColor = new Gradient();
+        j.startScale = Vector3.one;
+        j.endScale = new Vector3(1, 0, 1);
+        j.effects = new[] { Obj("flame", j.graphicsHolder).AddComponent<ParticleSystem>() };
+        j.audioSource = go.AddComponent<AudioSource>();
+        j.audioSourceVolume = 0.3f;
+        j.grabObject = Obj("grip", go.transform);
+        j.grabObject.layer = LayerMask.NameToLayer("grabable");
+        j.grabObject.transform.localPosition = new Vector3(0, -0.9f, 0);
+        SphereCollider c = j.grabObject.AddComponent<SphereCollider>();
+        c.radius = 0.5f;
+        c.isTrigger = true;
+        return go.transform;
     }
 
     static Transform Equipment<T>(string name, Transform prefabs) where T : Component
