@@ -158,7 +158,11 @@ public static class PlayerPrefab
         se.hookController.a = a;
         se.hookController.line = root.AddComponent<LineRenderer>();
         se.jetpackPrefab = Jetpack(prefabs);
+        // The parachute opens into the hands; its canopy's air drag holds the fall back.
         se.parachutePrefab = Grabbable("parachute", prefabs);
+        Rigidbody canopy = se.parachutePrefab.GetComponent<Rigidbody>();
+        canopy.mass = 3;
+        canopy.drag = 20;
         // The hook's rope hangs from "ground" things; the handle is what the hands grab, its child 0 where the rope ends.
         HookController hook = se.hookController;
         hook.ropeBendMask = LayerMask.GetMask("ground");
