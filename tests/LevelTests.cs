@@ -247,23 +247,24 @@ public class LevelTests : GameTest
         Assert.True(Shown(C + "runStageCanvas/runStartButton"));
     }
 
-    // L12: parkour counts a flag only during gameplay, and once; the HUD shows lifes and flags.
+    // L12: in the parkour level, play touches the three checkpoint flags (one in the forced jump's flight, two
+    // in the jump stage's jump) and each counts once; the HUD shows the flags and the lifes.
     [Fact]
     public void L12_ParkourCountsFlagsInGameplay()
     {
         Run("load Level3");
         Wait(1.2f);
-        PGameController p = PGameController.instance;
-        GameFlag flag = p.gameFlags[0];
-        p.ActivateGameFlag(flag);
-        Assert.Equal(0, p.activatedFlags);
         Hold(C + "runStageCanvas/runStartButton", 0.3f);
-        p.ActivateGameFlag(flag);
-        p.ActivateGameFlag(flag);
-        Assert.Equal(1, p.activatedFlags);
-        Assert.Equal(GameState.gameplay, p.gameState);
+        Wait(1.5f);
+        Run("click " + C + "runStageCanvas/forcedJumpButton");
+        Wait(3f);
+        Assert.Equal(1, PGameController.instance.activatedFlags);
+        Assert.Equal(StageState.active, JumpStageController.instance.stageState);
+        Hold(C + "jumpStageCanvas/jumpStartButton", 0.3f);
+        Wait(3f);
+        Assert.Equal(3, PGameController.instance.activatedFlags);
         string show = Run("show");
-        Assert.Contains(G + "flagsText: 1/3", show);
+        Assert.Contains(G + "flagsText: 3/3", show);
         Assert.Contains(G + "lifesText: 3/3", show);
     }
 
