@@ -49,18 +49,31 @@ public class PlayerTests : GameTest
         Assert.Equal(1f, GameControllerCanvas.instance.healthbar.targetValue);
     }
 
+    // Rotating in free flight: after the forced jump the body keeps upright until a rotate button is held;
+    // the right button turns it clockwise, the left one back.
     [Fact]
-    public void P2_RotateButtonsSetTorqueInput()
+    public void P2_RotateButtonsTurnTheBodyInFlight()
     {
-        Airborne();
+        Run("load Level0");
+        Wait(1.2f);
+        Run("down Canvas/runStageCanvas/runStartButton");
+        Wait(0.3f);
+        Run("up Canvas/runStageCanvas/runStartButton");
+        Wait(1.5f);
+        Run("click Canvas/runStageCanvas/forcedJumpButton");
+        Transform root = SPlayer.instance.controller.physicsController.physicsLimbs[0].t;
+        System.Func<float> tilt = () => Vector3.SignedAngle(Vector3.up, root.up, Vector3.forward);
+        Wait(0.2f);
+        Assert.Equal(0f, tilt(), 1);
         Run("down Canvas/inGameCanvas/rotateRightButton");
-        Assert.Equal(1f, c.torqueInput);
-        Assert.True(c.physicsController.physicsLimbs[0].rb.angularVelocity.z < 0);
+        Wait(0.2f);
         Run("up Canvas/inGameCanvas/rotateRightButton");
+        float right = tilt();
+        Assert.True(right < -45, "tilt " + right);
         Run("down Canvas/inGameCanvas/rotateLeftButton");
-        Assert.Equal(-1f, c.torqueInput);
+        Wait(0.2f);
         Run("up Canvas/inGameCanvas/rotateLeftButton");
-        Assert.Equal(0f, c.torqueInput);
+        Assert.True(tilt() > right + 45, "tilt " + tilt());
     }
 
     [Fact]
