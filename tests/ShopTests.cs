@@ -189,55 +189,74 @@ public class ShopTests : GameTest
         Assert.False(SPlayer.instance.controller.controllerSettings.useAutoGrab);
     }
 
+    // Equipment in the parkour level, used in the forced jump's flight under the level's ceiling: the jetpack
+    // lifts the player while its fuel lasts, the parachute holds the fall back, the hook's rope holds the player
+    // swinging below it and shortens and stretches; each use counts down.
     [Fact]
-    public void S5_EquipmentUsesCountDownInTheLevel()
+    public void S5_EquipmentCarriesSlowsAndHoldsThePlayer()
     {
         const string I = "Canvas/inGameCanvas/";
         foreach (string e in new[] { "jetpack", "parachute", "hook" })
         {
             PlayerPrefs.SetInt("special-equipment-purchase" + e, 1);
         }
-        PlayerPrefs.SetString("current-special-equipment", "jetpack");
-        Run("load Level1");
-        Wait(0.5f);
-        StartGame();
-        Assert.Contains(I + "currentJetpackUsesCount: 1", Run("show"));
-        Run("click " + I + "activateJetpackButton");
-        Wait(0.5f);
+        Transform root = null;
+        System.Action<string> fly = e =>
+        {
+            Run("load Level3");
+            Wait(0.5f);
+            Run("click Canvas/beforeGameCanvas/choose" + e + "Button");
+            Wait(0.7f);
+            Run("down Canvas/runStageCanvas/runStartButton");
+            Wait(0.3f);
+            Run("up Canvas/runStageCanvas/runStartButton");
+            Wait(1.5f);
+            Run("click Canvas/runStageCanvas/forcedJumpButton");
+            Wait(0.2f);
+            Run("click " + I + "activate" + e + "Button");
+            root = SPlayer.instance.controller.physicsController.physicsLimbs[0].t;
+        };
+
+        // The jetpack thrusts while a rotate button is held (up and to the left for the left one).
+        fly("Jetpack");
         Assert.Contains(I + "currentJetpackUsesCount: 0", Run("show"));
-        Assert.False(Find(I + "activateJetpackButton").activeSelf);
-        Assert.Single(Object.FindObjectsOfType<JetpackController>());
-        Assert.False(SPlayer.instance.controller.specialEquipmentHolder.ActivateJetpack());
+        float y = root.position.y;
+        Run("down " + I + "rotateLeftButton");
+        Wait(1.5f);
+        Assert.True(root.position.y > y + 3, "jetpack at " + root.position);
+        Wait(1f);
+        y = root.position.y;
+        Wait(1f);
+        Assert.True(root.position.y < y - 1, "no fuel at " + root.position);
 
-        // The parachute opens into the hands.
-        Run("load Level1");
-        Wait(0.5f);
-        Run("click Canvas/beforeGameCanvas/chooseParachuteButton");
-        StartGame();
-        Run("click " + I + "activateParachuteButton");
-        Wait(0.5f);
+        // Free fall would drop about 12 m in the second measured.
+        fly("Parachute");
         Assert.Contains(I + "currentParachuteUsesCount: 0", Run("show"));
-        Assert.True(SPlayer.instance.controller.physicsController.isGrabbing);
-
-        // The hook holds to the ceiling over the first jump; its rope shortens and stretches, then is let go.
-        Run("load Level1");
         Wait(0.5f);
-        Run("click Canvas/beforeGameCanvas/chooseHookButton");
-        StartGame();
-        Run("click " + I + "activateHookButton");
-        Wait(0.2f);
+        y = root.position.y;
+        Wait(1f);
+        Assert.True(root.position.y > y - 7, "parachute from " + y + " to " + root.position);
+
+        fly("Hook");
         Assert.Contains(I + "currentHookUsesCount: 2", Run("show"));
         HookController hook = SPlayer.instance.controller.specialEquipmentHolder.hookController;
-        System.Func<string, float> hold = button =>
-        {
-            Run("down " + I + button);
-            Wait(0.3f);
-            Run("up " + I + button);
-            return hook.hookConnection.connectedAnchor.magnitude;
-        };
-        float rope = hook.hookConnection.connectedAnchor.magnitude, shorter = hold("hookShortenButton");
-        Assert.True(shorter < rope - 0.1f && hold("hookStretchButton") > shorter + 0.1f);
-        Wait(1.9f);
+        System.Func<float> rope = () => (hook.anchors[0].t.position - hook.hookHandleRopeAnchor.position).magnitude;
+        Vector3 handle = hook.hookHandle.position;
+        Wait(1.5f);
+        float swing = root.position.x - handle.x;
+        Wait(1.5f);
+        Assert.True(swing > 0.5f && root.position.x - handle.x < swing - 0.5f, "swing " + swing + " to " + (root.position.x - handle.x));
+        Assert.True((root.position - handle).magnitude < 2, "hanging at " + root.position);
+        float length = rope();
+        Run("down " + I + "hookShortenButton");
+        Wait(0.5f);
+        Run("up " + I + "hookShortenButton");
+        float shorter = rope();
+        Assert.True(shorter < length - 0.5f, "shortened to " + shorter);
+        Run("down " + I + "hookStretchButton");
+        Wait(0.5f);
+        Run("up " + I + "hookStretchButton");
+        Assert.True(rope() > shorter + 0.5f, "stretched to " + rope());
         Assert.Contains("log: UngrabHook", Run("click " + I + "grabButton"));
     }
 }
