@@ -26,6 +26,8 @@ public static class GameHost
         playing.Clear();
         Application.logMessageReceived += (message, stack, type) => log.Add(type == LogType.Log ? message : type + ": " + message + Where(stack));
         Content.Load();
+        // The project's physics settings: a stickman's limbs do not collide with each other.
+        Physics.IgnoreLayerCollision(LayerMask.NameToLayer("stickman"), LayerMask.NameToLayer("stickman"));
         SceneManager.Register("Menu", 0, MenuScene.Build);
         int index = 1;
         foreach (Content.LevelData level in Content.AllLevels())

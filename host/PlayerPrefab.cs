@@ -21,6 +21,7 @@ public static class PlayerPrefab
         SPlayer player = root.AddComponent<SPlayer>();
         player.controller = c;
         player.dbs = Damage();
+        player.dbs.shotMultiplier = 0.2f; // the player takes a fifth of a shot's damage
         c.stuntName = "none";
         c.hitColor = Color.red;
         c.controllerSettings = new SPControllerSettings();

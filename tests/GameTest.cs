@@ -15,6 +15,7 @@ public abstract class GameTest : IDisposable
     {
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
         Engine.Reset();
+        UnityEngine.Random.InitState(0); // each run of a test plays the same
         GameHost.Start();
     }
 

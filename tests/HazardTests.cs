@@ -98,13 +98,6 @@ public class HazardTests : GameTest
         return output.Split('\n').Count(l => l.StartsWith("sound: " + prefix));
     }
 
-    static SPhysicsLimb Limb(string name)
-    {
-        SController pc = SPlayer.instance.controller;
-        pc.EnableSPhysicsObject(true);
-        return pc.physicsController.physicsLimbs[SUtils.GetLimb(name)];
-    }
-
     [Fact]
     public void H1_CannonTurnsTowardPhysicsPlayerAndFires()
     {
@@ -195,10 +188,18 @@ public class HazardTests : GameTest
         Assert.NotEqual(0f, Number(Run("show"), "\nrotation: angle y "));
         Run("release Mouse0");
 
-        SPhysicsLimb limb = Limb("spine0");
-        limb.rb.position = Find("impact").transform.position + new Vector3(-0.9f, 0, 0);
-        limb.rb.velocity = new Vector3(10, 0, 0);
-        Assert.True(Sounds(Run("wait 0.2"), "impact_") >= 1);
+        // The jump's fall ends on the impact box, which sounds.
+        Run("down Canvas/runStageCanvas/runStartButton");
+        Wait(0.3f);
+        Run("up Canvas/runStageCanvas/runStartButton");
+        Wait(1.5f);
+        Run("click Canvas/runStageCanvas/forcedJumpButton");
+        Wait(3f);
+        Run("down Canvas/jumpStageCanvas/jumpStartButton");
+        Wait(0.3f);
+        Run("up Canvas/jumpStageCanvas/jumpStartButton");
+        Assert.Equal(0, Sounds(Run("wait 1.5"), "impact_"));
+        Assert.True(Sounds(Run("wait 1"), "impact_") >= 1);
     }
 
     // Sounds and effects: a user's input plays named sounds through the effects manager's sources, each

@@ -43,7 +43,7 @@ public class PlayerTests : GameTest
         Hold("Canvas/jumpStageCanvas/jumpStartButton", 0.3f);
         Wait(0.5f);
         Run("click Canvas/inGameCanvas/activateShootModeButton");
-        Hold(S + "rotateRightButton", 2.6f);
+        Hold(S + "rotateRightButton", 3f);
     }
 
     static void Fire()
@@ -225,7 +225,7 @@ public class PlayerTests : GameTest
         Assert.Equal(SCState.physics, c.controllerState);
     }
 
-    // W2, L7, L14: the enemy takes the flying player as its target and aims; four rifle hits kill it, its health bar falling with each; the kill counts, and
+    // W2, L7, L14: the enemy takes the flying player as its target, aims and its shots hurt; four rifle hits kill it, its health bar falling with each; the kill counts, and
     // with both flags reached Level 1 is won and pays its reward.
     [Fact]
     public void W2_TheEnemyDiesToShotsAndCountsAsAKillAndTheLevelIsWon()
@@ -235,6 +235,7 @@ public class PlayerTests : GameTest
         Assert.Equal(EnemyWeapnControllerState.attacking, ew.weaponControllerState); // the player is in its range
         Assert.True(ew.followTargetSuccess);
         Assert.NotEqual(0f, ew.aimingAngle);
+        Assert.Matches(@"\nPlayer\(Clone\): [^\n]*, health 1[0-4][0-9](\.[0-9]+)?/150", Run("show")); // its shots hit
         Fire();
         string show = Run("show");
         float h = Number(show, @"\nEnemy0: .*, health ");

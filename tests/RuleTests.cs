@@ -14,8 +14,8 @@ public class RuleTests : GameTest
         Run("up " + path);
     }
 
-    // A campaign level is won only when every flag is reached and every enemy killed: in level 4 a
-    // bought rifle kills the enemy during the jump, before the flag counts; the flag then wins.
+    // A campaign level is won only when every flag is reached and every enemy killed: in level 4 the
+    // flag on the run's jump counts first, and the level is won only once a bought rifle kills the enemy.
     [Fact]
     public void CampaignIsWonOnlyWhenEveryFlagIsReachedAndEveryEnemyKilled()
     {
@@ -32,19 +32,17 @@ public class RuleTests : GameTest
         Wait(1.5f);
         Run("click " + C + "runStageCanvas/forcedJumpButton");
         Wait(3f);
+        string show = Run("show");
+        Assert.Contains("flagsText: 1/1", show);
+        Assert.Contains("enemiesText: 0/1", show);
+        Assert.Equal(GameResult.none, GameController.instance.gameResult);
+
         Hold(C + "jumpStageCanvas/jumpStartButton", 0.3f);
         Wait(0.5f);
         Run("click " + C + "inGameCanvas/activateShootModeButton");
         Hold(C + "shootModeCanvas/rotateRightButton", 2.6f);
         Hold(C + "shootModeCanvas/shootInputButton", 6f);
-        string show = Run("show");
-        Assert.Contains("enemiesText: 1/1", show);
-        Assert.Contains("flagsText: 0/1", show);
-        Assert.Equal(GameResult.none, GameController.instance.gameResult);
-
-        Run("click " + C + "shootModeCanvas/stopShootingButton");
-        Wait(2f);
-        Assert.Contains("flagsText: 1/1", Run("show"));
+        Assert.Contains("enemiesText: 1/1", Run("show"));
         Assert.Equal(GameResult.win, GameController.instance.gameResult);
     }
 

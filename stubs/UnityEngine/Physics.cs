@@ -22,6 +22,8 @@ namespace UnityEngine
         public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
 
         static readonly HashSet<(int, int)> ignored = new HashSet<(int, int)>();
+        // The project's layer collision matrix: pairs of layers that never collide.
+        static readonly HashSet<(int, int)> ignoredLayers = new HashSet<(int, int)>();
         static Dictionary<(Collider, Collider), bool> contacts = new Dictionary<(Collider, Collider), bool>();
 
         static Physics()
@@ -29,6 +31,7 @@ namespace UnityEngine
             Engine.OnReset += () =>
             {
                 ignored.Clear();
+                ignoredLayers.Clear();
                 contacts.Clear();
                 gravity = new Vector3(0f, -9.81f, 0f);
             };
@@ -54,6 +57,13 @@ namespace UnityEngine
             {
                 ignored.Remove(Key(a, b));
             }
+        }
+
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        {
+            var key = layer1 < layer2 ? (layer1, layer2) : (layer2, layer1);
+            if (ignore) ignoredLayers.Add(key);
+            else ignoredLayers.Remove(key);
         }
 
         internal static List<Collider> Colliders()
@@ -202,6 +212,11 @@ namespace UnityEngine
                         continue;
                     }
                     bool trigger = a.isTrigger || b.isTrigger;
+                    int la = a.gameObject.layer, lb = b.gameObject.layer;
+                    if (!trigger && ignoredLayers.Contains(la < lb ? (la, lb) : (lb, la)))
+                    {
+                        continue;
+                    }
                     if (!trigger && (ra == null || ra.isKinematic) && (rbB == null || rbB.isKinematic))
                     {
                         continue;

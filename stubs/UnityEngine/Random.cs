@@ -5,6 +5,11 @@ namespace UnityEngine
     {
         static System.Random rng = new System.Random();
 
+        public static void InitState(int seed)
+        {
+            rng = new System.Random(seed);
+        }
+
         // In [0, 1], both ends included.
         public static float value { get { return (float)(rng.Next(0x1000001) / (double)0x1000000); } }
 
