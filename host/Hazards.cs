@@ -1,4 +1,4 @@
-// Level scene (issue 9): the hazards a level's scene data lists, built with the game's own hazard classes.
+// Level scene: the hazards a level's scene data lists, built with the game's own hazard classes.
 using UnityEngine;
 
 public static class Hazards

@@ -1,4 +1,4 @@
-// Level scene (issue 4): builds a level scene from data/scenes/<sceneName>.json with the game's own classes.
+// Level scene: builds a level scene from data/scenes/<sceneName>.json with the game's own classes.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -56,16 +56,16 @@ public static class LevelScene
         SceneData data = Read(info.sceneName);
         MenuScene.EnsureKept();
         new GameObject("AdManager").AddComponent<ValdatixUtils.Monetization.AdManager>();
-        Transform prefabs = PlayerPrefab.Obj("Prefabs", null).transform;
+        Transform prefabs = Wiring.Obj("Prefabs", null).transform;
         prefabs.gameObject.SetActive(false);
 
-        GameObject cam = PlayerPrefab.Obj("Main Camera", null);
+        GameObject cam = Wiring.Obj("Main Camera", null);
         cam.transform.position = new Vector3(0, 0, -10);
         CameraFollow follow = cam.AddComponent<CameraFollow>();
         follow.cam = cam.AddComponent<Camera>();
 
         // Stages.
-        GameObject stagesRoot = PlayerPrefab.Obj("Stages", null);
+        GameObject stagesRoot = Wiring.Obj("Stages", null);
         var stages = new List<StageController>();
         foreach (StageData s in data.stages)
         {
@@ -86,7 +86,7 @@ public static class LevelScene
         }
 
         // Player, enemies, flags, hazards.
-        GameObject levelObj = PlayerPrefab.Obj("LevelController", null);
+        GameObject levelObj = Wiring.Obj("LevelController", null);
         LevelController level = levelObj.AddComponent<LevelController>();
         level.stickmanPlayerPrefab = PlayerPrefab.Build(prefabs, "Player", prefabs);
         level.stickmanPlayerPrefab.GetComponent<SController>().animationController.gameObject.AddComponent<RunRootMotion>();
@@ -117,7 +117,7 @@ public static class LevelScene
         var flags = new List<GameFlag>();
         foreach (ThingData f in data.flags)
         {
-            GameObject go = PlayerPrefab.Obj("Flag" + flags.Count, null);
+            GameObject go = Wiring.Obj("Flag" + flags.Count, null);
             go.layer = LayerMask.NameToLayer("Ignore Raycast"); // triggers the weapons' rays pass
             go.transform.position = new Vector3(f.x, f.y, 0);
             go.AddComponent<BoxCollider>().isTrigger = true;
@@ -135,7 +135,7 @@ public static class LevelScene
         // Walls and ceilings: "ground" boxes the hook's rope holds to.
         foreach (ThingData w in data.walls)
         {
-            GameObject go = PlayerPrefab.Obj("Wall", null);
+            GameObject go = Wiring.Obj("Wall", null);
             go.layer = LayerMask.NameToLayer("ground");
             go.transform.position = new Vector3(w.x, w.y, 0);
             go.AddComponent<BoxCollider>().size = new Vector3(w.w, w.h, 1);
@@ -148,7 +148,7 @@ public static class LevelScene
 
         // Canvases and the game controller.
         CanvasController canvas = Canvases();
-        GameObject gcObj = PlayerPrefab.Obj("GameController", null);
+        GameObject gcObj = Wiring.Obj("GameController", null);
         GameController gc;
         if (Content.Level(info.sceneName).gameType == "parkour")
         {
@@ -172,7 +172,7 @@ public static class LevelScene
 
     static StageController Stage(StageData s, Transform parent, Transform prefabs, int index)
     {
-        GameObject go = PlayerPrefab.Obj(index + "_" + s.kind, parent);
+        GameObject go = Wiring.Obj(index + "_" + s.kind, parent);
         go.transform.position = new Vector3(s.x, s.y, 0);
         StageController stage;
         switch (s.kind)
@@ -209,11 +209,11 @@ public static class LevelScene
                 ladder.jumpAngle = 45;
                 ladder.jumpForce = 15;
                 ladder.grabColliderRadius = 0.2f;
-                GameObject unit = PlayerPrefab.Obj("LadderGrabUnit", prefabs);
+                GameObject unit = Wiring.Obj("LadderGrabUnit", prefabs);
                 unit.AddComponent<Rigidbody>().isKinematic = true;
                 unit.AddComponent<LadderGrabUnit>();
                 ladder.ladderGrabUnit = unit.transform;
-                HangClimbLadder climb = PlayerPrefab.Obj("stageClimbTransition", go.transform).AddComponent<HangClimbLadder>();
+                HangClimbLadder climb = Wiring.Obj("stageClimbTransition", go.transform).AddComponent<HangClimbLadder>();
                 climb.targetStage = ladder;
                 Wiring.Fill(climb);
                 // The climb starts when a hand grabs the ladder: a grabbable trigger along it.
@@ -237,8 +237,8 @@ public static class LevelScene
                 vehicle.compositionName = s.composition;
                 vehicle.vehicleName = s.vehicle;
                 vehicle.minDismountAngle = 0;
-                VehicleManager vm = PlayerPrefab.Obj("VehicleManager", go.transform).AddComponent<VehicleManager>();
-                GameObject bike = PlayerPrefab.Obj(s.vehicle, prefabs);
+                VehicleManager vm = Wiring.Obj("VehicleManager", go.transform).AddComponent<VehicleManager>();
+                GameObject bike = Wiring.Obj(s.vehicle, prefabs);
                 PVehicle pv = bike.AddComponent<PVehicle>();
                 pv.mainBodyRB = bike.AddComponent<Rigidbody>();
                 pv.mainBodyRB.constraints = RigidbodyConstraints.FreezePositionY | RigidbodyConstraints.FreezePositionZ; // the road holds it at its height
@@ -258,7 +258,7 @@ public static class LevelScene
 
     static Transform StageFlagPrefab(Transform prefabs)
     {
-        GameObject go = PlayerPrefab.Obj("StageFlag", prefabs);
+        GameObject go = Wiring.Obj("StageFlag", prefabs);
         Wiring.Fill(go.AddComponent<StageFlag>());
         return go.transform;
     }
@@ -266,7 +266,7 @@ public static class LevelScene
     // The trigger a falling or running player enters to start a later run or jump stage.
     static void EnterTrigger(StageController stage, Transform parent)
     {
-        GameObject go = PlayerPrefab.Obj("EnterTrigger_" + stage.name, parent);
+        GameObject go = Wiring.Obj("EnterTrigger_" + stage.name, parent);
         go.layer = LayerMask.NameToLayer("Ignore Raycast");
         go.transform.position = stage.transform.position;
         BoxCollider box = go.AddComponent<BoxCollider>();
@@ -292,7 +292,7 @@ public static class LevelScene
 
     static void MapEventAt(EventData e)
     {
-        GameObject go = PlayerPrefab.Obj("MapEvent", null);
+        GameObject go = Wiring.Obj("MapEvent", null);
         go.layer = LayerMask.NameToLayer("Ignore Raycast");
         go.transform.position = new Vector3(e.x, e.y, 0);
         BoxCollider box = go.AddComponent<BoxCollider>();

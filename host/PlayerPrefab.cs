@@ -1,4 +1,4 @@
-// Level scene (issue 4): the stickman prefab built in code; the player and the enemies share this rig.
+// Level scene: the stickman prefab built in code; the player and the enemies share this rig.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -16,7 +16,7 @@ public static class PlayerPrefab
     // a ragdoll of 14 limbs and an animated skeleton of 14 limbs in SUtils order.
     public static Transform Build(Transform parent, string name, Transform prefabs)
     {
-        GameObject root = Obj(name, parent);
+        GameObject root = Wiring.Obj(name, parent);
         SController c = root.AddComponent<SController>();
         SPlayer player = root.AddComponent<SPlayer>();
         player.controller = c;
@@ -27,7 +27,7 @@ public static class PlayerPrefab
         c.controllerSettings = new SPControllerSettings();
         c.startInitSettings = new PInitSettings { orientation = SOrientation.right, kinematic = true, jointParamsState = JointsParamsState.default_joint };
 
-        GameObject animObj = Obj("Animation", root.transform);
+        GameObject animObj = Wiring.Obj("Animation", root.transform);
         SAController a = animObj.AddComponent<SAController>();
         a.anim = animObj.AddComponent<Animator>();
         a.animationObjectTransform = animObj.transform;
@@ -41,7 +41,7 @@ public static class PlayerPrefab
         a.anim.AddEvent("jump_from_position_blend", 0.4f, "JumpFinalAnimationEvent");
         a.anim.AddEvent("hang_to_run", 0.5f, "OnHangToRunAnimationCallback");
 
-        GameObject physObj = Obj("Physics", root.transform);
+        GameObject physObj = Wiring.Obj("Physics", root.transform);
         SPController p = physObj.AddComponent<SPController>();
         p.grabSettings = new GrabSettings { grabMask = LayerMask.GetMask("grabable"), grabRadius = 0.3f, autoGrabUpdateRate = 0.1f, grabBreakForce = 20000, grabBreakTorque = 20000 };
         p.groundedLayerMask = LayerMask.GetMask("ground");
@@ -57,7 +57,7 @@ public static class PlayerPrefab
             string limb = SUtils.limbsNames[i];
             Vector3 pos = new Vector3(0, 2.5f - i * 0.15f, 0);
 
-            GameObject pl = Obj(limb, physObj.transform);
+            GameObject pl = Wiring.Obj(limb, physObj.transform);
             pl.layer = stickman;
             pl.transform.localPosition = pos;
             SPhysicsLimb l = pl.AddComponent<SPhysicsLimb>();
@@ -76,18 +76,18 @@ public static class PlayerPrefab
             }
             pl.AddComponent<DontGoThroughThings>();
             pl.AddComponent<ImpactSounder>();
-            l.skeletonSpriteRenderer = Obj("skeleton", pl.transform).AddComponent<SpriteRenderer>();
+            l.skeletonSpriteRenderer = Wiring.Obj("skeleton", pl.transform).AddComponent<SpriteRenderer>();
             l.targetSkeletonColor = Color.white;
             l.physicsController = p;
             p.physicsLimbs[i] = l;
 
-            GameObject al = Obj(limb, animObj.transform);
+            GameObject al = Wiring.Obj(limb, animObj.transform);
             al.transform.localPosition = pos;
             SAnimationLimb s = al.AddComponent<SAnimationLimb>();
             s.limbName = limb;
             s.t = al.transform;
             s.properties = new SPLProperties();
-            s.limbSpriteRenderer = Obj("sprite", al.transform).AddComponent<SpriteRenderer>();
+            s.limbSpriteRenderer = Wiring.Obj("sprite", al.transform).AddComponent<SpriteRenderer>();
             s.physicsLimb = l;
             l.animationLimb = s;
             a.animationLimbs[i] = s;
@@ -109,12 +109,12 @@ public static class PlayerPrefab
 
         SAIKController ik = animObj.AddComponent<SAIKController>();
         ik.animationController = a;
-        ik.armsIKRoot = Obj("armsIK", animObj.transform).transform;
+        ik.armsIKRoot = Wiring.Obj("armsIK", animObj.transform).transform;
         ik.ikUnits = new List<SAIKUnit>();
         string[] ikLimbs = { "rarm2", "larm2", "rleg3", "lleg3" };
         for (int i = 0; i < SUtils.limbsIK.Length; i++)
         {
-            GameObject u = Obj(SUtils.limbsIK[i], ik.armsIKRoot);
+            GameObject u = Wiring.Obj(SUtils.limbsIK[i], ik.armsIKRoot);
             ik.ikUnits.Add(new SAIKUnit
             {
                 ikUnitName = SUtils.limbsIK[i],
@@ -139,7 +139,7 @@ public static class PlayerPrefab
 
         SWeaponController w = root.AddComponent<SWeaponController>();
         w.controller = c;
-        w.weaponIK = Obj("weaponIK", root.transform).AddComponent<SWeaponIK>();
+        w.weaponIK = Wiring.Obj("weaponIK", root.transform).AddComponent<SWeaponIK>();
         w.weaponIK.controller = c;
         w.weaponIK.armsIKRoot = ik.armsIKRoot;
         w.prefabs = new List<WeaponSpawnPrefab>();
@@ -170,9 +170,9 @@ public static class PlayerPrefab
         hook.hjs = new HingeJointSettings { axis = Vector3.forward, autoConfigureConnectedAnchor = true, breakForce = float.PositiveInfinity, breakTorque = float.PositiveInfinity };
         hook.hookHandlePrefab = Grabbable("hookHandle", prefabs);
         hook.hookHandlePrefab.gameObject.AddComponent<GrabListener>();
-        Obj("ropeEnd", hook.hookHandlePrefab);
-        hook.baseRopeAnchorPrefab = Obj("baseRopeAnchor", prefabs).transform;
-        hook.ropeAnchorPrefab = Obj("ropeAnchor", prefabs).transform;
+        Wiring.Obj("ropeEnd", hook.hookHandlePrefab);
+        hook.baseRopeAnchorPrefab = Wiring.Obj("baseRopeAnchor", prefabs).transform;
+        hook.ropeAnchorPrefab = Wiring.Obj("ropeAnchor", prefabs).transform;
         hook.baseRopeAnchorPrefab.gameObject.AddComponent<Rigidbody>().isKinematic = true;
         hook.ropeAnchorPrefab.gameObject.AddComponent<Rigidbody>().isKinematic = true;
         c.specialEquipmentHolder = se;
@@ -200,7 +200,7 @@ public static class PlayerPrefab
         e.itemsCache = new List<OutfitItemCache>();
         e.grabMask = LayerMask.GetMask("grabable");
         e.dontGoThroughThingsMask = LayerMask.GetMask("ground");
-        e.healthbar = Obj("healthbar", root.transform).AddComponent<WorldHealthbar>();
+        e.healthbar = Wiring.Obj("healthbar", root.transform).AddComponent<WorldHealthbar>();
         e.healthbar.followTarget = p.physicsLimbs[0].t;
         EnemyWeaponController ew = root.AddComponent<EnemyWeaponController>();
         ew.enemy = e;
@@ -240,7 +240,7 @@ public static class PlayerPrefab
     // A body the hands grab (a trigger, so it does not knock the limbs that hold it).
     static Transform Grabbable(string name, Transform prefabs)
     {
-        GameObject go = Obj(name, prefabs);
+        GameObject go = Wiring.Obj(name, prefabs);
         go.layer = LayerMask.NameToLayer("grabable");
         go.AddComponent<Rigidbody>();
         SphereCollider c = go.AddComponent<SphereCollider>();
@@ -262,7 +262,7 @@ public static class PlayerPrefab
 
     static Transform Weapon(string weapon, Transform prefabs)
     {
-        GameObject go = Obj(weapon, prefabs);
+        GameObject go = Wiring.Obj(weapon, prefabs);
         int shootable = LayerMask.GetMask("stickman-enemy", "ground", "Default");
         SWeapon s;
         if (weapon == "shotgun")
@@ -273,7 +273,7 @@ public static class PlayerPrefab
             g.bulletLines = new LineRenderer[g.bulletsSplitCount];
             for (int i = 0; i < g.bulletLines.Length; i++)
             {
-                g.bulletLines[i] = Obj("bulletLine" + i, go.transform).AddComponent<LineRenderer>();
+                g.bulletLines[i] = Wiring.Obj("bulletLine" + i, go.transform).AddComponent<LineRenderer>();
             }
             s = g;
         }
@@ -284,7 +284,7 @@ public static class PlayerPrefab
             g.shotSoundName = "sniper_shot";
             g.penetration = 2;
             g.penetrationLayers = new List<LayerPenetration>();
-            g.bulletLine = Obj("bulletLine", go.transform).AddComponent<LineRenderer>();
+            g.bulletLine = Wiring.Obj("bulletLine", go.transform).AddComponent<LineRenderer>();
             s = g;
         }
         else if (weapon == "bazooka")
@@ -300,15 +300,15 @@ public static class PlayerPrefab
             g.shootMask = shootable;
             g.damage = 40;
             g.shotSoundName = "rifle_shot";
-            g.bulletLine = Obj("bulletLine", go.transform).AddComponent<LineRenderer>();
+            g.bulletLine = Wiring.Obj("bulletLine", go.transform).AddComponent<LineRenderer>();
             s = g;
         }
         s.weaponName = weapon;
         s.weaponT = go.transform;
-        s.shootPoint = Obj("shootPoint", go.transform).transform;
+        s.shootPoint = Wiring.Obj("shootPoint", go.transform).transform;
         s.shootPoint.localPosition = new Vector3(0.6f, 0, 0);
-        s.rArmAnchor = Obj("rArmAnchor", go.transform).transform;
-        s.lArmAnchor = Obj("lArmAnchor", go.transform).transform;
+        s.rArmAnchor = Wiring.Obj("rArmAnchor", go.transform).transform;
+        s.lArmAnchor = Wiring.Obj("lArmAnchor", go.transform).transform;
         s.defaultPlacement = Placement(0.3f);
         s.kickbackPlacement = Placement(0.2f);
         s.currentPlacement = Placement(0.3f);
@@ -334,23 +334,23 @@ public static class PlayerPrefab
     // grabbable trigger where the hands are when it is put at spine0; thrust while a rotate button is held.
     static Transform Jetpack(Transform prefabs)
     {
-        GameObject go = Obj("jetpack", prefabs);
+        GameObject go = Wiring.Obj("jetpack", prefabs);
         JetpackController j = go.AddComponent<JetpackController>();
         j.rb = go.AddComponent<Rigidbody>();
         j.rb.mass = 3;
         j.maxFuel = 2;
         j.force = 300;
         j.maxRbVelocityMagnitude = 12;
-        j.graphicsHolder = Obj("graphics", go.transform).transform;
-        j.indicatorSprite = Obj("indicator", j.graphicsHolder).AddComponent<SpriteRenderer>();
+        j.graphicsHolder = Wiring.Obj("graphics", go.transform).transform;
+        j.indicatorSprite = Wiring.Obj("indicator", j.graphicsHolder).AddComponent<SpriteRenderer>();
         j.indicatorTransform = j.indicatorSprite.transform;
         j.indicatorColor = new Gradient();
         j.startScale = Vector3.one;
         j.endScale = new Vector3(1, 0, 1);
-        j.effects = new[] { Obj("flame", j.graphicsHolder).AddComponent<ParticleSystem>() };
+        j.effects = new[] { Wiring.Obj("flame", j.graphicsHolder).AddComponent<ParticleSystem>() };
         j.audioSource = go.AddComponent<AudioSource>();
         j.audioSourceVolume = 0.3f;
-        j.grabObject = Obj("grip", go.transform);
+        j.grabObject = Wiring.Obj("grip", go.transform);
         j.grabObject.layer = LayerMask.NameToLayer("grabable");
         j.grabObject.transform.localPosition = new Vector3(0, -0.9f, 0);
         SphereCollider c = j.grabObject.AddComponent<SphereCollider>();
@@ -361,18 +361,8 @@ public static class PlayerPrefab
 
     static Transform Equipment<T>(string name, Transform prefabs) where T : Component
     {
-        GameObject go = Obj(name, prefabs);
+        GameObject go = Wiring.Obj(name, prefabs);
         Wiring.Fill(go.AddComponent<T>());
         return go.transform;
-    }
-
-    public static GameObject Obj(string name, Transform parent)
-    {
-        GameObject go = new GameObject(name);
-        if (parent != null)
-        {
-            go.transform.SetParent(parent, false);
-        }
-        return go;
     }
 }

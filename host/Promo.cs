@@ -1,4 +1,4 @@
-// Menu scene (issue 9): the cross-promotion objects, and the local server that answers for the promo storage host.
+// Menu scene: the cross-promotion objects, and the local server that answers for the promo storage host.
 using System;
 using BraneNor.CrossPromo;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Level scene (issue 7): the shop canvases as the scene held them: stunt shop, outfit shop, weapon and
+// Level scene: the shop canvases as the scene held them: stunt shop, outfit shop, weapon and
 // special-equipment menus and the dialog, with their content and buttons joined to the game's handlers.
 using System.Collections.Generic;
 using UnityEngine;

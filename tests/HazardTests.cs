@@ -1,4 +1,4 @@
-// Hazards, sounds and the cross-promotion (issue 9), through the host's level and menu scenes.
+// Hazards, sounds and the cross-promotion, through the host's level and menu scenes.
 using System;
 using System.IO;
 using System.Linq;

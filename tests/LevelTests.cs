@@ -1,4 +1,4 @@
-// Level scene jobs (JOBS.md L1-L16), typed as a user would through the host's level scenes.
+// Playing a level, typed as a user would through the host's level scenes.
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;

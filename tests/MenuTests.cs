@@ -1,4 +1,4 @@
-// Main menu and level select jobs (JOBS.md M, X), typed as a user would through the host's menu scene.
+// The main menu, the level select and the shared pieces (transition, dialogs, rate dialog), typed as a user would through the host's menu scene.
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;

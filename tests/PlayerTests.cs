@@ -1,5 +1,4 @@
-// The player, shoot mode and enemies (issue 8, jobs P1-P6, W1-W2) through the host's level scene.
-// No joint solver: where the game needs one to move a body, a test places it (and holds the ragdoll up).
+// The player, shoot mode and enemies through the host's level scene.
 using System.Linq;
 using UnityEngine;
 using Xunit;

@@ -1,4 +1,4 @@
-// Shop jobs S1-S5 through the host's level scene.
+// The shops and the equipment in a level, through the host's level scene.
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
