@@ -83,8 +83,7 @@ public class PlayerTests : GameTest
         Run("up Canvas/runStageCanvas/runStartButton");
         Wait(1.5f);
         Run("click Canvas/runStageCanvas/forcedJumpButton");
-        Transform root = SPlayer.instance.controller.physicsController.physicsLimbs[0].t;
-        System.Func<float> tilt = () => Vector3.SignedAngle(Vector3.up, root.up, Vector3.forward);
+        System.Func<float> tilt = () => Number(Run("show"), @"\nPlayer\(Clone\): at [-0-9.]+ [-0-9.]+, angle ");
         Wait(0.2f);
         Assert.Equal(0f, tilt(), 1);
         Run("down Canvas/inGameCanvas/rotateRightButton");
@@ -183,17 +182,26 @@ public class PlayerTests : GameTest
     [Fact]
     public void P6_JointSliderAppliesAndSavesThePreset()
     {
-        Run("load Level4"); // High Tower's ID shows the slider
-        Wait(1.2f);
-        Hold("Canvas/runStageCanvas/runStartButton", 0.3f);
-        Wait(1.5f);
-        Run("click Canvas/runStageCanvas/forcedJumpButton");
-        c = SPlayer.instance.controller;
+        System.Action fly = () =>
+        {
+            Run("load Level4"); // High Tower's ID shows the slider
+            Wait(1.2f);
+            Hold("Canvas/runStageCanvas/runStartButton", 0.3f);
+            Wait(1.5f);
+            Run("click Canvas/runStageCanvas/forcedJumpButton");
+        };
+        fly();
         Assert.Contains("Canvas/inGameCanvas/jointParamsStateSlider [slider, value 6]", Run("show"));
         Run("set Canvas/inGameCanvas/jointParamsStateSlider 3");
         Assert.Contains("Canvas/inGameCanvas/jointParamsStateSlider [slider, value 3]", Run("show"));
-        Assert.Equal(250f, Spring(c));
+        Assert.Equal(250f, Spring(SPlayer.instance.controller));
         Assert.Equal(3, PlayerPrefs.GetInt("jointParamsValue"));
+
+        // The next spawn takes the saved preset, and the slider shows it.
+        Wait(3f); // the flight ends on the jump stage
+        fly();
+        Assert.Contains("Canvas/inGameCanvas/jointParamsStateSlider [slider, value 3]", Run("show"));
+        Assert.Equal(250f, Spring(SPlayer.instance.controller));
     }
 
     // W1: shoot mode in the jump over the ladder, the gun turned down onto the enemy: a hit, the ammo
