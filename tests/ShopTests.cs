@@ -237,6 +237,7 @@ public class ShopTests : GameTest
         Run("down " + I + "rotateLeftButton");
         Wait(1.5f);
         Assert.True(root.position.y > y + 3, "jetpack at " + root.position);
+        Assert.Matches(@"\nPlayer\(Clone\): [^\n]*, health 100/100", Run("show")); // carried, unhurt
         Wait(1f);
         y = root.position.y;
         Wait(1f);
