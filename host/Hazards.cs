@@ -17,6 +17,7 @@ public static class Hazards
             case "rotation": go.AddComponent<BasicRotation>(); break;
             case "texture": go.AddComponent<SpriteRenderer>(); go.AddComponent<MoveTexture>(); break;
             case "impact": Impact(go); break;
+            case "rod": Rod(go); break;
             default: Laser(go); break;
         }
         return go;
@@ -40,7 +41,7 @@ public static class Hazards
         ball.AddComponent<SphereCollider>().radius = 0.3f;
         ball.AddComponent<Rigidbody>();
         c.cannonBallPrefab = ball.transform;
-        c.rotateSpeed = 4;
+        c.rotateSpeed = 12;
         c.minMaxLocalAngles = new Vector2(100, 260);
         c.maxAmmoCount = 5;
         c.shootRate = 1;
@@ -109,6 +110,21 @@ public static class Hazards
         m.speed = 1.5f;
         m.waitTime = 0.5f;
         m.easeAmount = 1;
+    }
+
+    // A hanging rod, hinged at its top: still until a hand grabs it or a limb touches it, then it swings.
+    static void Rod(GameObject go)
+    {
+        go.layer = LayerMask.NameToLayer("grabable");
+        BoxCollider c = go.AddComponent<BoxCollider>();
+        c.size = new Vector3(0.2f, 3, 1);
+        Grab g = go.AddComponent<Grab>();
+        g.rodRb = go.AddComponent<Rigidbody>();
+        g.rodCollider = c;
+        go.AddComponent<HingeJoint>().anchor = new Vector3(0, 1.5f, 0);
+        GrabRod r = go.AddComponent<GrabRod>();
+        r.grab = g;
+        r.touchMask = LayerMask.GetMask("stickman");
     }
 
     static void Impact(GameObject go)

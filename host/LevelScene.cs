@@ -16,6 +16,7 @@ public static class LevelScene
         public float length = 8;
         public string composition = "bikes";
         public string vehicle = "bike";
+        public float[] ledge; // where a hand grabs to climb onto a run or jump stage, instead of its gate
     }
 
     public class ThingData
@@ -79,7 +80,11 @@ public static class LevelScene
                 ladder.nextStageController = stages[i + 1];
             }
             // A stage after a ladder is reached from the ladder's top, not through a gate.
-            if (i > 0 && !(stages[i - 1] is LadderStageController))
+            if (i > 0 && data.stages[i].ledge != null)
+            {
+                Ledge(stages[i], stagesRoot.transform, data.stages[i].ledge);
+            }
+            else if (i > 0 && !(stages[i - 1] is LadderStageController))
             {
                 EnterTrigger(stages[i], stagesRoot.transform);
             }
@@ -287,6 +292,30 @@ public static class LevelScene
             t.targetStage = (JumpStageController)stage;
             t.trigger = trigger;
             t.animationAnchorPoint = stage.transform;
+        }
+    }
+
+    // A ledge the player's hand grabs: held, it climbs onto the run (HangClimbStand) or jump (HangClimbJump) stage.
+    static void Ledge(StageController stage, Transform parent, float[] at)
+    {
+        GameObject go = Wiring.Obj("Ledge_" + stage.name, parent);
+        go.layer = LayerMask.NameToLayer("grabable");
+        go.transform.position = new Vector3(at[0], at[1], 0);
+        go.AddComponent<BoxCollider>().isTrigger = true;
+        GrabListener grab = go.AddComponent<GrabListener>();
+        if (stage is RunStageController)
+        {
+            HangClimbStand h = go.AddComponent<HangClimbStand>();
+            h.grabTrigger = grab;
+            h.targetStage = (RunStageController)stage;
+            h.animationAnchorPoint = stage.transform;
+        }
+        else
+        {
+            HangClimbJump h = go.AddComponent<HangClimbJump>();
+            h.grabTrigger = grab;
+            h.targetStage = (JumpStageController)stage;
+            h.animationAnchorPoint = stage.transform;
         }
     }
 

@@ -110,11 +110,11 @@ public class HazardTests : GameTest
         Run("up Canvas/runStageCanvas/runStartButton");
         Wait(1.5f);
         Run("click Canvas/runStageCanvas/forcedJumpButton");
-        Wait(3f);
+        Wait(4.5f); // a hand grabs the ledge, and the jump stage is climbed onto
         Run("down Canvas/jumpStageCanvas/jumpStartButton");
         Wait(0.3f);
         Run("up Canvas/jumpStageCanvas/jumpStartButton");
-        Wait(0.8f);
+        Wait(1.3f);
         Assert.Equal(Cannon.CannonState.attack, cannon.cannonState);
         Assert.Equal(Color.red, cannon.indicatorSprite.color);
         Assert.True(cannon.currentAmmoCount < cannon.maxAmmoCount);

@@ -31,7 +31,7 @@ public class RuleTests : GameTest
         Hold(C + "runStageCanvas/runStartButton", 0.3f);
         Wait(1.5f);
         Run("click " + C + "runStageCanvas/forcedJumpButton");
-        Wait(3f);
+        Wait(4.5f); // a hand grabs the ledge, and the jump stage is climbed onto
         string show = Run("show");
         Assert.Contains("flagsText: 1/1", show);
         Assert.Contains("enemiesText: 0/1", show);
