@@ -67,6 +67,7 @@ public static class PlayerPrefab
             l.rb = pl.AddComponent<Rigidbody>();
             l.rb.isKinematic = true;
             l.col = pl.AddComponent<BoxCollider>();
+            ((BoxCollider)l.col).size = new Vector3(0.3f, 0.3f, 0.3f); // a limb's size
             if (i > 0)
             {
                 // Each child limb hangs on its parent limb's hinge (the root limb owns none).

@@ -126,8 +126,9 @@ public class LevelTests : GameTest
         }
     }
 
-    // L6, L7: the rider stays on the bike while it rides; a dismount at an angle passes the stage and
-    // flies over the saw into the jump stage's gate, whose jump reaches the flag and wins.
+    // L6, L3, L7: the rider stays on the bike while it rides; a dismount at an angle passes the stage and
+    // flies over the saw into the jump stage's gate; the jump falls into the run stage's gate, and the
+    // run's jump reaches the flag and wins.
     [Fact]
     public void L6_VehicleGasRideDismountAndWin()
     {
@@ -148,6 +149,11 @@ public class LevelTests : GameTest
         Wait(2f);
         Assert.Equal(StageState.active, JumpStageController.instance.stageState);
         Hold(C + "jumpStageCanvas/jumpStartButton", 0.3f);
+        Wait(4f);
+        Assert.Equal(StageState.active, RunStageController.instance.stageState);
+        Hold(C + "runStageCanvas/runStartButton", 0.3f);
+        Wait(1.5f);
+        Run("click " + C + "runStageCanvas/forcedJumpButton");
         Wait(2.5f);
         Assert.Equal(GameResult.win, GameController.instance.gameResult);
         Assert.Equal(750, Economy.instance.money);

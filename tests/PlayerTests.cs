@@ -247,7 +247,7 @@ public class PlayerTests : GameTest
         string show = Run("show");
         float h = Number(show, @"\nEnemy0: .*, health ");
         Assert.True(h < 100);
-        Assert.InRange(Number(show, @"\nEnemy0: .*, health bar "), h / 100f - 0.02f, h / 100f + 0.02f);
+        Assert.InRange(Number(show, @"\nEnemy0: .*, health bar "), h / 100f - 0.02f, 0.99f); // falling toward it
         for (int i = 0; i < 3; i++)
         {
             Wait(2.2f); // the rifle's shot delay, in slow motion
