@@ -116,6 +116,30 @@ public class PlayerTests : GameTest
         Assert.False(climb.grabTrigger.isGrabed);
     }
 
+    // P3, L3: in Ledges, the jump's flight brushes the rod, whose touch frees it; a hand grabs the ledge,
+    // and held it climbs onto the run stage, whose jump reaches the flag.
+    [Fact]
+    public void P3_TheLedgeClimbsOntoTheRunStageAndATouchFreesTheRod()
+    {
+        Run("load Level5");
+        Wait(1.2f);
+        Grab rod = Object.FindObjectOfType<Grab>();
+        Assert.True(rod.rodRb.isKinematic);
+        Hold("Canvas/jumpStageCanvas/jumpStartButton", 0.3f);
+        Wait(1.5f);
+        Assert.False(rod.rodRb.isKinematic);
+        Wait(0.5f);
+        Assert.True(SPlayer.instance.controller.physicsController.isGrabbing);
+        Wait(3f);
+        Assert.Equal(StageState.active, RunStageController.instance.stageState);
+        Wait(1f);
+        Hold("Canvas/runStageCanvas/runStartButton", 0.3f);
+        Wait(1.5f);
+        Run("click Canvas/runStageCanvas/forcedJumpButton");
+        Wait(2.5f);
+        Assert.Equal(GameResult.win, GameController.instance.gameResult);
+    }
+
     // P4, H2, L8: riding on past the end line carries the rider into the saw, which cuts it: the health
     // and its bar fall until it dies, and the level is lost.
     [Fact]
