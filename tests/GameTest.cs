@@ -29,6 +29,21 @@ public abstract class GameTest : IDisposable
 
     protected static void Wait(float seconds) { GameHost.Step(seconds); }
 
+    protected static void Hold(string path, float seconds)
+    {
+        Run("down " + path);
+        Wait(seconds);
+        Run("up " + path);
+    }
+
+    // The run stage played: a short press starts the run, and in the zone the forced jump leaves it.
+    protected static void RunAndJump()
+    {
+        Hold("Canvas/runStageCanvas/runStartButton", 0.3f);
+        Wait(1.5f);
+        Run("click Canvas/runStageCanvas/forcedJumpButton");
+    }
+
     protected static GameObject Find(string path) { return GameHost.Find(path); }
 
     protected static T Find<T>(string path) where T : Component { return GameHost.Find(path).GetComponent<T>(); }

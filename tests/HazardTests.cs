@@ -105,11 +105,7 @@ public class HazardTests : GameTest
         Wait(1.2f);
         Cannon cannon = Find<Cannon>("cannon");
         Assert.Contains("\ncannon: angle 180", Run("show"));
-        Run("down Canvas/runStageCanvas/runStartButton");
-        Wait(0.3f);
-        Run("up Canvas/runStageCanvas/runStartButton");
-        Wait(1.5f);
-        Run("click Canvas/runStageCanvas/forcedJumpButton");
+        RunAndJump();
         Wait(4.5f); // a hand grabs the ledge, and the jump stage is climbed onto
         Run("down Canvas/jumpStageCanvas/jumpStartButton");
         Wait(0.3f);
@@ -139,11 +135,7 @@ public class HazardTests : GameTest
         GameData.instance.PPSetCurrentWeaponName("rifle");
         Run("load Level1");
         Wait(1.2f);
-        Run("down Canvas/runStageCanvas/runStartButton");
-        Wait(0.3f);
-        Run("up Canvas/runStageCanvas/runStartButton");
-        Wait(1.5f);
-        Run("click Canvas/runStageCanvas/forcedJumpButton");
+        RunAndJump();
         Wait(4.2f);
         Run("down Canvas/ladderStageCanvas/forwardClimbButton");
         Wait(3);
@@ -189,11 +181,7 @@ public class HazardTests : GameTest
         Run("release Mouse0");
 
         // The jump's fall ends on the impact box, which sounds.
-        Run("down Canvas/runStageCanvas/runStartButton");
-        Wait(0.3f);
-        Run("up Canvas/runStageCanvas/runStartButton");
-        Wait(1.5f);
-        Run("click Canvas/runStageCanvas/forcedJumpButton");
+        RunAndJump();
         Wait(3f);
         Run("down Canvas/jumpStageCanvas/jumpStartButton");
         Wait(0.3f);

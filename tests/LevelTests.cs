@@ -9,13 +9,6 @@ public class LevelTests : GameTest
     const string C = "Canvas/";
     const string G = "Canvas/gameControllerCanvas/";
 
-    static void Hold(string path, float seconds)
-    {
-        Run("down " + path);
-        Wait(seconds);
-        Run("up " + path);
-    }
-
     static bool Shown(string path)
     {
         GameObject go = Find(path);
@@ -26,9 +19,7 @@ public class LevelTests : GameTest
     static void ToLadder()
     {
         Wait(1.2f);
-        Hold(C + "runStageCanvas/runStartButton", 0.3f);
-        Wait(1.5f);
-        Run("click " + C + "runStageCanvas/forcedJumpButton");
+        RunAndJump();
         Wait(4.2f);
         Assert.Equal(StageState.active, LadderStageController.instance.stageState);
     }
@@ -151,9 +142,7 @@ public class LevelTests : GameTest
         Hold(C + "jumpStageCanvas/jumpStartButton", 0.3f);
         Wait(4f);
         Assert.Equal(StageState.active, RunStageController.instance.stageState);
-        Hold(C + "runStageCanvas/runStartButton", 0.3f);
-        Wait(1.5f);
-        Run("click " + C + "runStageCanvas/forcedJumpButton");
+        RunAndJump();
         Wait(2.5f);
         Assert.Equal(GameResult.win, GameController.instance.gameResult);
         Assert.Equal(750, Economy.instance.money);
@@ -238,9 +227,7 @@ public class LevelTests : GameTest
         OnInGameRestartEvent raised = null;
         SinglentonMonoBehaviour<EventManager>.instance.AddListener<OnInGameRestartEvent>(e => raised = e);
         MapEvent.MapEventTrigger enter = Object.FindObjectOfType<MapEvent>().triggerEnterEvent;
-        Hold(C + "runStageCanvas/runStartButton", 0.3f);
-        Wait(1.5f);
-        Run("click " + C + "runStageCanvas/forcedJumpButton");
+        RunAndJump();
         Wait(1f);
         Assert.Equal(MapEvent.EventState.used, enter.currentEventState);
         Run("click " + C + "inGameCanvas/restartButton");
@@ -274,9 +261,7 @@ public class LevelTests : GameTest
     {
         Run("load Level3");
         Wait(1.2f);
-        Hold(C + "runStageCanvas/runStartButton", 0.3f);
-        Wait(1.5f);
-        Run("click " + C + "runStageCanvas/forcedJumpButton");
+        RunAndJump();
         Wait(3f);
         Assert.Equal(1, PGameController.instance.activatedFlags);
         Assert.Equal(StageState.active, JumpStageController.instance.stageState);
@@ -296,9 +281,7 @@ public class LevelTests : GameTest
         Run("load Level0");
         Wait(1.2f);
         MapEvent.MapEventTrigger enter = Object.FindObjectOfType<MapEvent>().triggerEnterEvent;
-        Hold(C + "runStageCanvas/runStartButton", 0.3f);
-        Wait(1.5f);
-        Run("click " + C + "runStageCanvas/forcedJumpButton");
+        RunAndJump();
         var steps = new System.Collections.Generic.List<string>();
         int entered = -1;
         for (int i = 0; i < 30; i++)

@@ -10,13 +10,6 @@ public class PlayerTests : GameTest
 
     const string S = "Canvas/shootModeCanvas/";
 
-    static void Hold(string path, float seconds)
-    {
-        Run("down " + path);
-        Wait(seconds);
-        Run("up " + path);
-    }
-
     // Level 1 from its start: the run, then the forced jump that flies toward the ladder.
     void Airborne(string weapon = "none")
     {
@@ -26,9 +19,7 @@ public class PlayerTests : GameTest
         Wait(1.2f);
         c = SPlayer.instance.controller;
         enemy = Object.FindObjectsOfType<SEnemy>().First();
-        Hold("Canvas/runStageCanvas/runStartButton", 0.3f);
-        Wait(1.5f);
-        Run("click Canvas/runStageCanvas/forcedJumpButton");
+        RunAndJump();
     }
 
     // On from the flight: the ladder grabbed and climbed to the jump stage, the jump, shoot mode, and the
@@ -78,11 +69,7 @@ public class PlayerTests : GameTest
     {
         Run("load Level0");
         Wait(1.2f);
-        Run("down Canvas/runStageCanvas/runStartButton");
-        Wait(0.3f);
-        Run("up Canvas/runStageCanvas/runStartButton");
-        Wait(1.5f);
-        Run("click Canvas/runStageCanvas/forcedJumpButton");
+        RunAndJump();
         System.Func<float> tilt = () => Number(Run("show"), @"\nPlayer\(Clone\): at [-0-9.]+ [-0-9.]+, angle ");
         Wait(0.2f);
         Assert.Equal(0f, tilt(), 1);
@@ -133,9 +120,7 @@ public class PlayerTests : GameTest
         Wait(3f);
         Assert.Equal(StageState.active, RunStageController.instance.stageState);
         Wait(1f);
-        Hold("Canvas/runStageCanvas/runStartButton", 0.3f);
-        Wait(1.5f);
-        Run("click Canvas/runStageCanvas/forcedJumpButton");
+        RunAndJump();
         Wait(2.5f);
         Assert.Equal(GameResult.win, GameController.instance.gameResult);
     }
@@ -179,11 +164,7 @@ public class PlayerTests : GameTest
     {
         Run("load Level3");
         Wait(1.2f);
-        Run("down Canvas/runStageCanvas/runStartButton");
-        Wait(0.3f);
-        Run("up Canvas/runStageCanvas/runStartButton");
-        Wait(1.5f);
-        Run("click Canvas/runStageCanvas/forcedJumpButton");
+        RunAndJump();
         Wait(0.5f);
         Assert.Contains("Canvas/inGameCanvas/stuntButton1/stuntIconImage [image, sprite stunt_flip_0]", Run("show"));
         Run("down Canvas/inGameCanvas/stuntButton1");
@@ -210,9 +191,7 @@ public class PlayerTests : GameTest
         {
             Run("load Level4"); // High Tower's ID shows the slider
             Wait(1.2f);
-            Hold("Canvas/runStageCanvas/runStartButton", 0.3f);
-            Wait(1.5f);
-            Run("click Canvas/runStageCanvas/forcedJumpButton");
+            RunAndJump();
         };
         fly();
         Assert.Contains("Canvas/inGameCanvas/jointParamsStateSlider [slider, value 6]", Run("show"));

@@ -7,13 +7,6 @@ public class RuleTests : GameTest
 {
     const string C = "Canvas/";
 
-    static void Hold(string path, float seconds)
-    {
-        Run("down " + path);
-        Wait(seconds);
-        Run("up " + path);
-    }
-
     // A campaign level is won only when every flag is reached and every enemy killed: in level 4 the
     // flag on the run's jump counts first, and the level is won only once a bought rifle kills the enemy.
     [Fact]
@@ -28,9 +21,7 @@ public class RuleTests : GameTest
         Run("click " + C + "dialogWindow/doubleButtonGroup/Button1");
         Run("click " + C + "weaponMenu/closeButton");
         Wait(0.5f);
-        Hold(C + "runStageCanvas/runStartButton", 0.3f);
-        Wait(1.5f);
-        Run("click " + C + "runStageCanvas/forcedJumpButton");
+        RunAndJump();
         Wait(4.5f); // a hand grabs the ledge, and the jump stage is climbed onto
         string show = Run("show");
         Assert.Contains("flagsText: 1/1", show);

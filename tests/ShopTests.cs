@@ -18,11 +18,7 @@ public class ShopTests : GameTest
     static void StartGame()
     {
         Wait(1.2f);
-        Run("down Canvas/runStageCanvas/runStartButton");
-        Wait(0.3f);
-        Run("up Canvas/runStageCanvas/runStartButton");
-        Wait(1.5f);
-        Run("click Canvas/runStageCanvas/forcedJumpButton");
+        RunAndJump();
         Wait(0.5f);
     }
 
@@ -220,11 +216,7 @@ public class ShopTests : GameTest
             Wait(0.5f);
             Run("click Canvas/beforeGameCanvas/choose" + e + "Button");
             Wait(0.7f);
-            Run("down Canvas/runStageCanvas/runStartButton");
-            Wait(0.3f);
-            Run("up Canvas/runStageCanvas/runStartButton");
-            Wait(1.5f);
-            Run("click Canvas/runStageCanvas/forcedJumpButton");
+            RunAndJump();
             Wait(0.2f);
             Run("click " + I + "activate" + e + "Button");
             root = SPlayer.instance.controller.physicsController.physicsLimbs[0].t;
