@@ -54,8 +54,8 @@ public class HazardTests : GameTest
             Directory.CreateDirectory(Path.GetDirectoryName(to));
             File.WriteAllText(to, File.ReadAllText(f).Replace(">interstitial</crossPromoType>", ">video</crossPromoType>"));
         }
-        EffectsManager.instance.PlayClickSound();
-        AudioSource click = EffectsManager.instance.GetComponentInChildren<AudioSource>();
+        Run("click MainMenu/YoutubeButton"); // a click sound's source, to hear the video mute it
+        AudioSource click = EffectsManager.instance.GetComponentsInChildren<AudioSource>().First(a => a.clip.name == "click");
         PromoMenu(dir, "VerticalVideo");
         UnityEngine.Video.VideoPlayer player = Find<UnityEngine.Video.VideoPlayer>("CrossPromo/VerticalVideo/Video");
         Assert.True(player.isPlaying);
