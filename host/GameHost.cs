@@ -171,6 +171,16 @@ public static class GameHost
                 result = "swiped " + arg;
                 break;
             case "load":
+                // A level is played only once the saved values hold it unlocked (free, bought or won), as in the level select.
+                int n = 0;
+                foreach (Content.LevelData level in Content.AllLevels())
+                {
+                    n++;
+                    if ((arg == level.sceneName || arg == n.ToString()) && PlayerPrefs.GetInt(MenuLevelsCanvas.LEVEL_SAVE_STR + level.levelID, 0) == (int)LevelState.locked)
+                    {
+                        return "error: " + level.sceneName + " is locked";
+                    }
+                }
                 int index;
                 if (int.TryParse(arg, out index)) SceneManager.LoadScene(index);
                 else SceneManager.LoadScene(arg);

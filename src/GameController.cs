@@ -184,22 +184,15 @@ public abstract class GameController : MonoBehaviour
     }
 
     /// <summary>
-    /// The next level is opened for play even if it was still locked; after the last level, the menu.
+    /// The next level when it is unlocked (free or bought); else, as after the last level, the menu.
     /// </summary>
     public void NextLevel()
     {
         LevelInfo next = GameData.instance.GetLevelInfo(levelID + 1);
-        if (next == null)
+        if (next == null || PlayerPrefs.GetInt(MenuLevelsCanvas.LEVEL_SAVE_STR + next.levelID, 0) == (int)LevelState.locked)
         {
             GotoMenu();
             return;
-        }
-        string key = MenuLevelsCanvas.LEVEL_SAVE_STR + next.levelID;
-        if (PlayerPrefs.GetInt(key, 0) == (int)LevelState.locked)
-        {
-            next.levelState = LevelState.unlocked;
-            PlayerPrefs.SetInt(key, (int)LevelState.unlocked);
-            PlayerPrefs.Save();
         }
         LeaveScene(() => SceneManager.LoadScene(next.sceneName));
     }

@@ -44,6 +44,54 @@ public abstract class GameTest : IDisposable
         Run("click Canvas/runStageCanvas/forcedJumpButton");
     }
 
+    // Money the game pays: the tutorial won by the game's debug key (Keypad1), again until there is enough.
+    protected static void Earn(int money)
+    {
+        while (Economy.instance.money < money)
+        {
+            Run("load Level0");
+            Run("key Keypad1");
+        }
+    }
+
+    // A locked level bought in the level select's "Buy?" dialog, its price earned first.
+    protected static void BuyLevel(string group, int levelID)
+    {
+        const string L = "MainMenu/LevelsMenu/Root/";
+        Earn(GameData.instance.GetLevelInfo(levelID).price);
+        Run("load Menu");
+        Run("click MainMenu/CampaignButton");
+        Wait(1f);
+        Run("click " + L + "Tabs/" + group);
+        Wait(0.5f);
+        Run("click " + L + "Groups/" + group + "/Level" + levelID);
+        Wait(0.4f);
+        Run("click Dialog/Window/Double/Button0");
+    }
+
+    // An item bought in a shop of Bike Jump's before-game screen (the level bought first), its price earned
+    // first: the shop opened, the item selected, the purchase button pressed and answered Yes, presses times.
+    protected static void BuyInShop(string open, string item, string purchase, int price, int presses = 1)
+    {
+        if (PlayerPrefs.GetInt(MenuLevelsCanvas.LEVEL_SAVE_STR + 2) == (int)LevelState.locked) BuyLevel("Campaign", 2);
+        Earn(price);
+        Run("load Level2");
+        Wait(0.5f);
+        Run("click Canvas/beforeGameCanvas/" + open);
+        Wait(0.5f);
+        Run("click Canvas/" + item);
+        for (int i = 0; i < presses; i++)
+        {
+            Run("click Canvas/" + purchase);
+            Run("click Canvas/dialogWindow/doubleButtonGroup/Button1");
+        }
+    }
+
+    protected static void BuyWeapon(string weapon, int price, int presses = 1)
+    {
+        BuyInShop("weaponMenuButton", "weaponMenu/weapon_" + weapon, "weaponMenu/purchaseButton", price, presses);
+    }
+
     protected static GameObject Find(string path) { return GameHost.Find(path); }
 
     protected static T Find<T>(string path) where T : Component { return GameHost.Find(path).GetComponent<T>(); }

@@ -1,4 +1,5 @@
-// Stand-in for the studio's ad manager (ValdatixUtils.Monetization); the ad service is not rebuilt: no ad is ever shown.
+// Stand-in for the studio's ad manager (ValdatixUtils.Monetization); the ad service is not rebuilt: no ad is ever shown,
+// and a rewarded request answers that no video was watched unless a test's own call says otherwise.
 using System;
 using UnityEngine;
 
@@ -23,6 +24,9 @@ namespace ValdatixUtils.Monetization
     {
         public static int interstitialRequests;
 
+        // What a rewarded request answers: that no video was watched, unless a test's own call sets it.
+        public static RewardedResult rewardedResultForTests = RewardedResult.failed;
+
         private static AdManager _instance;
 
         static AdManager()
@@ -30,6 +34,7 @@ namespace ValdatixUtils.Monetization
             Engine.OnReset += () =>
             {
                 interstitialRequests = 0;
+                rewardedResultForTests = RewardedResult.failed;
                 _instance = null;
             };
         }
@@ -67,7 +72,7 @@ namespace ValdatixUtils.Monetization
         {
             if (p.callback != null)
             {
-                p.callback(RewardedResult.failed);
+                p.callback(rewardedResultForTests);
             }
         }
     }
