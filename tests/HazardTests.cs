@@ -101,6 +101,8 @@ public class HazardTests : GameTest
     [Fact]
     public void H1_CannonTurnsTowardPhysicsPlayerAndFires()
     {
+        BuyWeapon("rifle", 300); // High Tower needs a weapon
+        BuyLevel("Parkour", 10);
         Run("load Level4");
         Wait(1.2f);
         Cannon cannon = Find<Cannon>("cannon");
@@ -131,8 +133,8 @@ public class HazardTests : GameTest
     [Fact]
     public void H3_H4_ShotBarrelExplodesChainsAndBreaksTheGlass()
     {
-        PlayerPrefs.SetInt("weapon-purchase-staterifle", 1);
-        GameData.instance.PPSetCurrentWeaponName("rifle");
+        BuyWeapon("rifle", 300);
+        BuyLevel("Campaign", 1);
         Run("load Level1");
         Wait(1.2f);
         RunAndJump();
@@ -159,6 +161,9 @@ public class HazardTests : GameTest
     [Fact]
     public void H5_PlatformLaserTextureRotationAndImpactSound()
     {
+        BuyWeapon("rifle", 300); // High Tower needs a weapon
+        BuyLevel("Parkour", 10);
+        BuyLevel("Parkour", 3);
         Run("load Level2");
         Wait(1);
         Assert.True(Number(Run("show"), "\nplatform: at 22.00 ") > -5.5f);

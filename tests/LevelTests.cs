@@ -27,6 +27,8 @@ public class LevelTests : GameTest
     [Fact]
     public void L1_Level1StartsWithPlayerEnemyFlagsAndRunStage()
     {
+        BuyWeapon("rifle", 300); // Armed Rooftops needs a weapon
+        BuyLevel("Campaign", 1);
         Run("load Level1");
         Wait(0.5f);
         Assert.Equal(1, MGameController.instance.totalEnemies);
@@ -82,6 +84,8 @@ public class LevelTests : GameTest
     [Fact]
     public void L5_LadderClimbJumpAndNextStage()
     {
+        BuyWeapon("rifle", 300); // Armed Rooftops needs a weapon
+        BuyLevel("Campaign", 1);
         Run("load Level1");
         ToLadder();
         LadderStageController ladder = LadderStageController.instance;
@@ -106,6 +110,8 @@ public class LevelTests : GameTest
     [Fact]
     public void L5_LadderDropAndHangPass()
     {
+        BuyWeapon("rifle", 300); // Armed Rooftops needs a weapon
+        BuyLevel("Campaign", 1);
         Run("load Level1");
         foreach (string button in new[] { "dropButton", "hangButton" })
         {
@@ -123,6 +129,7 @@ public class LevelTests : GameTest
     [Fact]
     public void L6_VehicleGasRideDismountAndWin()
     {
+        BuyLevel("Campaign", 2);
         Run("load Level2");
         Wait(1f);
         Hold(C + "vehicleStageCanvas/gasGroup/gasButton", 0.3f);
@@ -145,20 +152,21 @@ public class LevelTests : GameTest
         RunAndJump();
         Wait(2.5f);
         Assert.Equal(GameResult.win, GameController.instance.gameResult);
-        Assert.Equal(750, Economy.instance.money);
+        Assert.Equal(550, Economy.instance.money);
         Assert.Contains(G + "flagsText: 1/1", Run("show"));
     }
 
     // L9, L15 (keypad 1): the end screen's rewarded double fails with the ad stand-in, and a later press asks
-    // again; next, restart and menu load; next after the last level goes to the menu.
+    // again; next goes to the menu while the next level is locked and to it once bought; restart and menu load.
     [Fact]
     public void L9_EndScreenActions()
     {
+        BuyLevel("Campaign", 2);
         Run("load Level2");
         Wait(1.2f);
         Run("key Keypad1");
         Wait(2f);
-        Assert.Equal(750, Economy.instance.money);
+        Assert.Equal(550, Economy.instance.money);
         for (int i = 0; i < 2; i++)
         {
             Run("click " + G + "winGroup/winGroupRewardedButton");
@@ -168,18 +176,20 @@ public class LevelTests : GameTest
             Wait(0.5f);
             Assert.DoesNotContain("Video error!", Run("show"));
         }
-        Assert.Equal(750, Economy.instance.money);
+        Assert.Equal(550, Economy.instance.money);
         Run("click " + G + "winGroup/winGroupNextButton");
         Wait(2f);
-        Assert.Equal("Level3", SceneManager.GetActiveScene().name);
+        Assert.Equal("Menu", SceneManager.GetActiveScene().name); // Parkour Run is locked
+        Assert.Equal((int)LevelState.locked, PlayerPrefs.GetInt(MenuLevelsCanvas.LEVEL_SAVE_STR + 3));
 
-        Run("load Level4");
+        BuyLevel("Parkour", 3);
+        Run("load Level2");
         Wait(1.2f);
         Run("key Keypad1");
         Wait(2f);
         Run("click " + G + "winGroup/winGroupNextButton");
         Wait(2f);
-        Assert.Equal("Menu", SceneManager.GetActiveScene().name);
+        Assert.Equal("Level3", SceneManager.GetActiveScene().name);
 
         Run("load Level2");
         Wait(1.2f);
@@ -200,7 +210,7 @@ public class LevelTests : GameTest
     [Fact]
     public void L10_PauseContinueAndMenu()
     {
-        Run("load Level1");
+        Run("load Level0");
         Wait(1.2f);
         Run("click " + G + "pauseButton");
         Wait(1f);
@@ -242,6 +252,7 @@ public class LevelTests : GameTest
         Assert.True(Shown(C + "runStageCanvas/runStartButton"));
 
         // On a vehicle start stage the restart brings the gas back, and the bike rides to the end line again.
+        BuyLevel("Campaign", 2);
         Run("load Level2");
         Wait(1.2f);
         Hold(C + "vehicleStageCanvas/gasGroup/gasButton", 0.3f);
@@ -259,6 +270,7 @@ public class LevelTests : GameTest
     [Fact]
     public void L12_ParkourCountsFlagsInGameplay()
     {
+        BuyLevel("Parkour", 3);
         Run("load Level3");
         Wait(1.2f);
         RunAndJump();
@@ -302,6 +314,8 @@ public class LevelTests : GameTest
     [Fact]
     public void L14_HudAndHealthBars()
     {
+        BuyWeapon("rifle", 300); // Armed Rooftops needs a weapon
+        BuyLevel("Campaign", 1);
         Run("load Level1");
         Wait(1.2f);
         string show = Run("show");
@@ -317,7 +331,7 @@ public class LevelTests : GameTest
     [Fact]
     public void L15_KeyRLoadsMenu()
     {
-        Run("load Level4");
+        Run("load Level0");
         Wait(1.2f);
         Run("key R");
         Wait(0.5f);

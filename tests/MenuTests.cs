@@ -46,11 +46,14 @@ public class MenuTests : GameTest
     [Fact]
     public void M2_LevelsMenuShowsSavedStatesAndClosesOnlyAfterItsDebounce()
     {
-        PlayerPrefs.SetInt("level-progress2", (int)LevelState.unlocked_completed);
+        BuyLevel("Campaign", 2);
+        Run("load Level2");
+        Run("key Keypad1"); // won: 300$ + 250$
+        Run("load Menu");
         Assert.Contains("sound: swoosh", Run("click MainMenu/CampaignButton"));
         Wait(0.7f);
         string s = Run("show");
-        Assert.Contains(L + "Money: 500$", s);
+        Assert.Contains(L + "Money: 550$", s);
         Assert.Contains(L + "Groups/Campaign/Level0 [button]", s);
         Assert.DoesNotContain("Level0/Lock", s);
         Assert.Contains(L + "Groups/Campaign/Level1 [button, gray]", s);
@@ -72,13 +75,7 @@ public class MenuTests : GameTest
         Assert.Equal((int)LevelState.locked, PlayerPrefs.GetInt("level-progress10", -1));
 
         // Back in the menu after buying the rifle in a level, Level1's weapon tag is met and shows its tick.
-        Run("load Level1");
-        Wait(0.5f);
-        Run("click Canvas/beforeGameCanvas/weaponMenuButton");
-        Wait(0.5f);
-        Run("click Canvas/weaponMenu/weapon_rifle");
-        Run("click Canvas/weaponMenu/purchaseButton");
-        Run("click Canvas/dialogWindow/doubleButtonGroup/Button1");
+        BuyWeapon("rifle", 300);
         Run("load Menu");
         Wait(1f);
         OpenLevels();
@@ -124,6 +121,8 @@ public class MenuTests : GameTest
     [Fact]
     public void M5_BuyingALockedLevel_NoKeepsAll_YesPaysUnlocksAndSaves()
     {
+        Assert.Equal("error: Level3 is locked", Run("load Level3"));
+        Assert.Equal("Menu", SceneManager.GetActiveScene().name);
         OpenLevels("Parkour");
         Run("click " + L + "Groups/Parkour/Level3");
         Wait(0.4f);
@@ -143,6 +142,7 @@ public class MenuTests : GameTest
         s = Run("show");
         Assert.Contains(L + "Money: 100$", s);
         Assert.DoesNotContain("Level3/Lock", s);
+        Assert.Contains("loaded Level3", Run("load Level3"));
     }
 
     [Fact]
@@ -155,9 +155,10 @@ public class MenuTests : GameTest
         Assert.DoesNotContain("Buy?", s);
         Assert.Equal(500, Economy.instance.money);
 
-        PlayerPrefs.SetInt("weapon-purchase-state" + GameData.instance.weaponNames[0], 1);
-        Run("swipe left");
-        Wait(0.5f);
+        BuyWeapon("rifle", 300);
+        Earn(300);
+        Run("load Menu");
+        OpenLevels("Parkour");
         Assert.Contains("sound: error", Run("click " + L + "Groups/Parkour/Level10"));
         s = Run("show");
         Assert.Contains("Level10/Lock/Price: 2 000$ [scale", s);

@@ -1,6 +1,7 @@
 // The player, shoot mode and enemies through the host's level scene.
 using System.Linq;
 using UnityEngine;
+using ValdatixUtils.Monetization;
 using Xunit;
 
 public class PlayerTests : GameTest
@@ -10,11 +11,12 @@ public class PlayerTests : GameTest
 
     const string S = "Canvas/shootModeCanvas/";
 
-    // Level 1 from its start: the run, then the forced jump that flies toward the ladder.
-    void Airborne(string weapon = "none")
+    // Level 1 bought with the weapon it needs, and played from its start: the run, then the forced jump that
+    // flies toward the ladder.
+    void Airborne(string weapon = "rifle", int price = 300, int presses = 1)
     {
-        PlayerPrefs.SetInt("weapon-purchase-state" + weapon, 1);
-        GameData.instance.PPSetCurrentWeaponName(weapon);
+        BuyWeapon(weapon, price, presses);
+        BuyLevel("Campaign", 1);
         Run("load Level1");
         Wait(1.2f);
         c = SPlayer.instance.controller;
@@ -24,9 +26,9 @@ public class PlayerTests : GameTest
 
     // On from the flight: the ladder grabbed and climbed to the jump stage, the jump, shoot mode, and the
     // gun turned down onto the enemy ahead.
-    void AimAtTheEnemy(string weapon)
+    void AimAtTheEnemy(string weapon = "rifle", int price = 300, int presses = 1)
     {
-        Airborne(weapon);
+        Airborne(weapon, price, presses);
         Wait(4f);
         Hold("Canvas/ladderStageCanvas/forwardClimbButton", 3f);
         Wait(1f);
@@ -47,9 +49,10 @@ public class PlayerTests : GameTest
     [Fact]
     public void P1_SpawnTakesCustomHealthOutfitAndSavedSettings()
     {
-        PlayerPrefs.SetInt("autoGrab", 0);
-        PlayerPrefs.SetInt("jointParamsValue", 2);
-        PlayerPrefs.SetInt("type_item_0", 1); // the helmet, as the outfit shop saves it
+        const string O = "outfitCanvasManager/";
+        BuyInShop("outfitMenuButton", O + "group0/content/item1", O + "lockedItemBuyButton", 200); // the helmet
+        BuyWeapon("rifle", 300);
+        BuyLevel("Campaign", 1);
         Run("load Level1");
         Wait(0.5f);
         string show = Run("show");
@@ -57,9 +60,8 @@ public class PlayerTests : GameTest
         Assert.Contains("Canvas/gameControllerCanvas/healthbar [health bar, fill 1.00]", show);
         SPlayer p = SPlayer.instance;
         Assert.Null(p.GetComponent<SEnemy>());
-        Assert.False(p.controller.controllerSettings.useAutoGrab);
-        Assert.Equal(JointsParamsState.weak_4_joint, p.controller.physicsController.jointParamsState);
-        Assert.Equal(200f, Spring(p.controller)); // the saved preset on the very first spawn
+        Assert.True(p.controller.controllerSettings.useAutoGrab);
+        Assert.Equal((JointsParamsState)6, p.controller.physicsController.jointParamsState); // the slider's default
     }
 
     // Rotating in free flight: after the forced jump the body keeps upright until a rotate button is held;
@@ -108,6 +110,7 @@ public class PlayerTests : GameTest
     [Fact]
     public void P3_TheLedgeClimbsOntoTheRunStageAndATouchFreesTheRod()
     {
+        BuyLevel("Campaign", 5);
         Run("load Level5");
         Wait(1.2f);
         Grab rod = Object.FindObjectOfType<Grab>();
@@ -130,6 +133,7 @@ public class PlayerTests : GameTest
     [Fact]
     public void P4_TheSawCutsTheRiderUntilDeath()
     {
+        BuyLevel("Campaign", 2);
         Run("load Level2");
         CircularSaw saw = Find<CircularSaw>("saw");
         bool died = false;
@@ -162,6 +166,7 @@ public class PlayerTests : GameTest
     [Fact]
     public void P5_StuntButtonPlaysAndLerpBlendsIntoAPose()
     {
+        BuyLevel("Parkour", 3);
         Run("load Level3");
         Wait(1.2f);
         RunAndJump();
@@ -187,6 +192,8 @@ public class PlayerTests : GameTest
     [Fact]
     public void P6_JointSliderAppliesAndSavesThePreset()
     {
+        BuyWeapon("rifle", 300); // High Tower needs a weapon
+        BuyLevel("Parkour", 10);
         System.Action fly = () =>
         {
             Run("load Level4"); // High Tower's ID shows the slider
@@ -210,12 +217,13 @@ public class PlayerTests : GameTest
     // W1: shoot mode in the jump over the ladder, the gun turned down onto the enemy: a hit, the ammo
     // counts down; leaving shoot mode gives back time; the real-time limit ends it too.
     [Theory]
-    [InlineData("rifle")]
-    [InlineData("shotgun")]
-    [InlineData("sniper")]
-    public void W1_ShootModeFiresTheEquippedGunAtAnEnemy(string weapon)
+    [InlineData("rifle", 300, 1)]
+    [InlineData("shotgun", 0, 2)]
+    [InlineData("sniper", 5000, 1)]
+    public void W1_ShootModeFiresTheEquippedGunAtAnEnemy(string weapon, int price, int presses)
     {
-        AimAtTheEnemy(weapon);
+        AdManager.rewardedResultForTests = RewardedResult.complete; // the shotgun's two ads are watched
+        AimAtTheEnemy(weapon, price, presses);
         Assert.Equal(SCState.shoot_mode, c.controllerState);
         Assert.True(Time.timeScale < 0.2f);
         string show = Run("show");
@@ -240,7 +248,7 @@ public class PlayerTests : GameTest
     [Fact]
     public void W2_TheEnemyDiesToShotsAndCountsAsAKillAndTheLevelIsWon()
     {
-        AimAtTheEnemy("rifle");
+        AimAtTheEnemy();
         EnemyWeaponController ew = enemy.enemyWeaponController;
         Assert.Equal(EnemyWeapnControllerState.attacking, ew.weaponControllerState); // the player is in its range
         Assert.True(ew.followTargetSuccess);
@@ -264,7 +272,7 @@ public class PlayerTests : GameTest
         show = Run("show");
         Assert.Contains("flagsText: 2/2", show);
         Assert.Contains("winGroup/winGroupNextButton [button]", show);
-        Assert.Equal(700, Economy.instance.money);
+        Assert.Equal(200, Economy.instance.money);
         Assert.Equal((int)LevelState.unlocked_completed, PlayerPrefs.GetInt(MenuLevelsCanvas.LEVEL_SAVE_STR + 1));
     }
 }

@@ -12,15 +12,10 @@ public class RuleTests : GameTest
     [Fact]
     public void CampaignIsWonOnlyWhenEveryFlagIsReachedAndEveryEnemyKilled()
     {
+        BuyWeapon("rifle", 300);
+        BuyLevel("Parkour", 10);
         Run("load Level4");
-        Wait(0.5f);
-        Run("click " + C + "beforeGameCanvas/weaponMenuButton");
-        Wait(0.5f);
-        Run("click " + C + "weaponMenu/weapon_rifle");
-        Run("click " + C + "weaponMenu/purchaseButton");
-        Run("click " + C + "dialogWindow/doubleButtonGroup/Button1");
-        Run("click " + C + "weaponMenu/closeButton");
-        Wait(0.5f);
+        Wait(1f);
         RunAndJump();
         Wait(4.5f); // a hand grabs the ledge, and the jump stage is climbed onto
         string show = Run("show");

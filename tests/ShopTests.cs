@@ -26,6 +26,8 @@ public class ShopTests : GameTest
     public void S1_StuntShopBuysEquipsSwapsUnequipsAndFeedsTheInGameButtons()
     {
         const string S = "Canvas/stuntShopCanvas/";
+        BuyLevel("Parkour", 3);
+        Earn(500);
         Run("load Level3");
         Wait(0.5f);
         Run("click Canvas/beforeGameCanvas/stuntMenuButton");
@@ -87,7 +89,8 @@ public class ShopTests : GameTest
     public void S2_OutfitShopPreviewsBuysAndDressesThePlayer()
     {
         const string O = "Canvas/outfitCanvasManager/";
-        Run("load Level1");
+        BuyLevel("Campaign", 2);
+        Run("load Level2");
         Wait(0.5f);
         Run("click Canvas/beforeGameCanvas/outfitMenuButton");
         Wait(0.5f);
@@ -103,7 +106,7 @@ public class ShopTests : GameTest
 
         Assert.Contains(DialogText + "BUY?", Screen("click " + O + "lockedItemBuyButton"));
         Run(Yes);
-        Assert.Equal(300, Economy.instance.money);
+        Assert.Equal(100, Economy.instance.money);
         Assert.Equal(1, PlayerPrefs.GetInt("type_item_0"));
         Assert.Equal((int)OutfitItemPurchaseState.equiped, PlayerPrefs.GetInt("outfit_items_1"));
 
@@ -126,7 +129,8 @@ public class ShopTests : GameTest
     public void S3_WeaponMenuBuysEquipsAndShowsTheShootButton()
     {
         const string W = "Canvas/weaponMenu/";
-        Run("load Level1");
+        BuyLevel("Campaign", 2);
+        Run("load Level2");
         Wait(0.5f);
         Run("click Canvas/beforeGameCanvas/weaponMenuButton");
         Wait(0.5f);
@@ -134,7 +138,7 @@ public class ShopTests : GameTest
         Assert.Contains(W + "purchaseButton/moneyPurchaseButton/weaponPriceText: 300$", Run("show"));
         Assert.Contains(DialogText + "BUY?", Screen("click " + W + "purchaseButton"));
         Run(Yes);
-        Assert.Equal(200, Economy.instance.money);
+        Assert.Equal(0, Economy.instance.money);
         Assert.Equal("rifle", PlayerPrefs.GetString("current-weapon"));
         Assert.Equal(2, PlayerPrefs.GetInt("weapon-purchase-staterifle"));
         Assert.Contains(W + "weapon_rifle/equipedGroup/Text: equipped", Run("show"));
@@ -144,8 +148,9 @@ public class ShopTests : GameTest
         Run(Ok);
         Assert.False(PlayerPrefs.HasKey("weapon-left-adsshotgun"));
 
-        Run("click " + W + "closeButton");
-        Wait(0.5f);
+        // Armed Rooftops, which needs a weapon, can now be bought.
+        BuyLevel("Campaign", 1);
+        Run("load Level1");
         StartGame();
         Assert.True(Find("Canvas/inGameCanvas/activateShootModeButton").activeSelf);
     }
@@ -154,8 +159,11 @@ public class ShopTests : GameTest
     public void S4_SpecialEquipmentMenuAndChooser()
     {
         const string E = "Canvas/specialEquipmentMenu/";
-        PlayerPrefs.SetInt("money", 1000);
-        Run("load Level1");
+        BuyWeapon("rifle", 300); // High Tower, which shows the auto-grab buttons, needs a weapon
+        BuyLevel("Parkour", 10);
+        Earn(250);
+        int money = Economy.instance.money;
+        Run("load Level2");
         Wait(0.5f);
         Assert.DoesNotContain("chooseNoneButton/lock", Run("show"));
         Run("click Canvas/beforeGameCanvas/specialEquipmentButton");
@@ -163,7 +171,7 @@ public class ShopTests : GameTest
         Run("click " + E + "equipment_jetpack");
         Assert.Contains(DialogText + "BUY?", Screen("click " + E + "purchaseButton"));
         Run(Yes);
-        Assert.Equal(750, Economy.instance.money);
+        Assert.Equal(money - 250, Economy.instance.money);
         Assert.Equal("jetpack", PlayerPrefs.GetString("current-special-equipment"));
 
         // The parachute's "ads" are counted per press, with no ad shown.
@@ -205,10 +213,11 @@ public class ShopTests : GameTest
     public void S5_EquipmentCarriesSlowsAndHoldsThePlayer()
     {
         const string I = "Canvas/inGameCanvas/";
-        foreach (string e in new[] { "jetpack", "parachute", "hook" })
-        {
-            PlayerPrefs.SetInt("special-equipment-purchase" + e, 1);
-        }
+        const string E = "specialEquipmentMenu/";
+        BuyInShop("specialEquipmentButton", E + "equipment_jetpack", E + "purchaseButton", 250);
+        BuyInShop("specialEquipmentButton", E + "equipment_parachute", E + "purchaseButton", 0, 2); // two presses, no ad
+        BuyInShop("specialEquipmentButton", E + "equipment_hook", E + "purchaseButton", 4000);
+        BuyLevel("Parkour", 3);
         Transform root = null;
         System.Action<string> fly = e =>
         {
