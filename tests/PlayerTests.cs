@@ -103,19 +103,17 @@ public class PlayerTests : GameTest
         Assert.False(climb.grabTrigger.isGrabed);
     }
 
-    // P3, L3: in Ledges, the jump's flight brushes the rod, whose touch frees it; a hand grabs the ledge,
-    // and held it climbs onto the run stage, whose jump reaches the flag.
+    // P3, L3: in Ledges, the jump's hand grabs the ledge, and held it climbs onto the run stage, whose jump
+    // reaches the flag. The steepest jump meets the rod slowly at the top of its flight: a hand grabs it, frees
+    // it, and the player hangs from it alive until the grab button lets go.
     [Fact]
-    public void P3_TheLedgeClimbsOntoTheRunStageAndATouchFreesTheRod()
+    public void P3_TheLedgeClimbsOntoTheRunStageAndAHandHangsFromTheRod()
     {
+        BuyLevel("Campaign", 5);
         Run("load Level5");
         Wait(1.2f);
-        Grab rod = Object.FindObjectOfType<Grab>();
-        Assert.True(rod.rodRb.isKinematic);
         Hold("Canvas/jumpStageCanvas/jumpStartButton", 0.3f);
-        Wait(1.5f);
-        Assert.False(rod.rodRb.isKinematic);
-        Wait(0.5f);
+        Wait(2f);
         Assert.True(SPlayer.instance.controller.physicsController.isGrabbing);
         Wait(3f);
         Assert.Equal(StageState.active, RunStageController.instance.stageState);
@@ -123,6 +121,18 @@ public class PlayerTests : GameTest
         RunAndJump();
         Wait(2.5f);
         Assert.Equal(GameResult.win, GameController.instance.gameResult);
+
+        Run("load Level5");
+        Wait(1.2f);
+        Grab rod = Object.FindObjectOfType<Grab>();
+        Assert.True(rod.rodRb.isKinematic);
+        Hold("Canvas/jumpStageCanvas/jumpStartButton", 0.6f);
+        Wait(2.5f);
+        Assert.False(rod.rodRb.isKinematic);
+        Assert.True(SPlayer.instance.controller.physicsController.isGrabbing);
+        Assert.True(Number(Run("show"), @"\nPlayer\(Clone\): .*, health ") > 0);
+        Run("click Canvas/inGameCanvas/grabButton");
+        Assert.False(SPlayer.instance.controller.physicsController.isGrabbing);
     }
 
     // P4, H2, L8: riding on past the end line carries the rider into the saw, which cuts it: the health
