@@ -304,8 +304,9 @@ public static class GameHost
         return sb.ToString();
     }
 
-    // The level's world as the camera shows it: the player's body (the animated one while it plays, else the
-    // ragdoll), each enemy, and the scenery that moves.
+    // The level's world as the camera shows it: the player's body (the animated one while it plays and holds the
+    // ragdoll still, else the ragdoll: a rider's moves with its vehicle), each enemy, the scenery that moves, and
+    // each playing particle.
     static void World(StringBuilder sb)
     {
         SPlayer player = SPlayer.instance;
@@ -335,11 +336,12 @@ public static class GameHost
         foreach (MoveTexture m in UnityEngine.Object.FindObjectsOfType<MoveTexture>()) sb.Append('\n').Append(Path(m.transform)).Append(": offset ").Append(Fill(m.GetComponent<Renderer>().material.GetTextureOffset("_MainTex").x));
         foreach (Cannon k in UnityEngine.Object.FindObjectsOfType<Cannon>()) sb.Append('\n').Append(Path(k.transform)).Append(": angle ").Append(Angle(k.cannonRotationAnchor.eulerAngles.z));
         foreach (LaserSight l in UnityEngine.Object.FindObjectsOfType<LaserSight>()) sb.Append('\n').Append(Path(l.transform)).Append(": from ").Append(At(l.line.GetPosition(0))).Append(" to ").Append(At(l.line.GetPosition(1)));
+        foreach (PooledParticle p in UnityEngine.Object.FindObjectsOfType<PooledParticle>()) sb.Append('\n').Append(Path(p.transform)).Append(": at ").Append(At(p.transform.position));
     }
 
     static ISLimbsHolder Body(SController c)
     {
-        return c.controllerState == SCState.animation ? (ISLimbsHolder)c.animationController : c.physicsController;
+        return c.controllerState == SCState.animation && c.physicsController.physicsLimbs[0].rb.isKinematic ? (ISLimbsHolder)c.animationController : c.physicsController;
     }
 
     static string Path(Transform t)

@@ -131,8 +131,8 @@ public class HazardTests : GameTest
     [Fact]
     public void H3_H4_ShotBarrelExplodesChainsAndBreaksTheGlass()
     {
-        PlayerPrefs.SetInt("weapon-purchase-staterifle", 1);
-        GameData.instance.PPSetCurrentWeaponName("rifle");
+        BuyWeapon("rifle", 300);
+        BuyLevel("Campaign", 1);
         Run("load Level1");
         Wait(1.2f);
         RunAndJump();
@@ -151,6 +151,7 @@ public class HazardTests : GameTest
         Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<ExplosiveBarrel>().Length);
         string output = Run("down Canvas/shootModeCanvas/shootInputButton") + Run("up Canvas/shootModeCanvas/shootInputButton") + Run("wait 3");
         Assert.True(Sounds(output, "explosion") >= 1);
+        Assert.Contains("\nEffectsManager/ExplosionParticle: at 25.00 10.60", Run("show")); // the first barrel's blast, still playing
         Assert.Empty(UnityEngine.Object.FindObjectsOfType<ExplosiveBarrel>());
         Assert.All(glass.glassPieces, p => Assert.True(p.isBroken));
         Assert.True(Sounds(output, "glass_break") >= 1);

@@ -140,6 +140,7 @@ public class PlayerTests : GameTest
     [Fact]
     public void P4_TheSawCutsTheRiderUntilDeath()
     {
+        BuyLevel("Campaign", 2);
         Run("load Level2");
         CircularSaw saw = Find<CircularSaw>("saw");
         bool died = false;
@@ -155,6 +156,8 @@ public class PlayerTests : GameTest
         Assert.Contains("sound: saw_cut", cut);
         Assert.Equal(StageState.passed, VehicleStageController.instance.stageState);
         string show = Run("show");
+        // The player line is the rider's ragdoll, carried along by the bike from 0 to the saw.
+        Assert.InRange(Number(show, @"\nPlayer\(Clone\): at ") - VehicleStageController.instance.currentVehicle.transform.position.x, -0.5f, 0.5f);
         Assert.False(saw.audioSource.mute);
         float h = Number(show, @"\nPlayer\(Clone\): .*, health ");
         Assert.True(h < 100);
