@@ -153,6 +153,7 @@ public class HazardTests : GameTest
         Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<ExplosiveBarrel>().Length);
         string output = Run("down Canvas/shootModeCanvas/shootInputButton") + Run("up Canvas/shootModeCanvas/shootInputButton") + Run("wait 3");
         Assert.True(Sounds(output, "explosion") >= 1);
+        Assert.Contains("\nEffectsManager/ExplosionParticle: at 25.00 10.60", Run("show")); // the first barrel's blast, still playing
         Assert.Empty(UnityEngine.Object.FindObjectsOfType<ExplosiveBarrel>());
         Assert.All(glass.glassPieces, p => Assert.True(p.isBroken));
         Assert.True(Sounds(output, "glass_break") >= 1);
