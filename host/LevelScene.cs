@@ -485,7 +485,12 @@ public static class LevelScene
         g.pauseGroup.SetActive(false);
 
         // Stage controls.
-        Join(Wiring.Ui("forcedJumpButton", cc.runStageCanvas.transform), cc.runStageCanvas.ForcedJump);
+        // The run button sits in the before-run group, the angle and forced-jump buttons in the direction group.
+        RunStageCanvas rs = cc.runStageCanvas;
+        rs.runStartButton.transform.SetParent(rs.beforeRunGroup.transform, false);
+        rs.leftAngleButton.transform.SetParent(rs.runDirectionGroup.transform, false);
+        rs.rightAngleButton.transform.SetParent(rs.runDirectionGroup.transform, false);
+        Join(Wiring.Ui("forcedJumpButton", rs.runDirectionGroup.transform), rs.ForcedJump);
         Join(Wiring.Ui("dropButton", cc.ladderStageCanvas.transform), cc.ladderStageCanvas.ForcedDrop);
         Join(Wiring.Ui("hangButton", cc.ladderStageCanvas.transform), cc.ladderStageCanvas.Hang);
         Join(Wiring.Ui("stopShootingButton", cc.shootModeCanvas.transform), cc.shootModeCanvas.StopShooting);

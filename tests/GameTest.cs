@@ -39,9 +39,9 @@ public abstract class GameTest : IDisposable
     // The run stage played: a short press starts the run, and in the zone the forced jump leaves it.
     protected static void RunAndJump()
     {
-        Hold("Canvas/runStageCanvas/runStartButton", 0.3f);
+        Hold("Canvas/runStageCanvas/beforeRunGroup/runStartButton", 0.3f);
         Wait(1.5f);
-        Run("click Canvas/runStageCanvas/forcedJumpButton");
+        Run("click Canvas/runStageCanvas/runDirectionGroup/forcedJumpButton");
     }
 
     // Money the game pays: the tutorial won by the game's debug key (Keypad1), again until there is enough.

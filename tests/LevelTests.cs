@@ -47,13 +47,20 @@ public class LevelTests : GameTest
         Wait(1.2f);
         Assert.False(Shown(C + "beforeGameCanvas/weaponMenuButton"));
         Assert.False(Shown(C + "beforeGameCanvas/autoGrabButton"));
-        Hold(C + "runStageCanvas/runStartButton", 0.3f);
+        // Before the run only the run button is shown; in the zone only the angle and forced-jump buttons.
+        string before = Run("show");
+        Assert.Contains("runStageCanvas/beforeRunGroup/runStartButton [hold button]", before);
+        Assert.DoesNotContain("runDirectionGroup", before);
+        Assert.StartsWith("error:", Run("click " + C + "runStageCanvas/runDirectionGroup/forcedJumpButton"));
+        Hold(C + "runStageCanvas/beforeRunGroup/runStartButton", 0.3f);
         Assert.Equal(GameState.gameplay, GameController.instance.gameState);
         Assert.True(CanvasController.instance.beforeGameGroupHided);
         Assert.Equal(RunStageController.RunStageState.isRunning, RunStageController.instance.runStageState);
-        Wait(1.5f);
-        Assert.Contains("runStageCanvas/leftAngleButton [hold button]", Run("show"));
-        Run("click " + C + "runStageCanvas/forcedJumpButton");
+        Wait(1.7f); // in the zone, past the run button's fade-out
+        string zone = Run("show");
+        Assert.Contains("runStageCanvas/runDirectionGroup/leftAngleButton [hold button]", zone);
+        Assert.DoesNotContain("runStartButton", zone);
+        Run("click " + C + "runStageCanvas/runDirectionGroup/forcedJumpButton");
         Assert.Equal(RunStageController.RunStageState.end, RunStageController.instance.runStageState);
         Assert.Equal(SCState.physics, SPlayer.instance.controller.controllerState);
         string log = Run("wait 3");
@@ -239,7 +246,7 @@ public class LevelTests : GameTest
         Wait(1.5f);
         Assert.Equal(StageState.active, RunStageController.instance.stageState);
         Assert.Equal(RunStageController.RunStageState.none, RunStageController.instance.runStageState);
-        Assert.True(Shown(C + "runStageCanvas/runStartButton"));
+        Assert.True(Shown(C + "runStageCanvas/beforeRunGroup/runStartButton"));
 
         // On a vehicle start stage the restart brings the gas back, and the bike rides to the end line again.
         Run("load Level2");

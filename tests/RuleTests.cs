@@ -44,7 +44,7 @@ public class RuleTests : GameTest
     {
         Run("load Level0");
         Wait(1.2f);
-        Hold(C + "runStageCanvas/runStartButton", 0.3f);
+        Hold(C + "runStageCanvas/beforeRunGroup/runStartButton", 0.3f);
         Run("key Alpha1");
         Wait(0.5f);
         Assert.Equal(RunStageController.RunStageState.isRunning, RunStageController.instance.runStageState);
