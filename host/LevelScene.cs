@@ -214,8 +214,13 @@ public static class LevelScene
                 ladder.jumpAngle = 45;
                 ladder.jumpForce = 15;
                 ladder.grabColliderRadius = 0.2f;
+                // The hang's hold, spawned at the hands: a grabbable trigger for the hands' grab test.
                 GameObject unit = Wiring.Obj("LadderGrabUnit", prefabs);
+                unit.layer = LayerMask.NameToLayer("grabable");
                 unit.AddComponent<Rigidbody>().isKinematic = true;
+                SphereCollider hold = unit.AddComponent<SphereCollider>();
+                hold.radius = ladder.grabColliderRadius;
+                hold.isTrigger = true;
                 unit.AddComponent<LadderGrabUnit>();
                 ladder.ladderGrabUnit = unit.transform;
                 HangClimbLadder climb = Wiring.Obj("stageClimbTransition", go.transform).AddComponent<HangClimbLadder>();
@@ -232,6 +237,8 @@ public static class LevelScene
                 Wiring.Fill(ladder);
                 ladder.nextStageController = null;
                 ladder.grabCollidersHolder.layer = LayerMask.NameToLayer("grabable");
+                // The trigger is one of the ladder's grab colliders, which are off while it is climbed: the hang's hands grab their unit.
+                climb.grabTrigger.transform.SetParent(ladder.grabCollidersHolder.transform, false);
                 ladder.grabCollidersAreTriggers = true;
                 ladder.ConfigureLadder(ladder.ladderLength); // the editor's ladder set-up
                 stage = ladder;

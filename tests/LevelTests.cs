@@ -109,10 +109,14 @@ public class LevelTests : GameTest
         Assert.Same(JumpStageController.instance, LevelController.instance.currentStage.stageController);
     }
 
-    // L5: the forced drop and the hang pass the ladder stage too.
+    // L5: the forced drop and the hang pass the ladder stage too; the hang holds the player at the hands'
+    // height until the grab button lets go.
     [Fact]
     public void L5_LadderDropAndHangPass()
     {
+        const string player = "Player\\(Clone\\): at [-0-9.]+ ";
+        BuyWeapon("rifle", 300);
+        BuyLevel("Campaign", 1);
         Run("load Level1");
         foreach (string button in new[] { "dropButton", "hangButton" })
         {
@@ -120,8 +124,14 @@ public class LevelTests : GameTest
             Run("click " + C + "ladderStageCanvas/" + button);
             Assert.Equal(StageState.none, LadderStageController.instance.stageState);
             Assert.Equal(SCState.physics, SPlayer.instance.controller.controllerState);
-            Run("click " + G + "restartButton");
+            if (button == "dropButton") Run("click " + G + "restartButton");
         }
+        float y = Number(Run("show"), player);
+        Wait(3f);
+        Assert.InRange(Number(Run("show"), player), y - 3, y + 1);
+        Run("click " + C + "inGameCanvas/grabButton");
+        Wait(1f);
+        Assert.True(Number(Run("show"), player) < y - 5);
     }
 
     // L6, L3, L7: the rider stays on the bike while it rides; a dismount at an angle passes the stage and
