@@ -49,13 +49,20 @@ public class LevelTests : GameTest
         Wait(1.2f);
         Assert.False(Shown(C + "beforeGameCanvas/weaponMenuButton"));
         Assert.False(Shown(C + "beforeGameCanvas/autoGrabButton"));
-        Hold(C + "runStageCanvas/runStartButton", 0.3f);
+        // Before the run only the run button is shown; in the zone only the angle and forced-jump buttons.
+        string before = Run("show");
+        Assert.Contains("runStageCanvas/beforeRunGroup/runStartButton [hold button]", before);
+        Assert.DoesNotContain("runDirectionGroup", before);
+        Assert.StartsWith("error:", Run("click " + C + "runStageCanvas/runDirectionGroup/forcedJumpButton"));
+        Hold(C + "runStageCanvas/beforeRunGroup/runStartButton", 0.3f);
         Assert.Equal(GameState.gameplay, GameController.instance.gameState);
         Assert.True(CanvasController.instance.beforeGameGroupHided);
         Assert.Equal(RunStageController.RunStageState.isRunning, RunStageController.instance.runStageState);
-        Wait(1.5f);
-        Assert.Contains("runStageCanvas/leftAngleButton [hold button]", Run("show"));
-        Run("click " + C + "runStageCanvas/forcedJumpButton");
+        Wait(1.7f); // in the zone, past the run button's fade-out
+        string zone = Run("show");
+        Assert.Contains("runStageCanvas/runDirectionGroup/leftAngleButton [hold button]", zone);
+        Assert.DoesNotContain("runStartButton", zone);
+        Run("click " + C + "runStageCanvas/runDirectionGroup/forcedJumpButton");
         Assert.Equal(RunStageController.RunStageState.end, RunStageController.instance.runStageState);
         Assert.Equal(SCState.physics, SPlayer.instance.controller.controllerState);
         string log = Run("wait 3");
@@ -106,10 +113,12 @@ public class LevelTests : GameTest
         Assert.Same(JumpStageController.instance, LevelController.instance.currentStage.stageController);
     }
 
-    // L5: the forced drop and the hang pass the ladder stage too.
+    // L5: the forced drop and the hang pass the ladder stage too; the hang holds the player at the hands'
+    // height until the grab button lets go.
     [Fact]
     public void L5_LadderDropAndHangPass()
     {
+        const string player = "Player\\(Clone\\): at [-0-9.]+ ";
         BuyWeapon("rifle", 300); // Armed Rooftops needs a weapon
         BuyLevel("Campaign", 1);
         Run("load Level1");
@@ -119,8 +128,14 @@ public class LevelTests : GameTest
             Run("click " + C + "ladderStageCanvas/" + button);
             Assert.Equal(StageState.none, LadderStageController.instance.stageState);
             Assert.Equal(SCState.physics, SPlayer.instance.controller.controllerState);
-            Run("click " + G + "restartButton");
+            if (button == "dropButton") Run("click " + G + "restartButton");
         }
+        float y = Number(Run("show"), player);
+        Wait(3f);
+        Assert.InRange(Number(Run("show"), player), y - 3, y + 1);
+        Run("click " + C + "inGameCanvas/grabButton");
+        Wait(1f);
+        Assert.True(Number(Run("show"), player) < y - 5);
     }
 
     // L6, L3, L7: the rider stays on the bike while it rides; a dismount at an angle passes the stage and
@@ -249,7 +264,7 @@ public class LevelTests : GameTest
         Wait(1.5f);
         Assert.Equal(StageState.active, RunStageController.instance.stageState);
         Assert.Equal(RunStageController.RunStageState.none, RunStageController.instance.runStageState);
-        Assert.True(Shown(C + "runStageCanvas/runStartButton"));
+        Assert.True(Shown(C + "runStageCanvas/beforeRunGroup/runStartButton"));
 
         // On a vehicle start stage the restart brings the gas back, and the bike rides to the end line again.
         BuyLevel("Campaign", 2);
