@@ -305,6 +305,7 @@ public static class PlayerPrefab
             s = g;
         }
         s.weaponName = weapon;
+        s.timingType = WeaponTimingType.realTime; // as the enemy's: in slow motion a scaled reload outlasts shoot mode
         s.weaponT = go.transform;
         s.shootPoint = Wiring.Obj("shootPoint", go.transform).transform;
         s.shootPoint.localPosition = new Vector3(0.6f, 0, 0);

@@ -13,8 +13,8 @@ public class PlayerTests : GameTest
     // Level 1 from its start: the run, then the forced jump that flies toward the ladder.
     void Airborne(string weapon = "none")
     {
-        PlayerPrefs.SetInt("weapon-purchase-state" + weapon, 1);
-        GameData.instance.PPSetCurrentWeaponName(weapon);
+        BuyWeapon(weapon, 300);
+        BuyLevel("Campaign", 1);
         Run("load Level1");
         Wait(1.2f);
         c = SPlayer.instance.controller;
@@ -208,7 +208,8 @@ public class PlayerTests : GameTest
     }
 
     // W1: shoot mode in the jump over the ladder, the gun turned down onto the enemy: a hit, the ammo
-    // counts down; leaving shoot mode gives back time; the real-time limit ends it too.
+    // counts down; leaving shoot mode gives back time; an emptied magazine reloads in the session; the real-time
+    // limit ends it too.
     [Theory]
     [InlineData("rifle")]
     [InlineData("shotgun")]
@@ -231,6 +232,13 @@ public class PlayerTests : GameTest
         Assert.False(Find("Canvas/shootModeCanvas").activeSelf);
         Run("click Canvas/inGameCanvas/activateShootModeButton");
         Assert.Contains("ammoText: 9/30", Run("show"));
+
+        // The magazine emptied by a held trigger reloads within the session: the reload sound, a full magazine.
+        Hold(S + "shootInputButton", 1.2f);
+        Assert.Contains("ammoText: Reloading...", Run("show"));
+        Assert.Contains("sound: rifle_reload", Run("wait 1.5"));
+        Assert.Contains("ammoText: 10/20", Run("show"));
+
         Wait(16); // the real-time limit
         Assert.Equal(SCState.physics, c.controllerState);
     }
@@ -253,7 +261,7 @@ public class PlayerTests : GameTest
         Assert.InRange(Number(show, @"\nEnemy0: .*, health bar "), h / 100f - 0.02f, 0.99f); // falling toward it
         for (int i = 0; i < 3; i++)
         {
-            Wait(2.2f); // the rifle's shot delay, in slow motion
+            Wait(0.2f); // the rifle's shot delay
             Fire();
         }
         show = Run("show");
