@@ -39,6 +39,8 @@ public class VehicleManager : MonoBehaviour
         // The rider is posed on the seat, its ragdoll built from that pose, then held to the body.
         SController controller = rider.GetComponent<SController>();
         controller.animationController.transform.position = currentVehicle.riderAnchor.position;
+        // An in-game restart left the ragdoll off (kinematic, colliders off, hidden).
+        controller.EnableSPhysicsObject(true);
         controller.InitializeForVehicle(rider.ridePoseName);
 
         for (int i = 0; i < rider.attachLimbNames.Length; i++)

@@ -222,6 +222,7 @@ public class LevelTests : GameTest
     [Fact]
     public void L11_InGameRestart()
     {
+        BuyLevel("Campaign", 2);
         Run("load Level0");
         Wait(1.2f);
         OnInGameRestartEvent raised = null;
@@ -252,6 +253,17 @@ public class LevelTests : GameTest
         Hold(C + "vehicleStageCanvas/gasGroup/gasButton", 0.3f);
         Wait(6f);
         Assert.Equal(StageState.passed, VehicleStageController.instance.stageState);
+
+        // After the restart the bike waits for the gas, and L6's gas and dismount fly into the jump stage's gate as
+        // on a fresh load (Level2's jump stage: JumpStageController.instance is still Level0's destroyed one).
+        Run("click " + G + "restartButton");
+        Wait(1.5f);
+        Assert.Equal(0f, VehicleStageController.instance.currentVehicle.mainBodyRB.position.x, 2);
+        Hold(C + "vehicleStageCanvas/gasGroup/gasButton", 0.3f);
+        Wait(3f);
+        Hold(C + "vehicleStageCanvas/dismountGroup/dismountButton", 0.2f);
+        Wait(2f);
+        Assert.Equal(StageState.active, Object.FindObjectOfType<JumpStageController>().stageState);
     }
 
     // L12: in the parkour level, play touches the three checkpoint flags (one in the forced jump's flight, two

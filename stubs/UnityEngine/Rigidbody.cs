@@ -27,7 +27,13 @@ namespace UnityEngine
         public float drag { get; set; }
         public float angularDrag { get; set; } = 0.05f;
         public float maxAngularVelocity { get; set; } = 7f;
-        public bool isKinematic { get; set; }
+        // Made kinematic, a body stops, as PhysX puts it to sleep: made dynamic again, it starts at rest.
+        public bool isKinematic
+        {
+            get { return kinematic; }
+            set { if (value && !kinematic) velocity = angularVelocity = Vector3.zero; kinematic = value; }
+        }
+        bool kinematic;
         public bool useGravity { get; set; } = true;
         public RigidbodyConstraints constraints { get; set; }
         public RigidbodyInterpolation interpolation { get; set; }
