@@ -226,7 +226,8 @@ public class PlayerTests : GameTest
     }
 
     // W1: shoot mode in the jump over the ladder, the gun turned down onto the enemy: a hit, the ammo
-    // counts down; leaving shoot mode gives back time; the real-time limit ends it too.
+    // counts down; leaving shoot mode gives back time; an emptied magazine reloads in the session; the real-time
+    // limit ends it too.
     [Theory]
     [InlineData("rifle", 300, 1)]
     [InlineData("shotgun", 0, 2)]
@@ -250,6 +251,13 @@ public class PlayerTests : GameTest
         Assert.False(Find("Canvas/shootModeCanvas").activeSelf);
         Run("click Canvas/inGameCanvas/activateShootModeButton");
         Assert.Contains("ammoText: 9/30", Run("show"));
+
+        // The magazine emptied by a held trigger reloads within the session: the reload sound, a full magazine.
+        Hold(S + "shootInputButton", 1.2f);
+        Assert.Contains("ammoText: Reloading...", Run("show"));
+        Assert.Contains("sound: rifle_reload", Run("wait 1.5"));
+        Assert.Contains("ammoText: 10/20", Run("show"));
+
         Wait(16); // the real-time limit
         Assert.Equal(SCState.physics, c.controllerState);
     }
@@ -272,7 +280,7 @@ public class PlayerTests : GameTest
         Assert.InRange(Number(show, @"\nEnemy0: .*, health bar "), h / 100f - 0.02f, 0.99f); // falling toward it
         for (int i = 0; i < 3; i++)
         {
-            Wait(2.2f); // the rifle's shot delay, in slow motion
+            Wait(0.2f); // the rifle's shot delay
             Fire();
         }
         show = Run("show");
