@@ -153,7 +153,7 @@ public static class Content
     public static List<OutfitItemTypeData> OutfitTypes()
     {
         List<OutfitItemTypeData> list = new List<OutfitItemTypeData>();
-        string[] names = { "bullet_protection", "collision_protection", "weight", "agility" };
+        string[] names = GameData.instance.outfitItemsPropertiesNames;
         for (int t = 0; t < OutfitData.Count; t++)
         {
             OutfitTypeJson type = OutfitData[t];

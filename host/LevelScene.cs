@@ -402,18 +402,18 @@ public static class LevelScene
             outfit.contentHolders[i] = (RectTransform)Wiring.Ui("content", outfit.itemTypeGroups[i].transform).transform;
             outfit.selectionFrames[i] = (RectTransform)Wiring.Ui("selection", outfit.itemTypeGroups[i].transform).transform;
             int type = i;
-            outfit.itemTypeSwitches[i] = (RectTransform)Wiring.Button("tab" + i, outfit.transform, () => outfit.SwitchToItemType(type)).transform;
+            outfit.itemTypeSwitches[i] = (RectTransform)Wiring.Button(Wiring.Ui("tab" + i, outfit.transform), () => outfit.SwitchToItemType(type)).transform;
         }
 
         // Before-game screen.
         BeforeGameCanvas b = cc.beforeGameCanvas;
         b.buttons = new List<SpecialEquipmentInGameButton>();
-        Join(b.chooseSpecialClickButton, b.ChooseSpecialClick);
+        Wiring.Button(b.chooseSpecialClickButton, b.ChooseSpecialClick);
         foreach (string e in new[] { "none", "jetpack", "parachute", "hook" })
         {
             GameObject chooser = e == "none" ? b.chooseNoneButton : e == "jetpack" ? b.chooseJetpackButton : e == "parachute" ? b.chooseParachuteButton : b.chooseHookButton;
             string name = e;
-            Join(chooser, () => b.ChooseClick(name));
+            Wiring.Button(chooser, () => b.ChooseClick(name));
             b.buttons.Add(new SpecialEquipmentInGameButton
             {
                 equipmentName = e,
@@ -423,22 +423,22 @@ public static class LevelScene
                 usesCount = Wiring.Ui("usesCount", chooser.transform).AddComponent<Text>()
             });
         }
-        Join(b.weaponMenuButton, () => cc.ActivateWeaponMenu(true));
-        Join(b.outfitMenuButton, () => cc.ActivateOutfitMenu(true));
-        Join(b.stuntMenuButton, () => cc.ActivateStuntsMenu(true));
-        Join(b.specialEquipmentButton, () => cc.ActivateSpecialEquipmentMenu(true));
-        Join(b.autoGrabButton, b.AutoGrabButtonClick);
-        Join(b.inGameAutoGrabButton, b.InGameAutoGrabButtonClick);
+        Wiring.Button(b.weaponMenuButton, () => cc.ActivateWeaponMenu(true));
+        Wiring.Button(b.outfitMenuButton, () => cc.ActivateOutfitMenu(true));
+        Wiring.Button(b.stuntMenuButton, () => cc.ActivateStuntsMenu(true));
+        Wiring.Button(b.specialEquipmentButton, () => cc.ActivateSpecialEquipmentMenu(true));
+        Wiring.Button(b.autoGrabButton, b.AutoGrabButtonClick);
+        Wiring.Button(b.inGameAutoGrabButton, b.InGameAutoGrabButtonClick);
 
         // In-game controls, with the in-game auto-grab toggle.
         InGameCanvas ig = cc.inGameCanvas;
         b.inGameAutoGrabButton.transform.SetParent(ig.transform, false);
-        Join(ig.activateHookButton, () => ig.ActivateHook(true));
-        Join(ig.activateShootModeButton, () => ig.EnterShootMode(true));
-        Join(ig.activateParachuteButton, () => ig.ActivateParachute(true));
-        Join(ig.activateJetpackButton, () => ig.ActivateJetpack(true));
-        Join(ig.grabButton, ig.Ungrab);
-        Join(Wiring.Ui("restartButton", ig.transform), ig.Restart);
+        Wiring.Button(ig.activateHookButton, () => ig.ActivateHook(true));
+        Wiring.Button(ig.activateShootModeButton, () => ig.EnterShootMode(true));
+        Wiring.Button(ig.activateParachuteButton, () => ig.ActivateParachute(true));
+        Wiring.Button(ig.activateJetpackButton, () => ig.ActivateJetpack(true));
+        Wiring.Button(ig.grabButton, ig.Ungrab);
+        Wiring.Button(Wiring.Ui("restartButton", ig.transform), ig.Restart);
         ig.jointParamsStateSlider.minValue = 0;
         ig.jointParamsStateSlider.maxValue = 6;
         ig.jointParamsStateSlider.wholeNumbers = true;
@@ -456,17 +456,17 @@ public static class LevelScene
 
         // HUD, end screens and pause.
         GameControllerCanvas g = cc.gameControllerCanvas;
-        Join(Wiring.Ui("pauseButton", g.transform), () => g.ActivatePauseMenu(true));
-        Join(g.pauseGroup, g.PauseBackgroundClick);
-        Join(g.continueButton.gameObject, g.ContinueButtonClick);
-        Join(g.menuButton.gameObject, g.MenuButtonClick);
-        Join(Wiring.Ui("restartButton", g.transform), g.RestartButtonClick);
-        Join(g.winGroupNextButton.gameObject, g.WinMenuNext);
-        Join(g.winGroupRestartButton, g.WinMenuRestart);
-        Join(g.winGroupMenuButton, g.WinMenuMenu);
-        Join(g.winGroupRewardedButton, g.WinMenuRewarded);
-        Join(g.loseGroupRestartButton, g.LoseMenuRestart);
-        Join(g.loseGroupMenuButton, g.LoseMenuMenu);
+        Wiring.Button(Wiring.Ui("pauseButton", g.transform), () => g.ActivatePauseMenu(true));
+        Wiring.Button(g.pauseGroup, g.PauseBackgroundClick);
+        Wiring.Button(g.continueButton.gameObject, g.ContinueButtonClick);
+        Wiring.Button(g.menuButton.gameObject, g.MenuButtonClick);
+        Wiring.Button(Wiring.Ui("restartButton", g.transform), g.RestartButtonClick);
+        Wiring.Button(g.winGroupNextButton.gameObject, g.WinMenuNext);
+        Wiring.Button(g.winGroupRestartButton, g.WinMenuRestart);
+        Wiring.Button(g.winGroupMenuButton, g.WinMenuMenu);
+        Wiring.Button(g.winGroupRewardedButton, g.WinMenuRewarded);
+        Wiring.Button(g.loseGroupRestartButton, g.LoseMenuRestart);
+        Wiring.Button(g.loseGroupMenuButton, g.LoseMenuMenu);
         // The end screens' and the pause menu's parts sit inside their groups.
         foreach (GameObject part in new[] { g.winGroupWindow, g.winGroupMenuNotificatinoHolder, g.winGroupRewardText.gameObject, g.winGroupRestartButton,
             g.winGroupMenuButton, g.winGroupRewardedButton, g.winGroupNextButton.gameObject })
@@ -497,10 +497,10 @@ public static class LevelScene
         rs.runStartButton.transform.SetParent(rs.beforeRunGroup.transform, false);
         rs.leftAngleButton.transform.SetParent(rs.runDirectionGroup.transform, false);
         rs.rightAngleButton.transform.SetParent(rs.runDirectionGroup.transform, false);
-        Join(Wiring.Ui("forcedJumpButton", rs.runDirectionGroup.transform), rs.ForcedJump);
-        Join(Wiring.Ui("dropButton", cc.ladderStageCanvas.transform), cc.ladderStageCanvas.ForcedDrop);
-        Join(Wiring.Ui("hangButton", cc.ladderStageCanvas.transform), cc.ladderStageCanvas.Hang);
-        Join(Wiring.Ui("stopShootingButton", cc.shootModeCanvas.transform), cc.shootModeCanvas.StopShooting);
+        Wiring.Button(Wiring.Ui("forcedJumpButton", rs.runDirectionGroup.transform), rs.ForcedJump);
+        Wiring.Button(Wiring.Ui("dropButton", cc.ladderStageCanvas.transform), cc.ladderStageCanvas.ForcedDrop);
+        Wiring.Button(Wiring.Ui("hangButton", cc.ladderStageCanvas.transform), cc.ladderStageCanvas.Hang);
+        Wiring.Button(Wiring.Ui("stopShootingButton", cc.shootModeCanvas.transform), cc.shootModeCanvas.StopShooting);
         // The vehicle canvas reaches its buttons only through the scene: gas in the gas group, dismount in the dismount group.
         Wiring.Fill(Wiring.Ui("gasButton", cc.vehicleStageCanvas.gasGroup.transform).AddComponent<VehicleGasButton>());
         Wiring.Fill(Wiring.Ui("dismountButton", cc.vehicleStageCanvas.dismountGroup.transform).AddComponent<VehicleDismountButton>());
@@ -521,12 +521,6 @@ public static class LevelScene
         Sprite sprite = Sprite.Create(new Texture2D(8, 8), new Rect(0, 0, 8, 8), new Vector2(0.5f, 0.5f));
         sprite.name = name;
         return sprite;
-    }
-
-    static void Join(GameObject go, UnityAction action)
-    {
-        Button b = go.GetComponent<Button>() ?? go.AddComponent<Button>();
-        b.onClick.AddListener(action);
     }
 }
 

@@ -61,16 +61,16 @@ public static class MenuScene
         menu.adManager = ads;
         Transform t = root.transform;
         Wiring.Label("Title", t, "Stickman Stunts");
-        menu.campaignModeButton = Wiring.Button("CampaignButton", t, menu.CampaignButtonClick).gameObject;
+        menu.campaignModeButton = Wiring.Button(Wiring.Ui("CampaignButton", t), menu.CampaignButtonClick).gameObject;
         Wiring.Label("Text", menu.campaignModeButton.transform, "Campaign");
-        menu.miniModeButton = Wiring.Button("MiniModeButton", t, menu.MiniModeButtonClick).gameObject;
+        menu.miniModeButton = Wiring.Button(Wiring.Ui("MiniModeButton", t), menu.MiniModeButtonClick).gameObject;
         Wiring.Label("Text", menu.miniModeButton.transform, "Mini mode");
-        menu.youtubeButton = Wiring.Button("YoutubeButton", t, menu.YoutubeButton).gameObject;
-        menu.facebookButton = Wiring.Button("FacebookButton", t, menu.FacebookButton).gameObject;
-        menu.vkButton = Wiring.Button("VkButton", t, menu.VkButton).gameObject;
-        menu.moreGamesButton = Wiring.Button("MoreGamesButton", t, menu.MoreGamesButtonClick).gameObject;
+        menu.youtubeButton = Wiring.Button(Wiring.Ui("YoutubeButton", t), menu.YoutubeButton).gameObject;
+        menu.facebookButton = Wiring.Button(Wiring.Ui("FacebookButton", t), menu.FacebookButton).gameObject;
+        menu.vkButton = Wiring.Button(Wiring.Ui("VkButton", t), menu.VkButton).gameObject;
+        menu.moreGamesButton = Wiring.Button(Wiring.Ui("MoreGamesButton", t), menu.MoreGamesButtonClick).gameObject;
         Wiring.Label("Text", menu.moreGamesButton.transform, "More games");
-        Wiring.Label("Text", Wiring.Button("RateButton", t, () => rate.Activate(true)).transform, "Rate us");
+        Wiring.Label("Text", Wiring.Button(Wiring.Ui("RateButton", t), () => rate.Activate(true)).transform, "Rate us");
         menu.miniModeComingSoon = Wiring.Label("MiniModeComingSoon", t, "Mini mode: coming soon!").gameObject;
         menu.miniModeComingSoon.SetActive(false);
         menu.levelsMenu = LevelsMenu(t, menu);
@@ -119,7 +119,7 @@ public static class MenuScene
         DialogWindow.DialogButtonGroup g = new DialogWindow.DialogButtonGroup { groupRoot = root, buttons = new List<DialogButton>() };
         for (int i = 0; i < count; i++)
         {
-            Button b = Wiring.Button("Button" + i, root.transform, null);
+            Button b = Wiring.Button(Wiring.Ui("Button" + i, root.transform), null);
             g.buttons.Add(new DialogButton { buttonComponent = b, buttonImage = b.GetComponent<Image>(), buttonText = Wiring.Label("Text", b.transform, "") });
         }
         return g;
@@ -140,12 +140,12 @@ public static class MenuScene
         for (int i = 0; i < 5; i++)
         {
             int id = i;
-            Button b = Wiring.Button("Star" + i, r.starsGroup.transform, () => r.HandleStarClick(id));
+            Button b = Wiring.Button(Wiring.Ui("Star" + i, r.starsGroup.transform), () => r.HandleStarClick(id));
             r.stars[i] = b.GetComponent<Image>();
         }
         r.thanksGroup = Wiring.Ui("Thanks", r.root.transform);
         Wiring.Label("Text", r.thanksGroup.transform, "Thanks!");
-        Wiring.Button("OkButton", r.thanksGroup.transform, r.ThanksOKButtonClick);
+        Wiring.Button(Wiring.Ui("OkButton", r.thanksGroup.transform), r.ThanksOKButtonClick);
         r.thanksGroup.SetActive(false);
         r.root.SetActive(false);
         return r;
@@ -161,7 +161,7 @@ public static class MenuScene
         lm.groupDisabledColor = Color.gray;
         Transform r = lm.menuRoot.transform;
         lm.moneyText = Wiring.Label("Money", r, "");
-        Wiring.Label("Text", Wiring.Button("BackButton", r, () => menu.ActivateLevelsMenu(false)).transform, "Back");
+        Wiring.Label("Text", Wiring.Button(Wiring.Ui("BackButton", r), () => menu.ActivateLevelsMenu(false)).transform, "Back");
 
         LevelsGroup[] groups = GameData.instance.levels;
         lm.levels = groups;
@@ -172,7 +172,7 @@ public static class MenuScene
         {
             LevelsGroup g = groups[i];
             int id = i;
-            Button tab = Wiring.Button(Name(g.levelGroupName), tabs, () => lm.HandleGroupChangeButton(id));
+            Button tab = Wiring.Button(Wiring.Ui(Name(g.levelGroupName), tabs), () => lm.HandleGroupChangeButton(id));
             Wiring.Label("Text", tab.transform, g.levelGroupName);
             g.groupRoot = tab.transform;
             g.graphics = new Graphic[] { tab.GetComponent<Image>() };
@@ -195,7 +195,7 @@ public static class MenuScene
 
     static LevelButton LevelButton(LevelInfo info, Transform parent)
     {
-        Button b = Wiring.Button("Level" + info.levelID, parent, null);
+        Button b = Wiring.Button(Wiring.Ui("Level" + info.levelID, parent), null);
         LevelButton lb = b.gameObject.AddComponent<LevelButton>();
         b.onClick.AddListener(lb.HandleClick);
         Transform t = b.transform;

@@ -4,7 +4,7 @@ using UnityEngine;
 
 public static class PlayerPrefab
 {
-    public static readonly string[] WeaponNames = { "rifle", "shotgun", "sniper", "bazooka" };
+    public static readonly string[] WeaponNames = { "rifle", "shotgun", "sniper" };
 
     static readonly Dictionary<string, string> Parents = new Dictionary<string, string>
     {
@@ -288,13 +288,6 @@ public static class PlayerPrefab
             g.bulletLine = Wiring.Obj("bulletLine", go.transform).AddComponent<LineRenderer>();
             s = g;
         }
-        else if (weapon == "bazooka")
-        {
-            BazookaWeapon g = go.AddComponent<BazookaWeapon>();
-            g.shootMask = shootable;
-            g.explosivePrefab = Equipment<Explosive>("rocket", prefabs).GetComponent<Explosive>();
-            s = g;
-        }
         else
         {
             RifleWeapon g = go.AddComponent<RifleWeapon>();
@@ -358,13 +351,6 @@ public static class PlayerPrefab
         SphereCollider c = j.grabObject.AddComponent<SphereCollider>();
         c.radius = 0.5f;
         c.isTrigger = true;
-        return go.transform;
-    }
-
-    static Transform Equipment<T>(string name, Transform prefabs) where T : Component
-    {
-        GameObject go = Wiring.Obj(name, prefabs);
-        Wiring.Fill(go.AddComponent<T>());
         return go.transform;
     }
 }

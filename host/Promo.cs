@@ -87,7 +87,7 @@ public static class Promo
     // The scene's own listener on each button (the code adds and clears only its runtime ones).
     static Button Button(string name, string text, GameObject parent, CrossPromoCanvas canvas, string method)
     {
-        Button b = Wiring.Button(name, parent.transform, null);
+        Button b = Wiring.Button(Wiring.Ui(name, parent.transform), null);
         Wiring.Label("Text", b.transform, text);
         b.onClick.AddPersistentListener(canvas, method);
         return b;

@@ -75,14 +75,14 @@ public static class Shops
         shop.stuntsMenuController.controller = Preview(shop.stuntsMenuController.transform, prefabs);
         shop.stuntsMenuController.controller.gameObject.SetActive(false);
         shop.stuntsMenuController.fanRotateSpeed = 90;
-        Wiring.Button("closeButton", t, () => cc.ActivateStuntsMenu(false));
+        Wiring.Button(Wiring.Ui("closeButton", t), () => cc.ActivateStuntsMenu(false));
         for (int i = 0; i < shop.stuntCells.Count; i++)
         {
             ShopStuntInventoryCell cell = shop.stuntCells[i];
             cell.rectTransform.anchoredPosition = new Vector2(i * 120, 0);
             cell.blockedGroup.SetActive(false);
             int id = i;
-            if (i > 1) Wiring.Button("unlockButton", cell.blockedGroup.transform, () => shop.UnlockCellSlot(id));
+            if (i > 1) Wiring.Button(Wiring.Ui("unlockButton", cell.blockedGroup.transform), () => shop.UnlockCellSlot(id));
         }
         List<StuntInfo> stunts = Content.Stunts();
         for (int i = 0; i < shop.stuntButtons.Count; i++)
@@ -100,10 +100,10 @@ public static class Shops
         o.switchOffColor = Color.gray;
         o.switchOnColor = Color.white;
         o.animationController = Preview(t, prefabs).animationController;
-        Wiring.Button("closeButton", t, () => cc.ActivateOutfitMenu(false));
-        Join(o.unlockedItemBuyButton, "Equip", o.PurchaseSelectedItem);
-        Join(o.lockedItemBuyButton, "Buy", o.PurchaseSelectedItem);
-        Join(o.rewardedPurchaseButton, "Watch ad", o.PurchaseSelectedItemRewarded);
+        Wiring.Button(Wiring.Ui("closeButton", t), () => cc.ActivateOutfitMenu(false));
+        Wiring.Label("Text", Wiring.Button(o.unlockedItemBuyButton, o.PurchaseSelectedItem).transform, "Equip");
+        Wiring.Label("Text", Wiring.Button(o.lockedItemBuyButton, o.PurchaseSelectedItem).transform, "Buy");
+        Wiring.Label("Text", Wiring.Button(o.rewardedPurchaseButton, o.PurchaseSelectedItemRewarded).transform, "Watch ad");
         o.leftAdsCount.transform.SetParent(o.rewardedPurchaseButton.transform, false);
 
         string[] limbs = { "head", "spine1" };
@@ -122,7 +122,7 @@ public static class Shops
                     prefab.AddComponent<OutfitItem>().targetLimbName = limbs[type % limbs.Length];
                     item.outfitPrefab = prefab.transform;
                 }
-                Button button = Wiring.Button("item" + item.outfitItemID, o.contentHolders[type], null);
+                Button button = Wiring.Button(Wiring.Ui("item" + item.outfitItemID, o.contentHolders[type]), null);
                 OutfitItemButton b = button.gameObject.AddComponent<OutfitItemButton>();
                 b.manager = o;
                 b.itemID = item.outfitItemID;
@@ -160,13 +160,13 @@ public static class Shops
         m.canvasRoot = m.gameObject;
         m.previewController = Preview(m.cameraPreviewGroup.transform, prefabs);
         m.weaponUnits = Content.WeaponUnits();
-        Wiring.Button("closeButton", t, () => cc.ActivateWeaponMenu(false));
+        Wiring.Button(Wiring.Ui("closeButton", t), () => cc.ActivateWeaponMenu(false));
         Purchase(m.purchaseButton, m.moneyPurchaseButton, m.rewardedPurchaseButton, m.weaponPriceText, m.weaponLeftAdsText, m.PurchaseButtonClick);
         foreach (WeaponMenuUnit unit in m.weaponUnits)
         {
             WeaponSpawnPrefab spawn = m.previewController.weaponController.prefabs.Find(w => w.weaponName == unit.weaponName);
             unit.prefab = spawn == null ? null : spawn.weaponPrefab;
-            Button button = Wiring.Button("weapon_" + unit.weaponName, t, null);
+            Button button = Wiring.Button(Wiring.Ui("weapon_" + unit.weaponName, t), null);
             WeaponMenuButton b = button.gameObject.AddComponent<WeaponMenuButton>();
             b.weaponName = unit.weaponName;
             b.weaponMenu = m;
@@ -184,11 +184,11 @@ public static class Shops
         Transform t = m.transform;
         m.canvasRoot = m.gameObject;
         m.equipmentUnits = Content.EquipmentUnits();
-        Wiring.Button("closeButton", t, () => cc.ActivateSpecialEquipmentMenu(false));
+        Wiring.Button(Wiring.Ui("closeButton", t), () => cc.ActivateSpecialEquipmentMenu(false));
         Purchase(m.purchaseButton, m.moneyPurchaseButton, m.rewardedPurchaseButton, m.equipmentPriceText, m.equipmentLeftAdsText, m.PurchaseButtonClick);
         foreach (SpecialEquipmentMenuUnit unit in m.equipmentUnits)
         {
-            Button button = Wiring.Button("equipment_" + unit.equipmentName, t, null);
+            Button button = Wiring.Button(Wiring.Ui("equipment_" + unit.equipmentName, t), null);
             SpecialEquipmentButton b = button.gameObject.AddComponent<SpecialEquipmentButton>();
             b.equipmentName = unit.equipmentName;
             b.equipmentMenu = m;
@@ -203,19 +203,12 @@ public static class Shops
     // The purchase button holds its two looks (money with the price, ads with the count left).
     static void Purchase(GameObject button, GameObject money, GameObject rewarded, Text price, Text ads, UnityEngine.Events.UnityAction click)
     {
-        Join(button, null, click);
+        Wiring.Button(button, click);
         money.transform.SetParent(button.transform, false);
         rewarded.transform.SetParent(button.transform, false);
         price.transform.SetParent(money.transform, false);
         ads.transform.SetParent(rewarded.transform, false);
         Wiring.Label("Text", money.transform, "Buy");
         Wiring.Label("Text", rewarded.transform, "Watch ad");
-    }
-
-    static void Join(GameObject go, string label, UnityEngine.Events.UnityAction action)
-    {
-        go.AddComponent<Image>();
-        go.AddComponent<Button>().onClick.AddListener(action);
-        if (label != null) Wiring.Label("Text", go.transform, label);
     }
 }

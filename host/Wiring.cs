@@ -38,13 +38,12 @@ public static class Wiring
         return t;
     }
 
-    // A button object whose onClick runs the handler its scene would call.
-    public static Button Button(string name, Transform parent, Action onClick)
+    // The object made a button (an image that takes the click) whose onClick runs the handler its scene would call.
+    public static Button Button(GameObject go, UnityEngine.Events.UnityAction onClick)
     {
-        GameObject go = Ui(name, parent);
-        go.AddComponent<Image>();
-        Button b = go.AddComponent<Button>();
-        if (onClick != null) b.onClick.AddListener(() => onClick());
+        if (go.GetComponent<Image>() == null) go.AddComponent<Image>();
+        Button b = go.GetComponent<Button>() ?? go.AddComponent<Button>();
+        if (onClick != null) b.onClick.AddListener(onClick);
         return b;
     }
 

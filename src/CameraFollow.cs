@@ -44,10 +44,6 @@ public class CameraFollow : MonoBehaviour
     public void TrackSLimbsHolder(ISLimbsHolder holder, bool instant = false, string limbName = "spine0")
     {
         target = ((Component)SUtils.GetLimb(holder, limbName)).transform;
-        if (instant)
-        {
-            transform.position = new Vector3(target.position.x + offset.x, target.position.y + offset.y, zTarget);
-        }
     }
 
     public void SetZTargetValue(float z)

@@ -57,7 +57,7 @@ public class SceneTransition : MonoBehaviour {
 					isLerping=false;
 				}, transitionOutActionDelay);
 			raycastTarget.raycastTarget=true;
-			RunActionNonDeltaTime(()=>raycastTarget.raycastTarget=false, transitionOutActionDelay*0.6f);
+			RunActionNonDeltaTime(()=>raycastTarget.raycastTarget=false, transitionInActionDelay*0.6f);
 		}
 	}
 

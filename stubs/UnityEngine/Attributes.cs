@@ -39,7 +39,6 @@ namespace UnityEngine
     {
         public string fileName { get; set; }
         public string menuName { get; set; }
-        public int order { get; set; }
     }
 
     public class ScriptableObject : Object

@@ -52,7 +52,6 @@ namespace UnityEngine
 
         public float breakForce { get; set; } = float.PositiveInfinity;
         public float breakTorque { get; set; } = float.PositiveInfinity;
-        public bool enableCollision { get; set; }
         public bool enablePreprocessing { get; set; } = true;
 
         bool broken;

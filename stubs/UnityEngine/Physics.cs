@@ -59,11 +59,9 @@ namespace UnityEngine
             }
         }
 
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        public static void IgnoreLayerCollision(int layer1, int layer2)
         {
-            var key = layer1 < layer2 ? (layer1, layer2) : (layer2, layer1);
-            if (ignore) ignoredLayers.Add(key);
-            else ignoredLayers.Remove(key);
+            ignoredLayers.Add(layer1 < layer2 ? (layer1, layer2) : (layer2, layer1));
         }
 
         internal static List<Collider> Colliders()
@@ -181,7 +179,7 @@ namespace UnityEngine
             foreach (Joint j in joints)
             {
                 Rigidbody a = j.GetComponent<Rigidbody>();
-                if (!j.enableCollision && a != null && j.connectedBody != null)
+                if (a != null && j.connectedBody != null)
                 {
                     jointPairs.Add((a, j.connectedBody));
                     jointPairs.Add((j.connectedBody, a));
