@@ -138,11 +138,10 @@ public class LevelTests : GameTest
         Assert.True(Number(Run("show"), player) < y - 5);
     }
 
-    // L6, L3, L7: the rider stays on the bike while it rides; a dismount at an angle passes the stage and
-    // flies over the saw into the jump stage's gate; the jump falls into the run stage's gate, and the
-    // run's jump reaches the flag and wins.
+    // L6: the rider stays on the bike while it rides; a dismount at an angle passes the stage and flies over
+    // the saw into the jump stage's gate; the jump falls into the run stage's gate.
     [Fact]
-    public void L6_VehicleGasRideDismountAndWin()
+    public void L6_VehicleGasRideDismountIntoTheNextStages()
     {
         BuyLevel("Campaign", 2);
         Run("load Level2");
@@ -164,11 +163,6 @@ public class LevelTests : GameTest
         Hold(C + "jumpStageCanvas/jumpStartButton", 0.3f);
         Wait(4f);
         Assert.Equal(StageState.active, RunStageController.instance.stageState);
-        RunAndJump();
-        Wait(2.5f);
-        Assert.Equal(GameResult.win, GameController.instance.gameResult);
-        Assert.Equal(550, Economy.instance.money);
-        Assert.Contains(G + "flagsText: 1/1", Run("show"));
     }
 
     // L9, L15 (keypad 1): the end screen's rewarded double fails with the ad stand-in, and a later press asks

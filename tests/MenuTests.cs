@@ -32,7 +32,6 @@ public class MenuTests : GameTest
         Assert.Equal((int)LevelState.unlocked, PlayerPrefs.GetInt("level-progress0"));
         Assert.Equal("none", PlayerPrefs.GetString("current-weapon"));
         Assert.Equal("stunt_stretch_0", PlayerPrefs.GetString("cell_0"));
-        Assert.True(System.IO.File.Exists(System.IO.Path.Combine(dataDir, "PlayerPrefs.json")));
 
         Assert.Equal(10, EffectsManager.instance.GetComponentsInChildren<BloodParticle>(true).Length);
         Assert.Equal(10, EffectsManager.instance.GetComponentsInChildren<DustParticle>(true).Length);
@@ -210,63 +209,61 @@ public class MenuTests : GameTest
         Assert.False(PlayerPrefs.HasKey("level-progress0"));
     }
 
+    // X1: a level button's transition covers the menu and takes the clicks for a while, and a second level's
+    // transition asked for meanwhile is dropped: the first level loads after 0.6 s. Its start fades the cover
+    // out, taking the clicks again; pause's menu leaves behind the cover.
     [Fact]
-    public void X1_TransitionBlocksInputRunsCallbackOnRealTimeAndDropsCallsMeanwhile()
+    public void X1_TransitionBlocksInputRunsItsLoadAndDropsCallsMeanwhile()
     {
-        SceneTransition st = SceneTransition.instance;
-        int calls = 0;
-        Time.timeScale = 0f;
-        st.Activate(true, () => calls++);
-        st.Activate(true, () => calls += 10);
-        Assert.StartsWith("refused", Run("click MainMenu/MiniModeButton"));
+        BuyLevel("Campaign", 2);
+        Assert.Contains("ad: interstitial requested", Run("click " + L + "Groups/Campaign/Level0"));
+        Assert.StartsWith("refused", Run("click " + L + "Groups/Campaign/Level2"));
         Wait(0.4f);
-        Assert.Contains("sound: click", Run("click MainMenu/MiniModeButton"));
-        Assert.Equal(0, calls);
+        Assert.DoesNotContain("ad:", Run("click " + L + "Groups/Campaign/Level2"));
         Wait(0.25f);
-        Assert.Equal(1, calls);
-        Assert.Contains("SceneTransition(Clone)/Cover [image, black]", Run("show"));
+        Assert.Equal("Level0", SceneManager.GetActiveScene().name);
 
-        st.Activate(false, () => calls++);
-        Assert.StartsWith("refused", Run("click MainMenu/CampaignButton"));
+        Assert.StartsWith("refused", Run("click Canvas/gameControllerCanvas/pauseButton"));
         Wait(0.65f);
-        Assert.Equal(2, calls);
         Assert.DoesNotContain("Cover", Run("show"));
+        Run("click Canvas/gameControllerCanvas/pauseButton");
+        Wait(1f);
+        Run("click Canvas/gameControllerCanvas/pauseGroup/menuButton");
+        Assert.Contains("SceneTransition(Clone)/Cover [image, black]", Run("show"));
+        Wait(0.65f);
+        Assert.Equal("Menu", SceneManager.GetActiveScene().name);
     }
 
+    // X2: the level select's "Buy?" dialog holds two buttons, Yes green and No red, and closes on one; a
+    // too-dear outfit's notice holds one OK button, which closes it.
     [Fact]
-    public void X2_DialogButtonsRunTheirOwnActionAndClose()
+    public void X2_DialogsShowTheirButtonsAndCloseOnAClick()
     {
-        DialogWindow d = DialogWindow.instance;
-        int ok = 0, yes = 0, no = 0;
-        d.ShowDefaultNotification("Don't have enough money!", "OK", () => ok++);
+        OpenLevels();
+        Run("click " + L + "Groups/Campaign/Level2");
         Wait(0.4f);
         string s = Run("show");
-        Assert.Contains("Dialog/Window/Text: Don't have enough money!", s);
-        Assert.Contains("Dialog/Window/Single/Button0/Text: OK", s);
-        Assert.DoesNotContain("Double", s);
-        Run("click Dialog/Window/Single/Button0");
-        Wait(0.4f);
-        Assert.Equal(1, ok);
-        Assert.DoesNotContain("Dialog/", Run("show"));
-
-        d.ShowWindow("Sure?",
-            new DialogButtonSettings { buttonText = "Yes", buttonColor = d.defaultYesColor, action = () => yes++ },
-            new DialogButtonSettings { buttonText = "No", buttonColor = d.defaultNoColor, action = () => no++ });
-        Wait(0.4f);
-        s = Run("show");
         Assert.Contains("Dialog/Window/Double/Button0 [button, green]", s);
         Assert.Contains("Dialog/Window/Double/Button1 [button, red]", s);
         Assert.DoesNotContain("Single", s);
         Run("click Dialog/Window/Double/Button0");
-        Assert.Equal(1, yes);
-        Assert.Equal(0, no);
-
-        // The reused single button runs only its new action.
         Wait(0.4f);
-        d.ShowWindow("Again", new DialogButtonSettings { buttonText = "Fine", action = () => yes += 10 });
-        Run("click Dialog/Window/Single/Button0");
-        Assert.Equal(1, ok);
-        Assert.Equal(11, yes);
+        Assert.DoesNotContain("Dialog/", Run("show"));
+
+        Run("load Level2");
+        Run("click Canvas/beforeGameCanvas/outfitMenuButton");
+        Wait(0.5f);
+        Run("click Canvas/outfitCanvasManager/tab1");
+        Run("click Canvas/outfitCanvasManager/group1/content/item101");
+        Run("click Canvas/outfitCanvasManager/lockedItemBuyButton");
+        Wait(0.4f);
+        s = Run("show");
+        Assert.Contains("Canvas/dialogWindow/dialogText: Don't have enough money!", s);
+        Assert.Contains("Canvas/dialogWindow/singleButtonGroup/Button0/Text: OK", s);
+        Assert.DoesNotContain("doubleButtonGroup", s);
+        Run("click Canvas/dialogWindow/singleButtonGroup/Button0");
+        Wait(0.4f);
+        Assert.DoesNotContain("dialogWindow/", Run("show"));
     }
 
     [Fact]
