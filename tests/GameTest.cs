@@ -87,6 +87,7 @@ public abstract class GameTest : IDisposable
         }
     }
 
+    // A weapon bought, and so equipped, in Bike Jump's weapon menu.
     protected static void BuyWeapon(string weapon, int price, int presses = 1)
     {
         BuyInShop("weaponMenuButton", "weaponMenu/weapon_" + weapon, "weaponMenu/purchaseButton", price, presses);
