@@ -151,6 +151,7 @@ public static class GameHost
                 int cut = arg.LastIndexOf(' ');
                 Slider slider = cut > 0 && Find(arg.Substring(0, cut)) != null ? Find(arg.Substring(0, cut)).GetComponent<Slider>() : null;
                 if (slider == null) return "error: no slider at '" + (cut > 0 ? arg.Substring(0, cut) : arg) + "'";
+                if (!slider.gameObject.activeInHierarchy) return "error: '" + arg.Substring(0, cut) + "' is not active";
                 slider.value = float.Parse(arg.Substring(cut + 1), CultureInfo.InvariantCulture);
                 result = "set " + arg;
                 break;
@@ -172,17 +173,18 @@ public static class GameHost
                 break;
             case "load":
                 // A level is played only once the saved values hold it unlocked (free, bought or won), as in the level select.
+                int index;
+                bool numbered = int.TryParse(arg, out index);
                 int n = 0;
                 foreach (Content.LevelData level in Content.AllLevels())
                 {
                     n++;
-                    if ((arg == level.sceneName || arg == n.ToString()) && PlayerPrefs.GetInt(MenuLevelsCanvas.LEVEL_SAVE_STR + level.levelID, 0) == (int)LevelState.locked)
+                    if ((arg == level.sceneName || numbered && index == n) && PlayerPrefs.GetInt(MenuLevelsCanvas.LEVEL_SAVE_STR + level.levelID, 0) == (int)LevelState.locked)
                     {
                         return "error: " + level.sceneName + " is locked";
                     }
                 }
-                int index;
-                if (int.TryParse(arg, out index)) SceneManager.LoadScene(index);
+                if (numbered) SceneManager.LoadScene(index);
                 else SceneManager.LoadScene(arg);
                 result = "loaded " + SceneManager.GetActiveScene().name;
                 break;

@@ -438,6 +438,8 @@ public static class LevelScene
         Wiring.Button(ig.activateParachuteButton, () => ig.ActivateParachute(true));
         Wiring.Button(ig.activateJetpackButton, () => ig.ActivateJetpack(true));
         Wiring.Button(ig.grabButton, ig.Ungrab);
+        // The grab button shows only while something is held; ShowUngrabButton fades it in.
+        ig.grabButton.SetActive(false);
         Wiring.Button(Wiring.Ui("restartButton", ig.transform), ig.Restart);
         ig.jointParamsStateSlider.minValue = 0;
         ig.jointParamsStateSlider.maxValue = 6;

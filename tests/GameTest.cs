@@ -54,16 +54,24 @@ public abstract class GameTest : IDisposable
         }
     }
 
+    protected const string L = "MainMenu/LevelsMenu/Root/";
+
+    // The menu's level select opened, and a group's tab clicked.
+    protected static void OpenLevels(string tab = null)
+    {
+        Run("click MainMenu/CampaignButton");
+        Wait(1f);
+        if (tab == null) return;
+        Run("click " + L + "Tabs/" + tab);
+        Wait(0.5f);
+    }
+
     // A locked level bought in the level select's "Buy?" dialog, its price earned first.
     protected static void BuyLevel(string group, int levelID)
     {
-        const string L = "MainMenu/LevelsMenu/Root/";
         Earn(GameData.instance.GetLevelInfo(levelID).price);
         Run("load Menu");
-        Run("click MainMenu/CampaignButton");
-        Wait(1f);
-        Run("click " + L + "Tabs/" + group);
-        Wait(0.5f);
+        OpenLevels(group);
         Run("click " + L + "Groups/" + group + "/Level" + levelID);
         Wait(0.4f);
         Run("click Dialog/Window/Double/Button0");

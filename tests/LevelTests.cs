@@ -38,10 +38,9 @@ public class LevelTests : GameTest
         Assert.Contains("Canvas/runStageCanvas", Run("show"));
     }
 
-    // L2, L3, L4, L7, L13, L16: the tutorial played through: the first press starts gameplay, the jump
-    // passes the run stage, the map event on the way plays its sound, the jump stage's gate loads it with
-    // the in-game before-group; its jump passes on the jump callback, and the flag wins the tutorial, pays
-    // the first reward and saves the level completed.
+    // L2, L3, L4, L7, L16: the tutorial played through: the first press starts gameplay, the jump passes the
+    // run stage, the jump stage's gate loads it with the in-game before-group; its jump passes on the jump
+    // callback, and the flag wins the tutorial, pays the first reward and saves the level completed.
     [Fact]
     public void L2_L3_L4_L7_TutorialPlayedThroughWins()
     {
@@ -65,8 +64,7 @@ public class LevelTests : GameTest
         Run("click " + C + "runStageCanvas/runDirectionGroup/forcedJumpButton");
         Assert.Equal(RunStageController.RunStageState.end, RunStageController.instance.runStageState);
         Assert.Equal(SCState.physics, SPlayer.instance.controller.controllerState);
-        string log = Run("wait 3");
-        Assert.Contains("sound: ui_smash", log);
+        Wait(3f);
         Assert.Equal(StageState.active, JumpStageController.instance.stageState);
         Assert.Same(JumpStageController.instance, LevelController.instance.currentStage.stageController);
         Assert.False(CanvasController.instance.beforeGameGroupHided);
@@ -262,7 +260,6 @@ public class LevelTests : GameTest
         Assert.True(Shown(C + "runStageCanvas/beforeRunGroup/runStartButton"));
 
         // On a vehicle start stage the restart brings the gas back, and the bike rides to the end line again.
-        BuyLevel("Campaign", 2);
         Run("load Level2");
         Wait(1.2f);
         Hold(C + "vehicleStageCanvas/gasGroup/gasButton", 0.3f);

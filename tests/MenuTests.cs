@@ -5,17 +5,6 @@ using Xunit;
 
 public class MenuTests : GameTest
 {
-    const string L = "MainMenu/LevelsMenu/Root/";
-
-    static void OpenLevels(string tab = null)
-    {
-        Run("click MainMenu/CampaignButton");
-        Wait(1f);
-        if (tab == null) return;
-        Run("click " + L + "Tabs/" + tab);
-        Wait(0.5f);
-    }
-
     [Fact]
     public void M1_BootBuildsMenuAndWritesDefaults()
     {
@@ -106,21 +95,10 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void M4_PlayingAnUnlockedLevelRunsTheTransitionThenLoadsItsScene()
-    {
-        OpenLevels();
-        string r = Run("click " + L + "Groups/Campaign/Level0");
-        Assert.Contains("ad: interstitial requested", r);
-        Assert.Contains("SceneTransition(Clone)/Cover [image, black]", Run("show"));
-        Assert.Equal("Menu", SceneManager.GetActiveScene().name);
-        Wait(0.7f);
-        Assert.Equal("Level0", SceneManager.GetActiveScene().name);
-    }
-
-    [Fact]
-    public void M5_BuyingALockedLevel_NoKeepsAll_YesPaysUnlocksAndSaves()
+    public void M5_X2_BuyingALockedLevel_NoKeepsAll_YesPaysUnlocksAndSaves()
     {
         Assert.Equal("error: Level3 is locked", Run("load Level3"));
+        Assert.Equal("error: Level3 is locked", Run("load 05")); // its build index in another form
         Assert.Equal("Menu", SceneManager.GetActiveScene().name);
         OpenLevels("Parkour");
         Run("click " + L + "Groups/Parkour/Level3");
@@ -128,6 +106,9 @@ public class MenuTests : GameTest
         string s = Run("show");
         Assert.Contains("Dialog/Window/Text: Buy?", s);
         Assert.Contains("Dialog/Window/Double/Button1/Text: No", s);
+        Assert.Contains("Dialog/Window/Double/Button0 [button, green]", s);
+        Assert.Contains("Dialog/Window/Double/Button1 [button, red]", s);
+        Assert.DoesNotContain("Single", s);
         Run("click Dialog/Window/Double/Button1");
         Wait(0.4f);
         Assert.DoesNotContain("Dialog/", Run("show"));
@@ -209,14 +190,16 @@ public class MenuTests : GameTest
         Assert.False(PlayerPrefs.HasKey("level-progress0"));
     }
 
-    // X1: a level button's transition covers the menu and takes the clicks for a while, and a second level's
+    // M4, X1: a level button's transition covers the menu and takes the clicks for a while, and a second level's
     // transition asked for meanwhile is dropped: the first level loads after 0.6 s. Its start fades the cover
     // out, taking the clicks again; pause's menu leaves behind the cover.
     [Fact]
-    public void X1_TransitionBlocksInputRunsItsLoadAndDropsCallsMeanwhile()
+    public void M4_X1_TransitionBlocksInputRunsItsLoadAndDropsCallsMeanwhile()
     {
         BuyLevel("Campaign", 2);
         Assert.Contains("ad: interstitial requested", Run("click " + L + "Groups/Campaign/Level0"));
+        Assert.Contains("SceneTransition(Clone)/Cover [image, black]", Run("show"));
+        Assert.Equal("Menu", SceneManager.GetActiveScene().name);
         Assert.StartsWith("refused", Run("click " + L + "Groups/Campaign/Level2"));
         Wait(0.4f);
         Assert.DoesNotContain("ad:", Run("click " + L + "Groups/Campaign/Level2"));
@@ -232,38 +215,6 @@ public class MenuTests : GameTest
         Assert.Contains("SceneTransition(Clone)/Cover [image, black]", Run("show"));
         Wait(0.65f);
         Assert.Equal("Menu", SceneManager.GetActiveScene().name);
-    }
-
-    // X2: the level select's "Buy?" dialog holds two buttons, Yes green and No red, and closes on one; a
-    // too-dear outfit's notice holds one OK button, which closes it.
-    [Fact]
-    public void X2_DialogsShowTheirButtonsAndCloseOnAClick()
-    {
-        OpenLevels();
-        Run("click " + L + "Groups/Campaign/Level2");
-        Wait(0.4f);
-        string s = Run("show");
-        Assert.Contains("Dialog/Window/Double/Button0 [button, green]", s);
-        Assert.Contains("Dialog/Window/Double/Button1 [button, red]", s);
-        Assert.DoesNotContain("Single", s);
-        Run("click Dialog/Window/Double/Button0");
-        Wait(0.4f);
-        Assert.DoesNotContain("Dialog/", Run("show"));
-
-        Run("load Level2");
-        Run("click Canvas/beforeGameCanvas/outfitMenuButton");
-        Wait(0.5f);
-        Run("click Canvas/outfitCanvasManager/tab1");
-        Run("click Canvas/outfitCanvasManager/group1/content/item101");
-        Run("click Canvas/outfitCanvasManager/lockedItemBuyButton");
-        Wait(0.4f);
-        s = Run("show");
-        Assert.Contains("Canvas/dialogWindow/dialogText: Don't have enough money!", s);
-        Assert.Contains("Canvas/dialogWindow/singleButtonGroup/Button0/Text: OK", s);
-        Assert.DoesNotContain("doubleButtonGroup", s);
-        Run("click Canvas/dialogWindow/singleButtonGroup/Button0");
-        Wait(0.4f);
-        Assert.DoesNotContain("dialogWindow/", Run("show"));
     }
 
     [Fact]

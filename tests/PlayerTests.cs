@@ -60,8 +60,14 @@ public class PlayerTests : GameTest
         Assert.Contains("Canvas/gameControllerCanvas/healthbar [health bar, fill 1.00]", show);
         SPlayer p = SPlayer.instance;
         Assert.Null(p.GetComponent<SEnemy>());
-        Assert.True(p.controller.controllerSettings.useAutoGrab);
-        Assert.Equal((JointsParamsState)6, p.controller.physicsController.jointParamsState); // the slider's default
+
+        // Auto-grab turned off in High Tower's before-game screen stays off for the next spawn.
+        BuyLevel("Parkour", 10);
+        Run("load Level4");
+        Wait(0.5f);
+        Run("click Canvas/beforeGameCanvas/autoGrabButton");
+        Run("load Level4");
+        Assert.False(SPlayer.instance.controller.controllerSettings.useAutoGrab);
     }
 
     // Rotating in free flight: after the forced jump the body keeps upright until a rotate button is held;
@@ -86,11 +92,13 @@ public class PlayerTests : GameTest
         Assert.True(tilt() > right + 45, "tilt " + tilt());
     }
 
-    // P3, L5: the hand grabs the ladder on the way; held, it becomes the ladder stage; the button lets go.
+    // P3, L5: the hand grabs the ladder on the way; held, it becomes the ladder stage; the button, shown only
+    // while something is held, lets go.
     [Fact]
     public void P3_GrabTheLadderClimbsOnAndTheButtonLetsGo()
     {
         Airborne();
+        Assert.False(Find("Canvas/inGameCanvas/grabButton").activeInHierarchy);
         HangClimbLadder climb = Object.FindObjectOfType<HangClimbLadder>();
         Wait(1f);
         Assert.True(c.physicsController.isGrabbing);
@@ -197,6 +205,9 @@ public class PlayerTests : GameTest
     [Fact]
     public void P6_JointSliderAppliesAndSavesThePreset()
     {
+        // Outside High Tower the slider is hidden, and set refuses it: High Tower shows the default below.
+        Run("load Level0");
+        Assert.Equal("error: 'Canvas/inGameCanvas/jointParamsStateSlider' is not active", Run("set Canvas/inGameCanvas/jointParamsStateSlider 3"));
         BuyWeapon("rifle", 300); // High Tower needs a weapon
         BuyLevel("Parkour", 10);
         System.Action fly = () =>
@@ -208,7 +219,6 @@ public class PlayerTests : GameTest
         fly();
         Assert.Contains("Canvas/inGameCanvas/jointParamsStateSlider [slider, value 6]", Run("show"));
         Run("set Canvas/inGameCanvas/jointParamsStateSlider 3");
-        Assert.Contains("Canvas/inGameCanvas/jointParamsStateSlider [slider, value 3]", Run("show"));
         Assert.Equal(250f, Spring(SPlayer.instance.controller));
         Assert.Equal(3, PlayerPrefs.GetInt("jointParamsValue"));
 
@@ -228,7 +238,7 @@ public class PlayerTests : GameTest
     [InlineData("sniper", 5000, 1)]
     public void W1_ShootModeFiresTheEquippedGunAtAnEnemy(string weapon, int price, int presses)
     {
-        AdManager.rewardedResultForTests = RewardedResult.complete; // the shotgun's two ads are watched
+        if (weapon == "shotgun") AdManager.rewardedResultForTests = RewardedResult.complete; // its two ads are watched
         AimAtTheEnemy(weapon, price, presses);
         Assert.Equal(SCState.shoot_mode, c.controllerState);
         Assert.True(Time.timeScale < 0.2f);

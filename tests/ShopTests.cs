@@ -86,7 +86,7 @@ public class ShopTests : GameTest
     }
 
     [Fact]
-    public void S2_OutfitShopPreviewsBuysAndDressesThePlayer()
+    public void S2_X2_OutfitShopPreviewsBuysAndDressesThePlayer()
     {
         const string O = "Canvas/outfitCanvasManager/";
         BuyLevel("Campaign", 2);
@@ -117,8 +117,14 @@ public class ShopTests : GameTest
         Assert.Equal(2, PlayerPrefs.GetInt("item-ads-2"));
         Run("click " + O + "tab1");
         Run("click " + O + "group1/content/item101");
-        Assert.Contains(DialogText + "Don't have enough money!", Screen("click " + O + "lockedItemBuyButton"));
+        // Its notice holds one OK button, which closes it.
+        string notice = Screen("click " + O + "lockedItemBuyButton");
+        Assert.Contains(DialogText + "Don't have enough money!", notice);
+        Assert.Contains("Canvas/dialogWindow/singleButtonGroup/Button0/Text: OK", notice);
+        Assert.DoesNotContain("doubleButtonGroup", notice);
         Run(Ok);
+        Wait(0.4f);
+        Assert.DoesNotContain("dialogWindow/", Run("show"));
 
         Run("click " + O + "closeButton");
         Wait(0.5f);

@@ -296,13 +296,13 @@ namespace UnityEngine
         {
             c.destroyed = true;
             Behaviour b = c as Behaviour;
-            if (b == null) return;
+            if (ReferenceEquals(b, null)) return;
             behaviours.Remove(b);
             MonoBehaviour mb = b as MonoBehaviour;
-            if (mb == null) return;
+            if (ReferenceEquals(mb, null)) return;
             coroutines.RemoveAll(co =>
             {
-                if (co.owner != mb) return false;
+                if (!ReferenceEquals(co.owner, mb)) return false;
                 co.done = true;
                 return true;
             });
