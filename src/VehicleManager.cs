@@ -39,7 +39,7 @@ public class VehicleManager : MonoBehaviour
         // The rider is posed on the seat, its ragdoll built from that pose, then held to the body.
         SController controller = rider.GetComponent<SController>();
         controller.animationController.transform.position = currentVehicle.riderAnchor.position;
-        // An in-game restart left the ragdoll off (kinematic, colliders off, hidden).
+        // The ragdoll is turned back on: an in-game restart turns it off (kinematic, colliders off, hidden).
         controller.EnableSPhysicsObject(true);
         controller.InitializeForVehicle(rider.ridePoseName);
 
