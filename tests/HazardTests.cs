@@ -204,7 +204,7 @@ public class HazardTests : GameTest
         Assert.Contains("sound: click", Run("click MainMenu/CampaignButton"));
         Assert.Equal(0.2f, Source("click").volume);
         Wait(1f);
-        Run("click MainMenu/LevelsMenu/Root/Groups/Campaign/Level2");
+        Run("click " + L + "Groups/Campaign/Level2");
         Wait(0.4f);
         Assert.Contains("sound: purchase", Run("click Dialog/Window/Double/Button0"));
         Assert.Equal(0.1f, Source("purchase").volume);
