@@ -50,13 +50,14 @@ public static class BraneNorExtensions
     }
 
     /// <summary>
-    /// The object's own component is appended after the children's results.
+    /// The object's own component is appended after the children's results when they do not hold it
+    /// already (an inactive object's children lookup leaves it out).
     /// </summary>
     public static T[] GetComponentsInChildrenIncludeSelf<T>(this Transform t)
     {
         List<T> components = new List<T>(t.GetComponentsInChildren<T>());
 
-        if (t.GetComponent<T>() != null)
+        if (t.GetComponent<T>() != null && !components.Contains(t.GetComponent<T>()))
         {
             components.Add(t.GetComponent<T>());
         }
@@ -68,7 +69,7 @@ public static class BraneNorExtensions
     {
         List<T> components = new List<T>(t.GetComponentsInChildren<T>());
 
-        if (t.GetComponent<T>() != null)
+        if (t.GetComponent<T>() != null && !components.Contains(t.GetComponent<T>()))
         {
             components.Add(t.GetComponent<T>());
         }

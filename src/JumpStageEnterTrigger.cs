@@ -59,9 +59,9 @@ public class JumpStageEnterTrigger : MonoBehaviour
             if (limbName == "spine0" || limbName == "spine1" || limbName == "spine2") {
 
                 SinglentonMonoBehaviour<CoroutineManager>.instance.RunAction(() => {
-                    // Rechecked after the delay: the stage must not already be current and the
-                    // weapon must be idle.
-                    if (LevelController.instance.currentStage.stageController != targetStage && SPlayer.instance.controller.weaponController.state == SWeaponControllerState.none) {
+                    // Rechecked after the delay: no transition may be running, the stage must not
+                    // already be current and the weapon must be idle.
+                    if (!isLerping && LevelController.instance.currentStage.stageController != targetStage && SPlayer.instance.controller.weaponController.state == SWeaponControllerState.none) {
                         PlayTransition(SPlayer.instance.controller);
                     }
                 }, 0.75f);

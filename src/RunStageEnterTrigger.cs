@@ -49,12 +49,12 @@ public class RunStageEnterTrigger : MonoBehaviour {
 
             if (limbName == "spine0" || limbName == "spine1" || limbName == "spine2") {
                 
-                // Stage state is checked on entry. Weapon and grab state are checked 0.2 s later,
-                // when the delay fires.
+                // Stage state is checked on entry. A running transition, weapon and grab state are
+                // checked 0.2 s later, when the delay fires.
                 if (targetStage.stageState == StageState.none) {
                     SinglentonMonoBehaviour<CoroutineManager>.instance.RunAction(() => {
                         // No transition while the weapon is in use or any limb is grabbing.
-                        if (SPlayer.instance.controller.weaponController.state == SWeaponControllerState.none && !SPlayer.instance.controller.physicsController.isGrabbing) {
+                        if (!isLerping && SPlayer.instance.controller.weaponController.state == SWeaponControllerState.none && !SPlayer.instance.controller.physicsController.isGrabbing) {
                             PlayTransition(SPlayer.instance.controller);
                         }
                     }, 0.2f);

@@ -468,8 +468,9 @@ public class SPController : MonoBehaviour , ISLimbsHolder
                         grabLimbs[i].state = GrabLimbState.grab;
                         grabLimbs[i].lastGrabTime = Time.time;
 
+                        // A listener that another hand already holds is not told again.
                         IGrabListener secondGrab = second.GetComponent<IGrabListener>();
-                        if(GrabListenerIsPresent(secondGrab))
+                        if(secondGrab == null || !GrabListenerIsPresent(secondGrab))
                             {
                              if(second.GetComponent<IGrabListener>() != null)
                             {
@@ -491,6 +492,7 @@ public class SPController : MonoBehaviour , ISLimbsHolder
                 {
                     grabLimbs[i].state = GrabLimbState.none;
                     grabLimbs[i].lastGrabTime = Time.time;
+                    grabLimbs[i].lastGrabListener = null;
                     if(grabLimbs[i].lastGrabObject.GetComponentInParentRecursively<IGrabListener>(true) != null)
                     {
                         grabLimbs[i].lastGrabObject.GetComponentInParentRecursively<IGrabListener>(true).OnUngrab(grabLimbs[i]);
@@ -638,6 +640,7 @@ public class SPController : MonoBehaviour , ISLimbsHolder
             {
                 grabLimbs[i].lastGrabTime = Time.time;
                 grabLimbs[i].state = GrabLimbState.none;
+                grabLimbs[i].lastGrabListener = null;
                 if(grabLimbs[i].connectionHJ != null)
                 {
                     IGrabListener temp = grabLimbs[i].lastGrabObject.GetComponentInParentRecursively<IGrabListener>(true);

@@ -15,6 +15,18 @@ public class LevelTests : GameTest
         return go != null && go.activeInHierarchy;
     }
 
+    // Waits, frame by frame, and gives the most helper skeletons that the ragdoll's blends held at once.
+    static int MostBlendSkeletons(float seconds)
+    {
+        int most = 0;
+        for (float t = 0; t < seconds; t += GameHost.Dt)
+        {
+            Wait(GameHost.Dt);
+            most = Mathf.Max(most, Object.FindObjectsOfType<SAController>().Count(a => a.name == "AnimationSkeleton(Clone)"));
+        }
+        return most;
+    }
+
     // Level 1's run and forced jump: a hand grabs the ladder on the way, and the ladder stage starts.
     static void ToLadder()
     {
@@ -39,8 +51,9 @@ public class LevelTests : GameTest
     }
 
     // L2, L3, L4, L7, L16: the tutorial played through: the first press starts gameplay, the jump passes the
-    // run stage, the jump stage's gate loads it with the in-game before-group; its jump passes on the jump
-    // callback, and the flag wins the tutorial, pays the first reward and saves the level completed.
+    // run stage, the jump stage's gate loads it with the in-game before-group, blending once though three spine
+    // limbs cross it; its jump passes on the jump callback, and the flag wins the tutorial, pays the first reward
+    // and saves the level completed.
     [Fact]
     public void L2_L3_L4_L7_TutorialPlayedThroughWins()
     {
@@ -64,7 +77,7 @@ public class LevelTests : GameTest
         Run("click " + C + "runStageCanvas/runDirectionGroup/forcedJumpButton");
         Assert.Equal(RunStageController.RunStageState.end, RunStageController.instance.runStageState);
         Assert.Equal(SCState.physics, SPlayer.instance.controller.controllerState);
-        Wait(3f);
+        Assert.Equal(1, MostBlendSkeletons(3f));
         Assert.Equal(StageState.active, JumpStageController.instance.stageState);
         Assert.Same(JumpStageController.instance, LevelController.instance.currentStage.stageController);
         Assert.False(CanvasController.instance.beforeGameGroupHided);
@@ -137,7 +150,7 @@ public class LevelTests : GameTest
     }
 
     // L6: the rider stays on the bike while it rides; a dismount at an angle passes the stage and flies over
-    // the saw into the jump stage's gate; the jump falls into the run stage's gate.
+    // the saw into the jump stage's gate; the jump falls into the run stage's gate, which blends once.
     [Fact]
     public void L6_VehicleGasRideDismountIntoTheNextStages()
     {
@@ -159,7 +172,8 @@ public class LevelTests : GameTest
         Wait(2f);
         Assert.Equal(StageState.active, JumpStageController.instance.stageState);
         Hold(C + "jumpStageCanvas/jumpStartButton", 0.3f);
-        Wait(4f);
+        Wait(2f);
+        Assert.Equal(1, MostBlendSkeletons(2f));
         Assert.Equal(StageState.active, RunStageController.instance.stageState);
     }
 

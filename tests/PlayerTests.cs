@@ -92,17 +92,19 @@ public class PlayerTests : GameTest
         Assert.True(tilt() > right + 45, "tilt " + tilt());
     }
 
-    // P3, L5: the hand grabs the ladder on the way; held, it becomes the ladder stage; the button, shown only
-    // while something is held, lets go.
+    // P3, L5: the hand grabs the ladder on the way, and the ladder is told at the first hand's grab; held, it
+    // becomes the ladder stage; the button, shown only while something is held, lets go.
     [Fact]
     public void P3_GrabTheLadderClimbsOnAndTheButtonLetsGo()
     {
         Airborne();
         Assert.False(Find("Canvas/inGameCanvas/grabButton").activeInHierarchy);
         HangClimbLadder climb = Object.FindObjectOfType<HangClimbLadder>();
-        Wait(1f);
-        Assert.True(c.physicsController.isGrabbing);
+        int frames = 0;
+        for (; frames < 60 && !c.physicsController.isGrabbing; frames++) Wait(GameHost.Dt);
         Assert.True(climb.grabTrigger.isGrabed);
+        Wait(1f - frames * GameHost.Dt);
+        Assert.True(c.physicsController.isGrabbing);
         Assert.True(Find("Canvas/inGameCanvas/grabButton").activeInHierarchy);
         Wait(1.5f);
         Assert.True(climb.isGrabbingLadder);
