@@ -285,9 +285,9 @@ public class EnemyWeaponController : MonoBehaviour
             this.currentWeapon.Shoot();
         }
         // The step grows with the error, and Lerp clamps the fraction to 0..1. Example:
-        // aimingSpeed 5, error 90°, fixedDeltaTime 0.02 gives 5·0.5·0.02 = 0.05° against the
+        // aimingSpeed 5, error 90°, deltaTime 0.02 gives 5·0.5·0.02 = 0.05° against the
         // error's sign.
-        RotateAim((-this.aimingSpeed * Mathf.Sign(eulerAngle) * Mathf.Lerp(0, 1, Mathf.Abs(eulerAngle) / 180) * Time.fixedDeltaTime));
+        RotateAim((-this.aimingSpeed * Mathf.Sign(eulerAngle) * Mathf.Lerp(0, 1, Mathf.Abs(eulerAngle) / 180) * Time.deltaTime));
         UpdateWeaponIK();
     }
 

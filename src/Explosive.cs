@@ -40,8 +40,8 @@ public class Explosive : MonoBehaviour, IDamagable
         {
             RaycastHit hit;
             // A ray from the centre toward each collider's transform. Any explosionBlockMask hit
-            // within the radius shields that collider from force and damage.
-            if (!Physics.Raycast(transform.position, ((andgetColliders[i].transform.position - transform.position)).normalized, out hit, explosionRadius, explosionBlockMask))
+            // before the collider's transform shields that collider from force and damage.
+            if (!Physics.Raycast(transform.position, ((andgetColliders[i].transform.position - transform.position)).normalized, out hit, (andgetColliders[i].transform.position - transform.position).magnitude, explosionBlockMask))
             {
                 if ((andgetColliders[i]).GetComponent<Rigidbody>())
                 {

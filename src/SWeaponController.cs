@@ -52,10 +52,11 @@ public class SWeaponController : MonoBehaviour
             currentWeapon.OnStickmanEquip();
             SinglentonMonoBehaviour<SlowmotionManager>.instance.StopSlowmotion();
             SinglentonMonoBehaviour<SlowmotionManager>.instance.CreateSlowmotion(new SlowmotionManager.SlowmotionParams(0.05f, 0.5f, 6, 0.5f,EndShootTrigger));
-            // After 15 real seconds the session is flagged to stop; EndShootTrigger acts on the
-            // flag.
+            // After 15 real seconds this session, if it still runs, is flagged to stop;
+            // EndShootTrigger acts on the flag.
+            SWeapon sessionWeapon = currentWeapon;
             SinglentonMonoBehaviour<CoroutineManager>.instance.RunActionNonDeltaTime(()=> {
-                if (!forcedShootStop)
+                if (!forcedShootStop && currentWeapon == sessionWeapon)
                 {
                     StopShooting();
                 }

@@ -110,9 +110,11 @@ public class SniperRifleWeapon : SWeapon
             RaycastHit[] hits = Physics.RaycastAll(shootPoint.position, shootPoint.right, shotDistance, shootMask);
             if (hits != null && hits.Length > 0)
             {
-                // Walks the hits from the last index down. checkContinue goes false at the first
-                // hit that cannot be pierced, and the remaining hits are then skipped.
-                for (int i = hits.Length-1; i >= 0; i--)
+                // RaycastAll gives no order, so the hits are sorted nearest first and walked so.
+                // checkContinue goes false at the first hit that cannot be pierced, and the
+                // remaining hits are then skipped.
+                Array.Sort(hits, (a, b) => a.distance.CompareTo(b.distance));
+                for (int i = 0; i < hits.Length; i++)
                 {
                     Debug.Log(hits[i].collider.gameObject.name);
                     if (i < penetration && checkContinue)

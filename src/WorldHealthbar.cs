@@ -47,9 +47,8 @@ public class WorldHealthbar : MonoBehaviour
             }
             else
             {
-                // smoothTime is scaled by deltaTime. At 60 fps, 0.3 becomes about 0.005 s, so the
-                // bar catches up within a few frames.
-                value = Mathf.SmoothDamp(value, targetValue, ref smoothDamp, smoothTime * Time.deltaTime);
+                // The bar catches up in about smoothTime seconds.
+                value = Mathf.SmoothDamp(value, targetValue, ref smoothDamp, smoothTime);
                 t.localScale = new Vector2(startLocalScale.x*value, startLocalScale.y);
             }
         }

@@ -129,7 +129,8 @@ public class HazardTests : GameTest
     }
 
     // H3, H4: in Level 1's jump, shoot mode's first shot up the starting aim hits a barrel: it explodes,
-    // sets off the barrel beside it, and the blast breaks the glass beyond.
+    // sets off the barrel beside it, and the blast breaks the glass beyond (the wall behind the glass shields
+    // nothing before it).
     [Fact]
     public void H3_H4_ShotBarrelExplodesChainsAndBreaksTheGlass()
     {

@@ -231,9 +231,9 @@ public class PlayerTests : GameTest
         Assert.Equal(250f, Spring(SPlayer.instance.controller));
     }
 
-    // W1: shoot mode in the jump over the ladder, the gun turned down onto the enemy: a hit, the ammo
-    // counts down; leaving shoot mode gives back time; an emptied magazine reloads in the session; the real-time
-    // limit ends it too.
+    // W1: shoot mode in the jump over the ladder, the gun turned down onto the enemy: a hit (the sniper's, nearest
+    // first, takes the head and kills), the ammo counts down; leaving shoot mode gives back time; an emptied magazine
+    // reloads in the session; the real-time limit ends it too, counted from its own start.
     [Theory]
     [InlineData("rifle", 300, 1)]
     [InlineData("shotgun", 0, 2)]
@@ -250,6 +250,12 @@ public class PlayerTests : GameTest
         Fire();
         Assert.DoesNotMatch(@"\nEnemy0: [^\n]*, health 100/100", Run("show"));
         Assert.Contains("ammoText: 9/30", Run("show"));
+        if (weapon == "sniper")
+        {
+            Assert.Matches(@"\nEnemy0: [^\n]*, dead", Run("show")); // the level is won at the last flag
+            EmptyAndReload();
+            return;
+        }
         Run("click " + S + "stopShootingButton");
         Wait(1);
         Assert.Equal(SCState.physics, c.controllerState);
@@ -257,15 +263,21 @@ public class PlayerTests : GameTest
         Assert.False(Find("Canvas/shootModeCanvas").activeSelf);
         Run("click Canvas/inGameCanvas/activateShootModeButton");
         Assert.Contains("ammoText: 9/30", Run("show"));
+        EmptyAndReload();
 
-        // The magazine emptied by a held trigger reloads within the session: the reload sound, a full magazine.
+        Wait(10); // past the first session's 15 s, which ended early
+        Assert.Equal(SCState.shoot_mode, c.controllerState);
+        Wait(3); // this session's own real-time limit
+        Assert.Equal(SCState.physics, c.controllerState);
+    }
+
+    // The magazine emptied by a held trigger reloads within the session: the reload sound, a full magazine.
+    static void EmptyAndReload()
+    {
         Hold(S + "shootInputButton", 1.2f);
         Assert.Contains("ammoText: Reloading...", Run("show"));
         Assert.Contains("sound: rifle_reload", Run("wait 1.5"));
         Assert.Contains("ammoText: 10/20", Run("show"));
-
-        Wait(16); // the real-time limit
-        Assert.Equal(SCState.physics, c.controllerState);
     }
 
     // W2, L14: the enemy takes the flying player as its target, aims and its shots hurt; four rifle hits kill it,
@@ -280,6 +292,7 @@ public class PlayerTests : GameTest
         Assert.Same(SPlayer.instance.controller, ew.targetController);
         Assert.Matches(@"\nPlayer\(Clone\): [^\n]*, health 1[0-4][0-9](\.[0-9]+)?/150", Run("show")); // its shots hit
         Fire();
+        Wait(2f); // the bar's smoothing, in slow motion
         string show = Run("show");
         float h = Number(show, @"\nEnemy0: .*, health ");
         Assert.True(h < 100);
