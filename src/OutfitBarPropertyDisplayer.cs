@@ -33,7 +33,7 @@ public class OutfitBarPropertyDisplayer : OutfitPropertyDisplayer {
         return propertyName;
     }
     public override void ShowProperty(bool show) {
-        propertyValueRect.GetComponent<Image>().enabled = !show;
+        propertyValueRect.GetComponent<Image>().enabled = show;
     }
 
     public override void SetPropertyValue(float _value) {

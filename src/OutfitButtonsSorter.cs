@@ -17,14 +17,14 @@ public class OutfitButtonsSorter : MonoBehaviour {
 
     /// <summary>
     /// Rebuilds every group's buttons list from its root's current children on each call. Returns
-    /// null when no group matches.
+    /// the group whose root holds b, or null when none does.
     /// </summary>
     public OutfitButtonSortingGroup GetGroup(OutfitItemButton b) {
         for (int i = 0; i < groups.Count; i++) {
             groups[i].buttons = new List<OutfitItemButton>(groups[i].root.GetComponentsInChildren<OutfitItemButton>());
 
             for (int j = 0; j < groups[i].buttons.Count; j++) {
-                if (groups[i].buttons[j].sortingGroupRoot == groups[i].root) {
+                if (groups[i].buttons[j] == b) {
                     return groups[i];
                 }
             }

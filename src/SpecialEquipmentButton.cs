@@ -83,9 +83,8 @@ public class SpecialEquipmentButton : MonoBehaviour {
 	}
 	public void HandleClick(){
 		SinglentonMonoBehaviour<UIUtils>.instance.StartAnimation(transform,UIUtils.ButtonClickTweenDuration,UIUtils.ButtonClickTweenConfig(transform.localScale));
-		// The menu first updates its state, then the frame is moved onto this button. Clicking an
-		// already equipped item does not change the menu's selection, yet the frame still ends
-		// here.
+		// The menu first updates its state and selection, then the frame is moved onto this
+		// button.
 		equipmentMenu.WeaponButtonClick(this);
 		equipmentMenu.SelectButton(this);
 	}

@@ -87,8 +87,8 @@ public class SpecialEquipmentMenu : MonoBehaviour {
 	public void WeaponButtonClick(SpecialEquipmentButton b){
 		SinglentonMonoBehaviour<EffectsManager>.instance.PlayClickSound();
 		SpecialEquipmentMenuUnit u=GetSpecialEquipmentUnit(b.equipmentName);
-		// An unlocked item is equipped and the previous one goes back to unlocked. A locked item
-		// is only selected. An equipped item only refreshes.
+		// An unlocked item is equipped and the previous one goes back to unlocked. A locked or
+		// equipped item is only selected.
 		if(u.state==EquipmentMenuButtonState.unlocked)
 		{
 			
@@ -104,7 +104,7 @@ public class SpecialEquipmentMenu : MonoBehaviour {
 			currentSelectedUnit=u;
 		
 		}
-		else if(u.state==EquipmentMenuButtonState.locked)
+		else
 		{
 
 			currentSelectedUnit=u;
@@ -155,12 +155,13 @@ public class SpecialEquipmentMenu : MonoBehaviour {
 				state=1;
 			}
 
-			// The first unit with no stored state is granted as equipped. This does not set
-			// currentEquipedUnit.
+			// The first unit with no stored state is granted as equipped, and is the equipped unit
+			// when the saved name matched none.
 			if(i==0&&state==0)
 			{
 				state=2;
 				PlayerPrefs.SetInt("special-equipment-purchase"+equipmentUnits[i].equipmentName,2);
+				if(currentEquipedUnit==null)currentEquipedUnit=equipmentUnits[i];
 			}
 			if(equipmentUnits[i].purchaseType==ItemPurchaseType.rewarded)
 			{

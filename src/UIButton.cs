@@ -19,7 +19,7 @@ public class UIButton : MonoBehaviour, IPointerClickHandler, IPointerDownHandler
     protected virtual void Update()
     {
         // Any left-mouse release ends a press, even one that arrives through no pointer event. The
-        // event data is then null, so OnUnhoveredEvent handlers must accept null.
+        // event data is then null, so OnUpEvent handlers must accept null.
         if (Input.GetMouseButtonUp(0))
         {
             if (state == UIButtonState.pressed)
@@ -84,8 +84,8 @@ public class UIButton : MonoBehaviour, IPointerClickHandler, IPointerDownHandler
 
 
     /// <summary>
-    /// Ending a press fires OnUnhoveredEvent, not OnUpEvent. OnUpEvent fires only when the up
-    /// arrives while the state is no longer pressed.
+    /// OnUpEvent fires on every up: ending a press leaves the state none, any other up leaves it
+    /// hovered.
     /// </summary>
     public void OnPointerUp(PointerEventData eventData)
     {
@@ -93,9 +93,9 @@ public class UIButton : MonoBehaviour, IPointerClickHandler, IPointerDownHandler
         {
             state = UIButtonState.none;
 
-            if (OnUnhoveredEvent != null)
+            if (OnUpEvent != null)
             {
-                OnUnhoveredEvent.Invoke(eventData);
+                OnUpEvent.Invoke(eventData);
             }
 
         }

@@ -36,13 +36,15 @@ public class UIHealthbar : MonoBehaviour
             }
             else
             {
-                value = Mathf.SmoothDamp(value, targetValue, ref smoothDamp, smoothTime * Time.deltaTime);
+                value = Mathf.SmoothDamp(value, targetValue, ref smoothDamp, smoothTime);
 
                 healthbarStrip.sizeDelta = new Vector2(startSizeDelta.x, startSizeDelta.y * value);
 
-                // Hides the image near zero. This class never enables it again.
+                // Hides the image near zero, and shows it again above.
                 if (value < 0.01f)
                     healthbarStrip.GetComponent<Image>().enabled = false;
+                else
+                    healthbarStrip.GetComponent<Image>().enabled = true;
             }
         }
     }
@@ -52,7 +54,8 @@ public class UIHealthbar : MonoBehaviour
         // Jumps at once and cancels any running animation. targetValue is left unchanged.
         calculate = false;
         value = _value;
-        healthbarStrip.sizeDelta = new Vector2(startSizeDelta.x * value, startSizeDelta.y);
+        healthbarStrip.sizeDelta = new Vector2(startSizeDelta.x, startSizeDelta.y * value);
+        healthbarStrip.GetComponent<Image>().enabled = value >= 0.01f;
     }
 
     public void SetValue(float _value)

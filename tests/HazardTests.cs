@@ -68,9 +68,11 @@ public class HazardTests : GameTest
         Assert.Equal(0.2f, click.volume);
         Assert.DoesNotContain("CrossPromo/VerticalVideo", Run("show"));
 
+        // The failed download is seen as an error, and the saved manager file is kept.
         string log = PromoMenu(null, "VerticalVideo");
         Assert.False(Find("CrossPromo/VerticalVideo").activeSelf);
-        Assert.Contains("XmlException", log);
+        Assert.Contains("log: Error!", log);
+        Assert.Contains("<CrossPromoFtpManager", File.ReadAllText(Path.Combine(dataDir, "cross-promo-manager.xml")));
         Assert.DoesNotContain("error", Run("click MainMenu/CampaignButton"));
     }
 

@@ -168,6 +168,7 @@ public class PlayerTests : GameTest
         float h = Number(show, @"\nPlayer\(Clone\): .*, health ");
         Assert.True(h < 100);
         Assert.True(Number(show, "healthbar \\[health bar, fill ") < 1f); // on its way down
+        Assert.True(Number(show, "healthbar \\[health bar, fill ") > h / 100f + 0.1f); // smoothly, behind the health
         Wait(1.5f);
         show = Run("show");
         Assert.Matches(@"\nPlayer\(Clone\): .*, dead", show);

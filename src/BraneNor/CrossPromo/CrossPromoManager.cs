@@ -96,7 +96,7 @@ namespace BraneNor.CrossPromo
                 closeDelay = 5.5f
             };
 
-            i_xmlSerializer.Serialize(file, v_cpp);
+            i_xmlSerializer.Serialize(xmlWriter, v_cpp);
 
             xmlWriter.Close();
             file.Close();
@@ -124,8 +124,12 @@ namespace BraneNor.CrossPromo
             WWW www = new WWW(ftpStorageURL + localCrossPromoManagerURL);
             yield return www;
 
-            if (www.isDone)
+            if (www.isDone && string.IsNullOrEmpty(www.error))
             {
+                XmlDocument xmlDoc = new XmlDocument();
+                xmlDoc.XmlResolver = null;
+                xmlDoc.LoadXml(www.text);
+
                 string localFileURL = dataPath + localCrossPromoManagerURL;
                 if (File.Exists(localFileURL))
                     File.Delete(localFileURL);
@@ -141,9 +145,6 @@ namespace BraneNor.CrossPromo
                         Encoding = System.Text.Encoding.UTF8
                     });
 
-                XmlDocument xmlDoc = new XmlDocument();
-                xmlDoc.XmlResolver = null;
-                xmlDoc.LoadXml(www.text);
                 xmlDoc.Save(xmlWriter);
                 xmlWriter.Close();
 
@@ -156,8 +157,12 @@ namespace BraneNor.CrossPromo
                     WWW appWWW = new WWW(currentAppFtpLink.fullDirectory);
                     yield return appWWW;
 
-                    if (appWWW.isDone)
+                    if (appWWW.isDone && string.IsNullOrEmpty(appWWW.error))
                     {
+                        XmlDocument appXmlDoc = new XmlDocument();
+                        appXmlDoc.XmlResolver = null;
+                        appXmlDoc.LoadXml(appWWW.text);
+
                         string localAppFileURL = dataPath + localCrossPromoAppURL;
                         if (File.Exists(localAppFileURL))
                             File.Delete(localAppFileURL);
@@ -173,9 +178,6 @@ namespace BraneNor.CrossPromo
                                 Encoding = System.Text.Encoding.UTF8
                             });
 
-                        XmlDocument appXmlDoc = new XmlDocument();
-                        appXmlDoc.XmlResolver = null;
-                        appXmlDoc.LoadXml(appWWW.text);
                         appXmlDoc.Save(appXmlWriter);
                         appXmlWriter.Close();
 
@@ -248,7 +250,7 @@ namespace BraneNor.CrossPromo
             WWW www = new WWW(ftpStorageURL + currentCrossPromoApp.iconLocalPath);
             yield return www;
 
-            if (www.isDone)
+            if (www.isDone && string.IsNullOrEmpty(www.error))
             {
                 Texture2D v_targetAppIconTexture = www.texture;
                 targetAppIconSprite = Sprite.Create(
@@ -265,7 +267,7 @@ namespace BraneNor.CrossPromo
                     WWW interstitialWWW = new WWW(ftpStorageURL + currentCrossPromoApp.GetAttribute("interstitial").value);
                     yield return interstitialWWW;
 
-                    if (www.isDone)
+                    if (interstitialWWW.isDone && string.IsNullOrEmpty(interstitialWWW.error))
                     {
                         Texture2D v_targetAppInterstitialTexture = interstitialWWW.texture;
                         targetAppInterstitialSprite = Sprite.Create(
