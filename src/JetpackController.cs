@@ -241,7 +241,7 @@ public class JetpackController : MonoBehaviour, IGrabListener
       
       // Caches the first 14 limbs. The restore loops use this array's length, so they touch the
       // same limbs.
-      cachedLimbsAngularDrags = new float[14];
+      cachedLimbsAngularDrags = new float[SUtils.limbsCount];
       for (int i = 0; i < cachedLimbsAngularDrags.Length; i++)
       {
          cachedLimbsAngularDrags[i] = targetController.physicsController.physicsLimbs[i].rb.angularDrag;

@@ -61,15 +61,15 @@ public class SALerp : MonoBehaviour {
     /// three.
     /// </summary>
     IEnumerator physicsToAnimationLerp(SLerpSettings s) {
-        Vector3[] startPositions = new Vector3[14];
-        Quaternion[] startRotations = new Quaternion[14];
+        Vector3[] startPositions = new Vector3[SUtils.limbsCount];
+        Quaternion[] startRotations = new Quaternion[SUtils.limbsCount];
         Transform newSkeleton = (Transform)Instantiate(stickmanAnimationSkeletonPrefab, target.physicsController.physicsLimbs[SUtils.GetLimb("spine0")].GetTransform().position, Quaternion.identity);
         SAController skeletonAController = newSkeleton.GetComponent<SAController>();
         // The helper only drives the physics limbs, so it is never drawn.
         skeletonAController.ShowAllGraphics(false);
         SUtils.AlignAnimationToPhysics(target.physicsController, newSkeleton.GetComponent<SAController>(), target.activeAnimation.pToAConvertions, null);
         Vector3 skeletonStartPosition = newSkeleton.position;
-        for(int i = 0; i < 14; i++) {
+        for(int i = 0; i < SUtils.limbsCount; i++) {
             startPositions[i] = skeletonAController.animationLimbs[i].GetTransform().position;
             startRotations[i] = skeletonAController.animationLimbs[i].GetTransform().rotation;
             // Kinematic bodies go where the alignment puts them instead of being pushed by the
@@ -86,7 +86,7 @@ public class SALerp : MonoBehaviour {
             // The goal is read again every frame, so an animation controller that is moving is
             // still reached.
             newSkeleton.position = Vector3.Lerp(skeletonStartPosition, target.animationController.transform.position, progress);
-            for(int i = 0; i < 14; i++) {
+            for(int i = 0; i < SUtils.limbsCount; i++) {
                 skeletonAController.animationLimbs[i].GetTransform().rotation = Quaternion.Slerp(startRotations[i], target.animationController.animationLimbs[i].GetTransform().rotation, progress);
             }
             // Copying the helper onto the physics limbs after each step is what makes the blend
@@ -95,7 +95,7 @@ public class SALerp : MonoBehaviour {
             yield return null;
         }
         Destroy(newSkeleton.gameObject);
-        for(int i = 0; i < 14; i++) {
+        for(int i = 0; i < SUtils.limbsCount; i++) {
             target.physicsController.physicsLimbs[i].rb.isKinematic = true;
         }
         target.controllerState = SCState.animation;
@@ -131,7 +131,7 @@ public class SALerp : MonoBehaviour {
         for(int i = 0; i < startSpineRotations.Length; i++) {
             startSpineRotations[i] = skeletonAController.animationLimbs[SUtils.GetLimb(manualSmoothLimbs[i])].GetTransform().rotation;
         }
-        for(int i = 0; i < 14; i++) {
+        for(int i = 0; i < SUtils.limbsCount; i++) {
             target.physicsController.physicsLimbs[i].rb.isKinematic = true;
         }
         float t = 0;
@@ -162,7 +162,7 @@ public class SALerp : MonoBehaviour {
         // destroyed.
         SUtils.AlignPhysicsToAnimation(target.physicsController, skeletonAController, target.activeAnimation.pToAConvertions);
         Destroy(newSkeleton.gameObject);
-        for(int i = 0; i < 14; i++) {
+        for(int i = 0; i < SUtils.limbsCount; i++) {
             target.physicsController.physicsLimbs[i].rb.isKinematic = true;
         }
         target.controllerState = SCState.animation;

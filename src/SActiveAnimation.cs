@@ -24,8 +24,8 @@ public class SActiveAnimation : MonoBehaviour {
     void JointAnglesToAnimation() {
         // Fixed at 14. physicsLimbs, animationLimbs, pToAConvertions and limbsAngleOffsets all
         // need at least 14 entries in the same limb order.
-        float[] rot = new float[14];
-        for (int i = 0; i < 14; i++) {
+        float[] rot = new float[SUtils.limbsCount];
+        for (int i = 0; i < SUtils.limbsCount; i++) {
             SPhysicsLimb pLimb = phys.physicsLimbs[i];
             SAnimationLimb aLimb = anim.animationLimbs[i];
 
