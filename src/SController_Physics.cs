@@ -1,8 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using BraneNorExtensionsSpace;
-using AIOSpace;
 
 /// <summary>
 /// Drives one stick figure's ragdoll. The index i of physicsLimbs must match the same index in
