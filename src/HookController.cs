@@ -202,7 +202,7 @@ public class HookController : MonoBehaviour
                ropeBendMask,
                QueryTriggerInteraction.Ignore);
             //closest
-            Vector3 nextAnchorPos = (Vector3) PUtils.GetClosestColliderPoint(colliders, (Vector2)(lastAnchorPos + dirToRopeAnchor.normalized * dst));
+            Vector3 nextAnchorPos = PUtils.GetClosestColliderPoint(colliders, lastAnchorPos + dirToRopeAnchor.normalized * dst);
             // nextAnchorPos only decides which side the obstacle is on. The anchor itself is
             // placed at the sample point on the rope line, and only when the rope is swinging into
             // the obstacle.

@@ -48,7 +48,7 @@ public class SALerp : MonoBehaviour {
     /// returned instance.
     /// </summary>
     public SAController DuplicateAnimationController() {
-        Transform skeleton = (Transform)Instantiate(stickmanAnimationSkeletonPrefab, target.animationController.animationObjectTransform.position, target.animationController.animationObjectTransform.rotation);
+        Transform skeleton = Instantiate(stickmanAnimationSkeletonPrefab, target.animationController.animationObjectTransform.position, target.animationController.animationObjectTransform.rotation);
         SAController skeletonAController = skeleton.GetComponent<SAController>();
         target.animationController.ikController.ActivateIK(false);
         skeletonAController.ikController.ActivateIK(false);
@@ -63,7 +63,7 @@ public class SALerp : MonoBehaviour {
     IEnumerator physicsToAnimationLerp(SLerpSettings s) {
         Vector3[] startPositions = new Vector3[SUtils.limbsCount];
         Quaternion[] startRotations = new Quaternion[SUtils.limbsCount];
-        Transform newSkeleton = (Transform)Instantiate(stickmanAnimationSkeletonPrefab, target.physicsController.physicsLimbs[SUtils.GetLimb("spine0")].GetTransform().position, Quaternion.identity);
+        Transform newSkeleton = Instantiate(stickmanAnimationSkeletonPrefab, target.physicsController.physicsLimbs[SUtils.GetLimb("spine0")].GetTransform().position, Quaternion.identity);
         SAController skeletonAController = newSkeleton.GetComponent<SAController>();
         // The helper only drives the physics limbs, so it is never drawn.
         skeletonAController.ShowAllGraphics(false);
@@ -111,7 +111,7 @@ public class SALerp : MonoBehaviour {
     /// lerped between the two skeletons.
     /// </summary>
     IEnumerator physicsToAnimationLerpIK(SLerpSettings s) {
-        Transform newSkeleton = (Transform)Instantiate(stickmanAnimationSkeletonPrefab, target.physicsController.physicsLimbs[SUtils.GetLimb("spine0")].GetTransform().position, Quaternion.identity);
+        Transform newSkeleton = Instantiate(stickmanAnimationSkeletonPrefab, target.physicsController.physicsLimbs[SUtils.GetLimb("spine0")].GetTransform().position, Quaternion.identity);
         SAController skeletonAController = newSkeleton.GetComponent<SAController>();
         SUtils.AlignAnimationToPhysics(target.physicsController, newSkeleton.GetComponent<SAController>(), target.activeAnimation.pToAConvertions, null);
         SAIKController ikController = newSkeleton.GetComponent<SAIKController>();

@@ -432,7 +432,7 @@ public class SPController : MonoBehaviour , ISLimbsHolder
                     if(Time.time > grabLimbs[i].lastGrabTime + grabSettings.onGrabLostDelay || (grabLimbs[i].lastGrabObject != null && second.transform.root != grabLimbs[i].lastGrabObject.root))
                     {
                         grabLimbs[i].lastGrabObject = second.transform;
-                        Vector3 point = (Vector3)PUtils.GetClosestColliderPoint(cs,new Vector2(grabLimbs[i].grabPoint.position.x,grabLimbs[i].grabPoint.position.y));
+                        Vector3 point = PUtils.GetClosestColliderPoint(cs,new Vector2(grabLimbs[i].grabPoint.position.x,grabLimbs[i].grabPoint.position.y));
                         grabLimbs[i].connectionHJ = grabLimbs[i].limb.gameObject.AddComponent<HingeJoint>();
                         HingeJoint h = grabLimbs[i].connectionHJ;
 
