@@ -66,15 +66,15 @@ public class HangClimbLadder : MonoBehaviour {
         SinglentonMonoBehaviour<GizmosHelper>.instance.DrawLine(point, point + Vector3.up, Color.red, "fsdf");
 
         int closestPointIndex = -1;
-        float closestPoint = Mathf.Infinity;
+        float closestSqrDistance = Mathf.Infinity;
         Vector3 closestVectorPoint = Vector3.zero;
 
         // Picks the nearest rung by squared distance. If ladderLength is 0, the index stays -1 and
         // the clamp below turns it into 0.
         for (int i = 0; i < targetStage.ladderLength; i++) {
-            if ((targetStage.GetLadderCollider(i) - point).sqrMagnitude < closestPoint) {
+            if ((targetStage.GetLadderCollider(i) - point).sqrMagnitude < closestSqrDistance) {
                 closestVectorPoint = (targetStage.GetLadderCollider(i));
-                closestPoint = (targetStage.GetLadderCollider(i) - point).sqrMagnitude;
+                closestSqrDistance = (targetStage.GetLadderCollider(i) - point).sqrMagnitude;
                 
                 SinglentonMonoBehaviour<GizmosHelper>.instance.DrawLine(closestVectorPoint, closestVectorPoint + Vector3.right, Color.blue, "sfddsf");
                 closestPointIndex = i;

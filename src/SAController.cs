@@ -85,16 +85,16 @@ public class SAController : MonoBehaviour, ISLimbsHolder {
 
     public SAState GetCurrentAnimationState() {
 
-        SAState a = new SAState();
+        SAState state = new SAState();
         // A placeholder name. Rotations are eulerAngles.z, so they fall in [0, 360).
-        a.stateName = "NewState";
-        a.orientation = SOrientation.right;
-        a.limbs = new List<SALimbState>();
+        state.stateName = "NewState";
+        state.orientation = SOrientation.right;
+        state.limbs = new List<SALimbState>();
         for (int i = 0; i < animationLimbs.Length; i++) {
-            a.limbs.Add(new SALimbState() { limbName = animationLimbs[i].GetName(), rotation = animationLimbs[i].GetTransform().localRotation.eulerAngles.z });
+            state.limbs.Add(new SALimbState() { limbName = animationLimbs[i].GetName(), rotation = animationLimbs[i].GetTransform().localRotation.eulerAngles.z });
         }
 
-        return a;
+        return state;
     }
 
     public void ShowAllGraphics(bool show) {

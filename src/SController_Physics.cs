@@ -633,7 +633,7 @@ public class SPController : MonoBehaviour , ISLimbsHolder
         }
         else
         {
-            List<IGrabListener> lisgenersListed = new List<IGrabListener>();
+            List<IGrabListener> notifiedListeners = new List<IGrabListener>();
             for(int i = 0;i < grabLimbs.Length;i++)
             {
                 grabLimbs[i].lastGrabTime = Time.time;
@@ -641,11 +641,11 @@ public class SPController : MonoBehaviour , ISLimbsHolder
                 grabLimbs[i].lastGrabListener = null;
                 if(grabLimbs[i].connectionHJ != null)
                 {
-                    IGrabListener temp = grabLimbs[i].lastGrabObject.GetComponentInParentRecursively<IGrabListener>(true);
-                    if(temp != null && !lisgenersListed.Contains(temp))
+                    IGrabListener listener = grabLimbs[i].lastGrabObject.GetComponentInParentRecursively<IGrabListener>(true);
+                    if(listener != null && !notifiedListeners.Contains(listener))
                     {
-                        lisgenersListed.Add(temp);
-                        temp.OnUngrab(grabLimbs[i]);
+                        notifiedListeners.Add(listener);
+                        listener.OnUngrab(grabLimbs[i]);
                     }
                     GameObject.Destroy(grabLimbs[i].connectionHJ);
                     

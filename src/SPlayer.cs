@@ -236,8 +236,8 @@ public class SPlayer : MonoBehaviour
         }
         else if (args.GetDamageType() == typeof(CutDamageArgs))
         {
-            CutDamageArgs bullet = (CutDamageArgs)args;
-            float damage = bullet.damage * dbs.collisionMultiplier * SUtils.shotDamageModificators[limb.GetName()];
+            CutDamageArgs cut = (CutDamageArgs)args;
+            float damage = cut.damage * dbs.collisionMultiplier * SUtils.shotDamageModificators[limb.GetName()];
             health -= damage;
 
             limb.HitColorAnimation(
@@ -249,8 +249,8 @@ public class SPlayer : MonoBehaviour
             limb.SkeletonAnimation((UnityEngine.Random.Range(0.5f, 0.8f)));
             SinglentonMonoBehaviour<EffectsManager>.instance.CircularSawActionMoment(limb.GetTransform(), 4);
             SinglentonMonoBehaviour<EffectsManager>.instance.SummonParticle<BloodParticle>(
-               bullet.c.contacts[0].point, 
-               Quaternion.FromToRotation(Vector3.right, bullet.c.contacts[0].normal),
+               cut.c.contacts[0].point, 
+               Quaternion.FromToRotation(Vector3.right, cut.c.contacts[0].normal),
                (t) => 
                {
                    t.SetupParticle(Mathf.Clamp(damage / dbs.maxCollisionDamage, 0.8f, 1.2f) * 0.5f);
@@ -259,8 +259,8 @@ public class SPlayer : MonoBehaviour
         }
         else if (args.GetDamageType() == typeof(ExplosionDamageArgs))
         {
-            ExplosionDamageArgs bullet = (ExplosionDamageArgs)args;
-            float damage = bullet.damage * dbs.explosionMultiplier;
+            ExplosionDamageArgs explosion = (ExplosionDamageArgs)args;
+            float damage = explosion.damage * dbs.explosionMultiplier;
             health -= damage;
 
             limb.HitColorAnimation(
