@@ -104,7 +104,7 @@ public class EnemyWeaponController : MonoBehaviour
                 this.targetController = SPlayer.instance.controller;
                 // Both arrays are sized for 14 limbs. Each loop fills as many entries as the
                 // target controller has.
-                this.currentPhysicsAimLimbs = new AimLimb[14];
+                this.currentPhysicsAimLimbs = new AimLimb[SUtils.limbsCount];
                 for (int i = 0; i < this.targetController.physicsController.physicsLimbs.Length; i++)
                 {
                     this.currentPhysicsAimLimbs[i] = new AimLimb
@@ -115,7 +115,7 @@ public class EnemyWeaponController : MonoBehaviour
                         t = this.targetController.physicsController.physicsLimbs[i].GetTransform()
                     };
                 }
-                this.currentAnimationAimLimbs = new AimLimb[14];
+                this.currentAnimationAimLimbs = new AimLimb[SUtils.limbsCount];
                 for (int j = 0; j < this.targetController.animationController.animationLimbs.Length; j++)
                 {
                     this.currentAnimationAimLimbs[j] = new AimLimb
@@ -198,7 +198,7 @@ public class EnemyWeaponController : MonoBehaviour
                 return returnPosition;
             }
             List<SPhysicsLimb> visibleLimbs = new List<SPhysicsLimb>();
-            for (int i = 0; i < 14; i++)
+            for (int i = 0; i < SUtils.limbsCount; i++)
             {
                 SinglentonMonoBehaviour<GizmosHelper>.instance.DrawLine(this.physicsArmsIKRoot.position, this.physicsArmsIKRoot.position + (this.targetController.physicsController.physicsLimbs[i].GetTransform().position - this.physicsArmsIKRoot.position), Color.red, "sss" + i);
                 RaycastHit hit;
