@@ -131,8 +131,8 @@ public class ShotgunWeapon : SWeapon
                     HitPositions[i] = shootPoint.position + dir * shotDistance;
                 }
             }
-            // Recoil pushes each limb against the aim direction. Limbs already moving away (angle
-            // above 90 degrees) always get the push; otherwise the push stops once a limb reaches
+            // Recoil pushes each limb against the aim direction. Limbs moving against the push (angle
+            // above 90 degrees) always get it; otherwise the push stops once a limb reaches
             // maxPlayerKickbackVelocity, which caps how fast recoil alone can throw the body.
             currentController.physicsController.LimbsRbAction((r) =>
             {
