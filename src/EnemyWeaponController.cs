@@ -180,12 +180,12 @@ public class EnemyWeaponController : MonoBehaviour
         // The fallback point is twice attackRadius away, so it always lies outside the radius and
         // ends any attack. Left facing uses defaultNoTrackAimAngle, right uses
         // rightNoTrackAimAngle, and any other orientation uses 0.
-        Vector3 returnPosition = this.physicsArmsIKRoot.position +
+        Vector3 fallbackPosition = this.physicsArmsIKRoot.position +
                 Quaternion.Euler(0, 0, 
                 controller.currentInitSettings.orientation == SOrientation.left ? defaultNoTrackAimAngle : 
                 controller.currentInitSettings.orientation == SOrientation.right ? rightNoTrackAimAngle : 0) * 
                 Vector3.right * this.attackRadius * 2;
-        Vector3 returnPos = returnPosition;
+        Vector3 aimPoint = fallbackPosition;
         // This is cleared on every call. Only the physics branch can set it, so an enemy aiming at
         // animation limbs never fires.
         this.followTargetSuccess = false;
@@ -195,7 +195,7 @@ public class EnemyWeaponController : MonoBehaviour
             if ((aimLimbs[SUtils.GetLimb("spine0")].t.position - physicsArmsIKRoot.position).sqrMagnitude >
                 attackRadius * attackRadius)
             {
-                return returnPosition;
+                return fallbackPosition;
             }
             List<SPhysicsLimb> visibleLimbs = new List<SPhysicsLimb>();
             for (int i = 0; i < SUtils.limbsCount; i++)
@@ -214,7 +214,7 @@ public class EnemyWeaponController : MonoBehaviour
             Color color1 = Color.black;
             int[] priorities = new int[visibleLimbs.Count];
             int maxPriority = int.MinValue;
-            SPhysicsLimb nextPosition = null;
+            SPhysicsLimb bestLimb = null;
             for (int i = 0; i < visibleLimbs.Count; i++)
             {
                 string limbName = visibleLimbs[i].GetName();
@@ -225,17 +225,17 @@ public class EnemyWeaponController : MonoBehaviour
                 if (priority > maxPriority)
                 {
                     maxPriority = priority;
-                    nextPosition = visibleLimbs[i];
+                    bestLimb = visibleLimbs[i];
                 }
             }
             int minPriority = Mathf.Min(priorities);
             for (int i = 0; i < visibleLimbs.Count; i++)
             {
-                if (visibleLimbs[i] == nextPosition)
+                if (visibleLimbs[i] == bestLimb)
                 {
                     SinglentonMonoBehaviour<GizmosHelper>.instance.DrawSphere(visibleLimbs[i].GetTransform().position, 0.1f, Color.yellow, "visibleLimbs" + i);
                     target = visibleLimbs[i].GetTransform();
-                    returnPos = target.position;
+                    aimPoint = target.position;
                     followTargetSuccess = true;
                 }
                 else
@@ -250,12 +250,12 @@ public class EnemyWeaponController : MonoBehaviour
             if ((aimLimbs[SUtils.GetLimb("spine0")].t.position - physicsArmsIKRoot.position).sqrMagnitude >
                 attackRadius * attackRadius)
             {
-                return returnPosition;
+                return fallbackPosition;
             }
             // The animation case skips visibility tests and aims straight at the animation spine1.
-            returnPos = this.targetController.animationController.animationLimbs[SUtils.GetLimb("spine1")].GetTransform().position;
+            aimPoint = this.targetController.animationController.animationLimbs[SUtils.GetLimb("spine1")].GetTransform().position;
         }
-        return returnPos;
+        return aimPoint;
     }
 
     public void AimTarget()
@@ -266,10 +266,10 @@ public class EnemyWeaponController : MonoBehaviour
             this.physicsArmsIKRoot.position + targetDirection, Color.white, "targetDir");
         // This is the signed angle about Z from the barrel (shootPoint.right) to the target.
         // Positive means counter-clockwise.
-        float eulerAngle = Vector3.SignedAngle(weaponDirection, targetDirection, Vector3.forward);
+        float angleToTarget = Vector3.SignedAngle(weaponDirection, targetDirection, Vector3.forward);
         // Within 1° the high drag damps jitter around the target. Otherwise drag is low so the
         // weapon can swing freely.
-        if (Mathf.Abs(eulerAngle) < 1)
+        if (Mathf.Abs(angleToTarget) < 1)
         {
             this.currentWeapon.weaponT.GetComponent<Rigidbody>().drag = 10;
             this.currentWeapon.weaponT.GetComponent<Rigidbody>().angularDrag = 10;
@@ -280,14 +280,14 @@ public class EnemyWeaponController : MonoBehaviour
             this.currentWeapon.weaponT.GetComponent<Rigidbody>().angularDrag = 0.1f;
         }
         if (followTargetSuccess &&
-            (Mathf.Abs(eulerAngle) < this.minAbleToShootAngle) && this.weaponControllerState == EnemyWeapnControllerState.attacking)
+            (Mathf.Abs(angleToTarget) < this.minAbleToShootAngle) && this.weaponControllerState == EnemyWeapnControllerState.attacking)
         {
             this.currentWeapon.Shoot();
         }
         // The step grows with the error, and Lerp clamps the fraction to 0..1. Example:
         // aimingSpeed 5, error 90°, deltaTime 0.02 gives 5·0.5·0.02 = 0.05° against the
         // error's sign.
-        RotateAim((-this.aimingSpeed * Mathf.Sign(eulerAngle) * Mathf.Lerp(0, 1, Mathf.Abs(eulerAngle) / 180) * Time.deltaTime));
+        RotateAim((-this.aimingSpeed * Mathf.Sign(angleToTarget) * Mathf.Lerp(0, 1, Mathf.Abs(angleToTarget) / 180) * Time.deltaTime));
         UpdateWeaponIK();
     }
 
@@ -323,9 +323,9 @@ public class EnemyWeaponController : MonoBehaviour
         // on every call.
         if (controller.currentInitSettings.orientation == SOrientation.left)
         {
-            Vector2 p = new Vector2(minAimAngle, maxAimAngle);
-            minAimAngle = PUtils.SwapWeaponMinMaxAngleOrientation(p.x, p.y).x;
-            maxAimAngle = PUtils.SwapWeaponMinMaxAngleOrientation(p.x, p.y).y;
+            Vector2 aimLimits = new Vector2(minAimAngle, maxAimAngle);
+            minAimAngle = PUtils.SwapWeaponMinMaxAngleOrientation(aimLimits.x, aimLimits.y).x;
+            maxAimAngle = PUtils.SwapWeaponMinMaxAngleOrientation(aimLimits.x, aimLimits.y).y;
         }
         Vector3 weaponDirectionForward = Vector3.zero;
         for (int i = 0; i < SUtils.weaponIKUnits.Length; i++)
@@ -351,20 +351,20 @@ public class EnemyWeaponController : MonoBehaviour
             SUtils.AlignPhysicsToAnimation(p, a, controller.activeAnimation.pToAConvertions);
             this.currentWeapon.weaponT.SetParent(null);
             this.weaponConnectionJoints = new List<FixedJoint>();
-            Rigidbody weaponPhysicsController = this.currentWeapon.weaponT.gameObject.AddComponent<Rigidbody>();
+            Rigidbody weaponBody = this.currentWeapon.weaponT.gameObject.AddComponent<Rigidbody>();
             // The weapon is locked to the XY plane and can only rotate about Z, matching the 2D
             // aiming.
-            weaponPhysicsController.constraints = RigidbodyConstraints.FreezePositionZ |
+            weaponBody.constraints = RigidbodyConstraints.FreezePositionZ |
                 RigidbodyConstraints.FreezeRotationX | RigidbodyConstraints.FreezeRotationY;
             // The tiny mass keeps the weapon from dragging the arms around.
-            weaponPhysicsController.mass = .01f;
-            weaponPhysicsController.interpolation = RigidbodyInterpolation.Interpolate;
-            FixedJoint connectionJoint = weaponPhysicsController.gameObject.AddComponent<FixedJoint>();
+            weaponBody.mass = .01f;
+            weaponBody.interpolation = RigidbodyInterpolation.Interpolate;
+            FixedJoint connectionJoint = weaponBody.gameObject.AddComponent<FixedJoint>();
             // The joints are kept so that OnEnemyDeath can remove them.
             weaponConnectionJoints.Add(connectionJoint);
             connectionJoint.connectedBody = p.physicsLimbs[SUtils.GetLimb("larm2")].rb;
             connectionJoint.enablePreprocessing = false;
-            FixedJoint connectionJoint2 = weaponPhysicsController.gameObject.AddComponent<FixedJoint>();
+            FixedJoint connectionJoint2 = weaponBody.gameObject.AddComponent<FixedJoint>();
             weaponConnectionJoints.Add(connectionJoint2);
             connectionJoint2.connectedBody = p.physicsLimbs[SUtils.GetLimb("rarm2")].rb;
             connectionJoint2.enablePreprocessing = false;
@@ -384,23 +384,19 @@ public class EnemyWeaponController : MonoBehaviour
         var weaponType = weapon.GetWeaponType();
         if (weaponType == typeof(RifleWeapon))
         {
-            RifleWeapon _weapon = (RifleWeapon)weapon;
-            _weapon.shootMask = this.weaponMask;
+            ((RifleWeapon)weapon).shootMask = this.weaponMask;
         }
         else if (weaponType == typeof(SniperRifleWeapon))
         {
-            SniperRifleWeapon _weapon = (SniperRifleWeapon)weapon;
-            _weapon.shootMask = this.weaponMask;
+            ((SniperRifleWeapon)weapon).shootMask = this.weaponMask;
         }
         else if (weaponType == typeof(ShotgunWeapon))
         {
-            ShotgunWeapon _weapon = (ShotgunWeapon)weapon;
-            _weapon.shootMask = this.weaponMask;
+            ((ShotgunWeapon)weapon).shootMask = this.weaponMask;
         }
         else if (weaponType == typeof(BazookaWeapon))
         {
-            BazookaWeapon _weapon = (BazookaWeapon)weapon;
-            _weapon.shootMask = this.weaponMask;
+            ((BazookaWeapon)weapon).shootMask = this.weaponMask;
         }
     }
 
@@ -413,15 +409,15 @@ public class EnemyWeaponController : MonoBehaviour
     {
         for (int i = 0; i < this.stabilizationLimbs.Length; i++)
         {
-            float num = Vector3.SignedAngle(this.stabilizationLimbs[i].transform.up, Vector3.up, Vector3.forward);
-            if (Mathf.Abs(num) > 60f)
+            float tiltAngle = Vector3.SignedAngle(this.stabilizationLimbs[i].transform.up, Vector3.up, Vector3.forward);
+            if (Mathf.Abs(tiltAngle) > 60f)
             {
                 this.stabilizationLimbs[i].angularDrag = 0.05f;
             }
-            else if (Mathf.Abs(num) > 30f)
+            else if (Mathf.Abs(tiltAngle) > 30f)
             {
                 this.stabilizationLimbs[i].maxAngularVelocity = 10f;
-                this.stabilizationLimbs[i].AddTorque(new Vector3(0f, 0f, this.torqueAcceleration * Mathf.Sign(num) * Mathf.Pow(Mathf.Abs(num), 1.5f) * Time.fixedDeltaTime));
+                this.stabilizationLimbs[i].AddTorque(new Vector3(0f, 0f, this.torqueAcceleration * Mathf.Sign(tiltAngle) * Mathf.Pow(Mathf.Abs(tiltAngle), 1.5f) * Time.fixedDeltaTime));
                 this.stabilizationLimbs[i].angularDrag = 0.05f;
             }
             else
@@ -447,21 +443,20 @@ public class EnemyWeaponController : MonoBehaviour
         if (controller.currentInitSettings.orientation == SOrientation.left)
         {
             var weaponRotation = this.currentWeapon.weaponT.rotation;
-            var newQ = Quaternion.Euler(weaponRotation.eulerAngles.x, weaponRotation.eulerAngles.y + 180,
+            this.currentWeapon.weaponT.rotation = Quaternion.Euler(weaponRotation.eulerAngles.x, weaponRotation.eulerAngles.y + 180,
                 -weaponRotation.eulerAngles.z + 180);
-            this.currentWeapon.weaponT.rotation = newQ;
         }
     }
 
     public void UpdateWeaponIK()
     {
         // Add throws if two anchors share an ikUnitName.
-        Dictionary<string, Vector3> dictionary = new Dictionary<string, Vector3>();
+        Dictionary<string, Vector3> localIKPositions = new Dictionary<string, Vector3>();
         for (int i = 0; i < this.currentWeapon.currentPlacement.ikAnchors.Length; i++)
         {
-            dictionary.Add(this.currentWeapon.currentPlacement.ikAnchors[i].ikUnitName, Quaternion.Euler(0f, 0f, this.aimingAngle) * this.currentWeapon.currentPlacement.ikAnchors[i].armsIKLocalPosition);
+            localIKPositions.Add(this.currentWeapon.currentPlacement.ikAnchors[i].ikUnitName, Quaternion.Euler(0f, 0f, this.aimingAngle) * this.currentWeapon.currentPlacement.ikAnchors[i].armsIKLocalPosition);
         }
-        this.controller.ikController.UpdateIKLocalPositions(dictionary);
+        this.controller.ikController.UpdateIKLocalPositions(localIKPositions);
     }
 
     private void OnDrawGizmosSelected()

@@ -32,7 +32,7 @@ public class SpecialEquipmentHolder : MonoBehaviour
         if (!physicsController.isGrabbing)
         {
             SPhysicsLimb limb = physicsController.physicsLimbs[SUtils.GetLimb("spine0")];
-            Transform j = Instantiate(jetpackPrefab, limb.transform.position,
+            Transform jetpack = Instantiate(jetpackPrefab, limb.transform.position,
                limb.transform.rotation);
             
             SUtils.AlignAnimationToPhysics(physicsController,
@@ -51,8 +51,7 @@ public class SpecialEquipmentHolder : MonoBehaviour
                 return;
             }, 1);
 
-            JetpackController jc = j.GetComponent<JetpackController>();
-            jc.EquipOnStickmanController(controller);
+            jetpack.GetComponent<JetpackController>().EquipOnStickmanController(controller);
             lastEquipedItemTime = Time.time;
             LevelController.instance.CountSpecialEquipmentUse("jetpack", 1);
             
@@ -73,7 +72,7 @@ public class SpecialEquipmentHolder : MonoBehaviour
         
         if (!physicsController.isGrabbing)
         {
-            Transform j = Instantiate(parachutePrefab, physicsController.GetMiddleGrabPoint(), Quaternion.identity);
+            Instantiate(parachutePrefab, physicsController.GetMiddleGrabPoint(), Quaternion.identity);
             physicsController.StepGrab();
             lastEquipedItemTime = Time.time;
             LevelController.instance.CountSpecialEquipmentUse("parachute", 1);
