@@ -35,24 +35,24 @@ public class Explosive : MonoBehaviour, IDamagable
         // Guards against re-entry, since chained barrels can reach back to this one.
         if (detonated == true) return;
         detonated = true;
-        Collider[] andgetColliders = Physics.OverlapSphere(transform.position, explosionRadius, explosionMask);
-        for (int i = 0; i < andgetColliders.Length; i++)
+        Collider[] colliders = Physics.OverlapSphere(transform.position, explosionRadius, explosionMask);
+        for (int i = 0; i < colliders.Length; i++)
         {
             RaycastHit hit;
             // A ray from the centre toward each collider's transform. Any explosionBlockMask hit
             // before the collider's transform shields that collider from force and damage.
-            if (!Physics.Raycast(transform.position, ((andgetColliders[i].transform.position - transform.position)).normalized, out hit, (andgetColliders[i].transform.position - transform.position).magnitude, explosionBlockMask))
+            if (!Physics.Raycast(transform.position, ((colliders[i].transform.position - transform.position)).normalized, out hit, (colliders[i].transform.position - transform.position).magnitude, explosionBlockMask))
             {
-                if ((andgetColliders[i]).GetComponent<Rigidbody>())
+                if ((colliders[i]).GetComponent<Rigidbody>())
                 {
-                    (andgetColliders[i]).GetComponent<Rigidbody>().AddExplosionForce(explosionForce, transform.position, explosionRadius, explosionUpwardsModifier, ForceMode.Impulse);
+                    (colliders[i]).GetComponent<Rigidbody>().AddExplosionForce(explosionForce, transform.position, explosionRadius, explosionUpwardsModifier, ForceMode.Impulse);
                 }
-                if ((andgetColliders[i]).GetComponent<IDamagable>() != null)
+                if ((colliders[i]).GetComponent<IDamagable>() != null)
                 {
                     // Damage falls linearly from full at the centre to zero at the radius. With
                     // damage 5, radius 4 and distance 1, the result is 3.75.
-                    var distance = (andgetColliders[i].transform.position - transform.position).magnitude;
-                    (andgetColliders[i]).GetComponent<IDamagable>().GetDamage(new ExplosionDamageArgs()
+                    var distance = (colliders[i].transform.position - transform.position).magnitude;
+                    (colliders[i]).GetComponent<IDamagable>().GetDamage(new ExplosionDamageArgs()
                     {
                         detonator = this.gameObject,
                         damage = Mathf.Lerp(0f, explosionDamage, 1f - Mathf.Clamp01(distance / explosionRadius)),
@@ -62,12 +62,12 @@ public class Explosive : MonoBehaviour, IDamagable
             }
             // Chaining skips the blocking ray. The barrel must be in the explosionMask overlap and
             // closer than explosionChainRadius, so the smaller radius applies.
-            if ((andgetColliders[i]).GetComponent<ExplosiveBarrel>())
+            if ((colliders[i]).GetComponent<ExplosiveBarrel>())
             {
-                if (Vector3.Distance(andgetColliders[i].transform.position, transform.position) < explosionChainRadius
-                && (andgetColliders[i]).GetComponent<ExplosiveBarrel>().detonated == false)
+                if (Vector3.Distance(colliders[i].transform.position, transform.position) < explosionChainRadius
+                && (colliders[i]).GetComponent<ExplosiveBarrel>().detonated == false)
                 {
-                    (andgetColliders[i]).GetComponent<ExplosiveBarrel>().Detonate();
+                    (colliders[i]).GetComponent<ExplosiveBarrel>().Detonate();
                 }
             }
         }

@@ -99,7 +99,7 @@ public class RifleWeapon : SWeapon
             // Shots reach only shotDistance.
             if (Physics.Raycast(this.shootPoint.position, this.shootPoint.right, out raycastHit, this.shotDistance, shootMask))
             {
-                GameObject gameObject = raycastHit.collider.gameObject;
+                GameObject hitObject = raycastHit.collider.gameObject;
                 if (raycastHit.collider.GetComponent<IDamagable>() != null)
                 {
                     // Damage falls linearly to (1 − damageReductionPercent) at full range.
@@ -112,10 +112,10 @@ public class RifleWeapon : SWeapon
                         damage = damage * (1 - Mathf.Lerp(0f, damageReductionPercent, (shootPoint.position - raycastHit.point).magnitude/ shotDistance))
                     });
                 }
-                if (gameObject.GetComponent<Rigidbody>())
+                if (hitObject.GetComponent<Rigidbody>())
                 {
                     // The push is applied along the shot direction at the hit point.
-                    gameObject.GetComponent<Rigidbody>().AddForceAtPosition(this.shootPoint.right * this.kickBackForce, raycastHit.point);
+                    hitObject.GetComponent<Rigidbody>().AddForceAtPosition(this.shootPoint.right * this.kickBackForce, raycastHit.point);
                 }
                 this.ShowBulletTrails(raycastHit.point);
             }

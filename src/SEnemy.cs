@@ -51,7 +51,7 @@ public class SEnemy : MonoBehaviour
     [Header("Behaviour")]
     public DamageBehaviourSettings dbs;
 
-    int number;
+    int collisionGizmoId;
 
     public JointsParamsState currentParamsState;
 
@@ -220,7 +220,7 @@ public class SEnemy : MonoBehaviour
             info.c.contacts[0].point, 
             info.c.contacts[0].point + PUtils.GetCollisionDamage(info.c) * 0.01f, 
             Color.red, 
-            "Collision" + number
+            "Collision" + collisionGizmoId
         );
 
         Vector3 collisionDamage = PUtils.GetCollisionDamage(info.c);
@@ -320,9 +320,9 @@ public class SEnemy : MonoBehaviour
         }
         else if (args.GetDamageType() == typeof(CutDamageArgs))
         {
-            CutDamageArgs bullet = (CutDamageArgs)args;
+            CutDamageArgs cut = (CutDamageArgs)args;
             // Cut damage reuses collisionMultiplier and the shot modifier table.
-            float damage = bullet.damage * dbs.collisionMultiplier * SUtils.shotDamageModificators[limb.GetName()];
+            float damage = cut.damage * dbs.collisionMultiplier * SUtils.shotDamageModificators[limb.GetName()];
             health -= damage;
 
             limb.HitColorAnimation(
@@ -334,8 +334,8 @@ public class SEnemy : MonoBehaviour
             limb.SkeletonAnimation((UnityEngine.Random.Range(0.5f, 0.8f)));
 
             SinglentonMonoBehaviour<EffectsManager>.instance.SummonParticle<BloodParticle>(
-                bullet.c.contacts[0].point,
-                Quaternion.FromToRotation(Vector3.right, bullet.c.contacts[0].normal),
+                cut.c.contacts[0].point,
+                Quaternion.FromToRotation(Vector3.right, cut.c.contacts[0].normal),
                 (t) =>
                 {
                     t.SetupParticle(Mathf.Clamp(damage / dbs.maxCollisionDamage, 0.8f, 1.2f) * 0.5f);
@@ -344,9 +344,9 @@ public class SEnemy : MonoBehaviour
         }
         else if (args.GetDamageType() == typeof(ExplosionDamageArgs))
         {
-            ExplosionDamageArgs bullet = (ExplosionDamageArgs)args;
+            ExplosionDamageArgs explosion = (ExplosionDamageArgs)args;
             // Explosions skip per-limb modifiers and spawn no blood.
-            float damage = bullet.damage * dbs.explosionMultiplier;
+            float damage = explosion.damage * dbs.explosionMultiplier;
             health -= damage;
 
             limb.HitColorAnimation(

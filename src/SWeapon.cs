@@ -55,17 +55,17 @@ public class SWeapon : Weapon
     {
         if (currentController != null)
         {
-            WeaponLimbIKAnchor[] a = new WeaponLimbIKAnchor[]
+            WeaponLimbIKAnchor[] anchors = new WeaponLimbIKAnchor[]
             {
                 new WeaponLimbIKAnchor(){ikUnitName = "rarmIK"},
                 new WeaponLimbIKAnchor(){ikUnitName = "larmIK"}
             };
-            a[0].armsIKLocalPosition = rArmAnchor.position - currentController.ikController.armsIKRoot.position;
-            a[0].armsIKLocalRotation = Quaternion.FromToRotation(Vector3.right, (rArmAnchor.position - currentController.ikController.armsIKRoot.position).normalized);
+            anchors[0].armsIKLocalPosition = rArmAnchor.position - currentController.ikController.armsIKRoot.position;
+            anchors[0].armsIKLocalRotation = Quaternion.FromToRotation(Vector3.right, (rArmAnchor.position - currentController.ikController.armsIKRoot.position).normalized);
 
-            a[1].armsIKLocalPosition = lArmAnchor.position - currentController.ikController.armsIKRoot.position;
-            a[1].armsIKLocalRotation = Quaternion.FromToRotation(Vector3.right, (lArmAnchor.position - currentController.ikController.armsIKRoot.position).normalized);
-            _target.ikAnchors = a;
+            anchors[1].armsIKLocalPosition = lArmAnchor.position - currentController.ikController.armsIKRoot.position;
+            anchors[1].armsIKLocalRotation = Quaternion.FromToRotation(Vector3.right, (lArmAnchor.position - currentController.ikController.armsIKRoot.position).normalized);
+            _target.ikAnchors = anchors;
 
             _target.weaponLocalPositionOffset = (weaponT.position - currentController.ikController.armsIKRoot.position);
             _target.weaponLocalRotationOffset = Quaternion.FromToRotation(Vector3.right,weaponT.right);

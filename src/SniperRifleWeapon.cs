@@ -133,7 +133,7 @@ public class SniperRifleWeapon : SWeapon
                         // Thickness is measured by casting back from the far end of the ray toward
                         // the muzzle and finding where the same collider is exited.
                         RaycastHit[] backHits = Physics.RaycastAll(startBackHitPos, -dir, shotDistance, shootMask);
-                        RaycastHit hit = new RaycastHit();
+                        RaycastHit exitHit = new RaycastHit();
                         if (backHits != null)
                         {
                             bool foundSame = false;
@@ -142,7 +142,7 @@ public class SniperRifleWeapon : SWeapon
                                 if (backHits[j].collider == hits[i].collider)
                                 {
                                     foundSame = true;
-                                    hit = backHits[j];
+                                    exitHit = backHits[j];
                                     break;
                                 }
                             }
@@ -152,9 +152,9 @@ public class SniperRifleWeapon : SWeapon
                                 // are closer than the layer's max thickness the ray passes
                                 // through; otherwise, or when no exit is found, this hit is the
                                 // last one processed.
-                                if ((hit.point - hits[i].point).sqrMagnitude < layerMaxThickness * layerMaxThickness)
+                                if ((exitHit.point - hits[i].point).sqrMagnitude < layerMaxThickness * layerMaxThickness)
                                 {
-                                    SinglentonMonoBehaviour<GizmosHelper>.instance.DrawSphere(hit.point, 0.1f, Color.black, "backHit" + i);
+                                    SinglentonMonoBehaviour<GizmosHelper>.instance.DrawSphere(exitHit.point, 0.1f, Color.black, "backHit" + i);
                                     furthestHit = i;
                                 }
                                 else
