@@ -41,7 +41,7 @@ public class MainMenuCanvas : MonoBehaviour
 		// reuse that instance and only call Activate(false).
 		if(SceneTransition.instance == null)
 		{
-			Transform sceneTransition = Instantiate(sceneTransitionPrefab) as Transform;
+			Transform sceneTransition = Instantiate(sceneTransitionPrefab);
 			sceneTransition.GetComponent<SceneTransition>().Initialize();
 			DontDestroyOnLoad(sceneTransition.gameObject);
 		}

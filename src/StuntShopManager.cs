@@ -507,8 +507,7 @@ public class StuntShopManager : MonoBehaviour
                 {
                     // The old cell is cleared before the new one is set, so only one cell holds
                     // the stunt name.
-                    ShopStuntInventoryCell curCell = GetStuntCell(button.stuntName);
-                    curCell.ClearStunt();
+                    GetStuntCell(button.stuntName).ClearStunt();
 
                     dragedStuntButton.dragState = StuntDragState.seted_to_cell;
                     dragedStuntButton.startCellPosition = hoveredStuntCell.rectTransform.anchoredPosition;
@@ -527,10 +526,8 @@ public class StuntShopManager : MonoBehaviour
                     // The dragged button's original cell is looked up by name before the hovered
                     // cell takes that name. Afterwards two cells would match, and GetStuntCell
                     // returns the first.
-                    ShopStuntButton draggedStuntButton_ = button;
                     ShopStuntButton stuntButton_InHoveredCell = GetStuntButton(hoveredStuntCell.currentCellStunt);
-                    ShopStuntInventoryCell hoveredStuntCell_ = hoveredStuntCell;
-                    ShopStuntInventoryCell draggedButtonInInnitiaLcell = GetStuntCell(draggedStuntButton_.stuntName);
+                    ShopStuntInventoryCell draggedButtonInInnitiaLcell = GetStuntCell(button.stuntName);
 
                     // The occupant of the hovered cell moves into the dragged button's original
                     // cell.
@@ -551,7 +548,7 @@ public class StuntShopManager : MonoBehaviour
 
                     hoveredStuntCell.SetCellStunt(dragedStuntButton.stuntName);
 
-                    draggedStuntButton_.EnableRaycastTargets(false);
+                    button.EnableRaycastTargets(false);
 
                     dragBack.SetActive(false);
 

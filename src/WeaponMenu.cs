@@ -205,7 +205,7 @@ public class WeaponMenu : MonoBehaviour
 
             previewController.ikController.ActivateIK(true, SOrientation.none);
 
-            Transform newWeapon = Instantiate(wmu.prefab) as Transform;
+            Transform newWeapon = Instantiate(wmu.prefab);
             currentPreviewedWeapon = newWeapon.GetComponent<SWeapon>();
 
             // The weapon controller and its IK must both point at the new instance before it is
