@@ -129,7 +129,7 @@ public class InGameCanvas : MonoBehaviour
 
 		List<string> levelTags = new List<string>(currentLevelInfo.levelTags);
 
-		// The shoot button is shown only when a weapon is owned and the level carries the
+		// The shoot button is shown only when a weapon is equipped and the level carries the
 		// "weapon-required" tag.
 		if(currentWeaponName == "none" || levelTags.Contains("weapon-required") == false)
 		{
