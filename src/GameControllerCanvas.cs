@@ -384,11 +384,11 @@ public class GameControllerCanvas : MonoBehaviour
 
         UIAlpha.Lerp(loseGroup, true, 1);
 
-        var winGroupStartScale = loseGroupWindow.transform.localScale;
+        var loseGroupStartScale = loseGroupWindow.transform.localScale;
         loseGroupWindow.transform.localScale = Vector3.zero;
         CoroutineManager.instance.RunAction(() =>
         {
-            UIUtils.instance.StartDefaultAppearAnimation(loseGroupWindow.transform, Vector3.zero, winGroupStartScale, 1);
+            UIUtils.instance.StartDefaultAppearAnimation(loseGroupWindow.transform, Vector3.zero, loseGroupStartScale, 1);
         }, 0.5f);
 
         // Swoosh at 1 second and lose music at 2.4, through two nested 0.7-second delays.

@@ -116,7 +116,7 @@ public class LevelButton : MonoBehaviour
 	/// </summary>
 	public void SetTags(string[] notFitedTags, string[] _tags)
 	{
-		List<string> fitedTags = new List<string>(_tags);
+		List<string> levelTags = new List<string>(_tags);
 		List<string> notFitedTagsList = null;
 
 		if(notFitedTags != null && notFitedTags.Length > 0)
@@ -127,7 +127,7 @@ public class LevelButton : MonoBehaviour
 		int showTagIndex = 0;
 		for(int i = 0; i < levelTagIcons.Length; i++)
 		{
-			if(fitedTags.Contains(levelTagIcons[i].tagName))
+			if(levelTags.Contains(levelTagIcons[i].tagName))
 			{
 				LevelTagIcon icon = GetTagIcon(levelTagIcons[i].tagName);
 

@@ -71,17 +71,17 @@ public class MenuLevelButtonsGroup : MonoBehaviour {
     }
 
     public void ClearExistingButtons() {
-        List<GameObject> gO = new List<GameObject>();
+        List<GameObject> children = new List<GameObject>();
 
         // Children are collected first, because destroying during this loop would shift the
         // indices and skip some of them.
         for (int i = 0; i < contentRoot.childCount; i++) {
-            gO.Add(contentRoot.GetChild(i).gameObject);
+            children.Add(contentRoot.GetChild(i).gameObject);
         }
 
-        for (int i = 0; i < gO.Count; i++) {
+        for (int i = 0; i < children.Count; i++) {
             // DestroyImmediate also works outside play mode.
-            DestroyImmediate(gO[i]);
+            DestroyImmediate(children[i]);
         }
     }
 

@@ -128,9 +128,9 @@ public class MenuLevelsCanvas : MonoBehaviour {
     public void ScrollLevelsGroup(int direction) {
         // Clamped, so scrolling past either end stays on the first or last group. SetGroup then
         // only plays the bounce for the unchanged group.
-        int resourceInd = Mathf.Clamp(currentGroupID + direction, 0, levels.Length - 1);
+        int targetGroupID = Mathf.Clamp(currentGroupID + direction, 0, levels.Length - 1);
 
-        SetGroup(resourceInd);
+        SetGroup(targetGroupID);
     }
 
     /// <summary>

@@ -93,7 +93,7 @@ public class OutfitCanvasManager : MonoBehaviour
         {
             UIAlpha.Lerp(gameObject, true, tweenDuration);
             UIAlpha.Lerp(CanvasController.instance.beforeGameCanvas.gameObject, false, tweenDuration);
-            UIAlpha.Lerp(CanvasController.instance.gameControllerCanvas.gameObject, false, 0.3f);
+            UIAlpha.Lerp(CanvasController.instance.gameControllerCanvas.gameObject, false, tweenDuration);
             Activate(true);
             canvasCamera.gameObject.SetActive(activate);
             outfitCamera.gameObject.SetActive(activate);
@@ -104,7 +104,7 @@ public class OutfitCanvasManager : MonoBehaviour
             SinglentonMonoBehaviour<EffectsManager>.instance.PlayClickSound();
             UIAlpha.Lerp(gameObject, false, tweenDuration);
             UIAlpha.Lerp(CanvasController.instance.beforeGameCanvas.gameObject, true, tweenDuration);
-            UIAlpha.Lerp(CanvasController.instance.gameControllerCanvas.gameObject, true, 0.3f);
+            UIAlpha.Lerp(CanvasController.instance.gameControllerCanvas.gameObject, true, tweenDuration);
             CanvasController.instance.gameControllerCanvas.UpdateMoneyText();
             Activate(false);
             CanvasController.instance.ActivateCurrentStageControlls(true);
@@ -719,15 +719,15 @@ public class OutfitCanvasManager : MonoBehaviour
     /// </summary>
     private float[] CalculateMaxPropertyValues()
     {
-        int itemsNum = 4;
-        bool[] bools = new bool[itemsNum];
+        int propertiesCount = 4;
+        bool[] bools = new bool[propertiesCount];
         string[] names = SinglentonMonoBehaviour<GameData>.instance.outfitItemsPropertiesNames;
-        float[] result = new float[itemsNum];
+        float[] result = new float[propertiesCount];
         for (int i = 0; i < items.Count; i++)
         {
-            bools = new bool[itemsNum];
-            float[] values = new float[itemsNum];
-            for (int j = 0; j < itemsNum; j++)
+            bools = new bool[propertiesCount];
+            float[] values = new float[propertiesCount];
+            for (int j = 0; j < propertiesCount; j++)
             {
                 int maxId = -1;
                 float maxValue = float.MinValue;

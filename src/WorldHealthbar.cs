@@ -87,7 +87,7 @@ public class WorldHealthbar : MonoBehaviour
         else
         {
             GoTweenConfig hideTweenConfig = UIUtils.AppearTweenConfig(Vector3.zero);
-            hideTweenConfig.onCompleteHandler += t => {
+            hideTweenConfig.onCompleteHandler += tween => {
                 aboveSpriteRenderer.enabled = show;
                 belowSpriteRenderer.enabled = show;
             };

@@ -109,8 +109,8 @@ namespace BraneNor.CrossPromo
             {
                 string v_videoLocalizedOrientation = package.app.GetAttribute("videoOrientation").value;
                 string v_videoSourceScreenSize = package.app.GetAttribute("videoSize").value;
-                int x1 = int.Parse(v_videoSourceScreenSize.Split('x')[0]);
-                int y1 = int.Parse(v_videoSourceScreenSize.Split('x')[1]);
+                int v_videoWidth = int.Parse(v_videoSourceScreenSize.Split('x')[0]);
+                int v_videoHeight = int.Parse(v_videoSourceScreenSize.Split('x')[1]);
 
                 RectTransform v_rt = currentVideoTarget.videoRenderer.GetComponent<RectTransform>();
 
@@ -120,7 +120,7 @@ namespace BraneNor.CrossPromo
                     {
                         Vector3 v_targetScale = v_rt.localScale;
 
-                        v_targetScale.x *= Mathf.Pow((float)y1 / x1, 2);
+                        v_targetScale.x *= Mathf.Pow((float)v_videoHeight / v_videoWidth, 2);
 
                         v_rt.localScale = v_targetScale;
                     }
@@ -131,7 +131,7 @@ namespace BraneNor.CrossPromo
                     {
                         Vector3 v_targetScale = v_rt.localScale;
 
-                        v_targetScale.y *= Mathf.Pow((float)y1 / x1, 2);
+                        v_targetScale.y *= Mathf.Pow((float)v_videoHeight / v_videoWidth, 2);
 
                         v_rt.localScale = v_targetScale;
                     }
